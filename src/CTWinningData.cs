@@ -1,0 +1,7 @@
+public class CTWinningData
+{
+	public string uid;
+	public int key;
+	public int time;
+	public string name;
+}

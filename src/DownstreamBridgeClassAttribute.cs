@@ -1,0 +1,9 @@
+/*
+ * Empty marker attribute with no members; it adds no behaviour by itself.
+ */
+using System;
+
+public class DownstreamBridgeClassAttribute : Attribute
+{
+    
+}

@@ -1,0 +1,5 @@
+public class ErrMsg
+{
+    public int code;
+    public string msg;
+}

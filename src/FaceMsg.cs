@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class FaceMsg
+{
+    public string uid;
+    public string faceId;
+}

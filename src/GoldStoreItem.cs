@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class GoldStoreItem : UILoopItem
+{
+    public Button btnClick;
+    public Text textPrice;
+    public Text textNum;
+    public GameObject goHot;
+    public GameObject goNew;
+    public Image icon;
+
+    public override void Data(object data)
+    {
+        base.Data(data);
+    }
+}

@@ -1,0 +1,37 @@
+/*
+ * Asks NativeBridge for the launch URL on every Param access and splits its query into a new
+ * dictionary each time.
+ */
+using System.Collections.Generic;
+
+public static class IntentService 
+{
+    public static Dictionary<string, string> Param
+    {
+        get
+        {
+            Dictionary<string, string> param = new Dictionary<string, string>();
+            string[] arr = Url.Split('?');
+            if (arr.Length < 2)
+            {
+                // A URL without ? gives an empty dictionary.
+                return param;
+            }
+            string str = arr[1];
+            // A URL ending in ?a=1&b=2 gives a→1 and b→2; a repeated key keeps its last value.
+            string[] arr2 = str.Split('&');
+            foreach (string item in arr2)
+            {
+                string[] kv = item.Split('=');
+                string key = kv[0];
+                string value = kv[1];
+                param[key] = value;
+            }
+
+            return param;
+        }
+    }
+    
+   
+    private static string Url => NativeBridge.SyncCall("IntentServiceNative", "GetUrl");
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class StoreItemData
+{
+    public StoreType storeType;
+    public int id;
+}
