@@ -2,8 +2,6 @@ using System.Collections;
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using Stuff.GameFramework.Asset;
-using Stuff.GameFramework.Resource;
 public class AssetLoadTask : CouroutineTask.CoroutineTask
 {
     private string m_Path;

@@ -31,7 +31,7 @@ public class Dialog : Page
     private async void ShowAdAsync()
     {
         Result<Status2> result = await AudienceNetworkBannerService.LoadNewAdAsync(AdSize.BANNER_HEIGHT_50);
-        if (Active && result.status == Status2.SUCCEEDED)
+        if (Active && result.status == Status2.Success)
         {
             AudienceNetworkBannerService.Show(AdPosition.TOP);
         }
@@ -77,7 +77,6 @@ public class Dialog : Page
                 btnOk.transform.localPosition = new Vector3(0, -58, 0);
                 break;
             case DialogStyle.DS_ConfirmCancel:
-            case DialogStyle.DS_ConfirmRetry:
                 btnOk.gameObject.SetActive(true);
                 btnCancel.gameObject.SetActive(true);
                 btnOk.transform.localPosition = new Vector3(119, -58, 0);

@@ -31,7 +31,7 @@ public class DialogEx : Page {
     private async void ShowAdAsync()
     {
         Result<Status2> result = await AudienceNetworkBannerService.LoadNewAdAsync(AdSize.BANNER_HEIGHT_50);
-        if (Active && result.status == Status2.SUCCEEDED)
+        if (Active && result.status == Status2.Success)
         {
             AudienceNetworkBannerService.Show(AdPosition.TOP);
         }

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using Single;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -152,7 +152,7 @@ public interface IPoolObject
 
 public enum StoreType
 {
-    ExchangeStore,
+    TicketStore,
     GoldStore,
     ChipStore
 }

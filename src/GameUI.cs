@@ -12,7 +12,7 @@ public class GameUI
         StuffObject<UIEngine>.Stuff.TopPageChanged += OnTopPageChanged;
     }
 
-    private static void OnTopPageChanged(UI.Page newTop)
+    private static void OnTopPageChanged(Page newTop)
     {
         Debug.Log("[GameUI] TopPageChanged To: " + newTop.name);
 		//引导界面屏蔽掉新手引导触发

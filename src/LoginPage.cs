@@ -108,7 +108,7 @@ public class LoginPage : Page
     {
         await FacebookService.InitFBAsync();
         FBLiginResult result = await FacebookService.LoginFBAsync();
-        if (result.status != ResultStatus.SUCCESS)
+        if (result.status != ResultStatus.Success)
         {
             throw new Exception("fb login fail: " + result.error);
         }

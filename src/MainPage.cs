@@ -1,5 +1,3 @@
-using BindReward;
-using CrazyTreasure;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

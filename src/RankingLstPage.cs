@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using ProjectDUtility;
 using System.Collections.Generic;
 
 public class RankingLstPage : Page

@@ -1,4 +1,3 @@
-using Single;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

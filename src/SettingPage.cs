@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-using ProjectDUtility;
 
 public class SettingPage : Page
 {

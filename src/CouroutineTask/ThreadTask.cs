@@ -4,7 +4,7 @@
  */
 namespace CouroutineTask
 {
-    public abstract class ThreadTask : ITask<bool>
+    public abstract class ThreadTask : ITask<bool>, IThreadTask
     {
         protected volatile bool m_Finished;              // To signal another thread, use "volatile" variable.
 

@@ -1,0 +1,5 @@
+// 运行时状态
+public class GameStatus : StuffObject<GameStatus>
+{
+    public bool developer;
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+// 顶部货币栏：金币、筹码、奖券
+public class TopBarUnitl : MonoBehaviour
+{
+    public Text textGold;
+    public Text textChip;
+    public Text textTicket;
+
+    public void refresh()
+    {
+        var items = StuffObject<GameInfo>.Stuff.itemManager;
+        textGold.text = items.GetItemCount(11001).ToString();
+        textChip.text = items.GetItemCount(11002).ToString();
+        textTicket.text = items.GetItemCount(11003).ToString();
+    }
+}

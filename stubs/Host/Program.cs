@@ -1,0 +1,230 @@
+// Stands in for the Unity player: data folder, real-time frame loop, the GameMain boot object, typed commands on stdin.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    static readonly ConcurrentQueue<string> queue = new ConcurrentQueue<string>();
+
+    public static int Main(string[] args)
+    {
+        string data = args.Length > 0 ? args[0] : Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? "playerdata";
+        data = Path.GetFullPath(data);
+        Directory.CreateDirectory(data);
+        EngineDriver.Start(data);
+        new GameObject("GameMain").AddComponent<GameMain>();
+
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.In.ReadLine()) != null) queue.Enqueue(line);
+            queue.Enqueue(null);
+        }) { IsBackground = true };
+        reader.Start();
+
+        const double frame = 1.0 / 60;
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        double last = 0, waitUntil = 0;
+        while (!EngineDriver.QuitRequested)
+        {
+            double now = clock.Elapsed.TotalSeconds;
+            EngineDriver.Step((float)(now - last));
+            last = now;
+            // 每帧最多执行一条命令，让游戏在命令之间走帧
+            string cmd;
+            if (now >= waitUntil && queue.TryDequeue(out cmd))
+            {
+                if (cmd == null || cmd.Trim() == "quit") break;
+                waitUntil = now + Run(cmd.Trim());
+            }
+            double rest = frame - (clock.Elapsed.TotalSeconds - now);
+            if (rest > 0) Thread.Sleep(TimeSpan.FromSeconds(rest));
+        }
+        EngineDriver.Shutdown();
+        Console.Out.Flush();
+        Environment.Exit(0);
+        return 0;
+    }
+
+    // 返回需要等待的秒数
+    static float Run(string line)
+    {
+        if (line.Length == 0 || line.StartsWith("#")) return 0;
+        string[] p = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        string verb = p[0], path = p.Length > 1 ? p[1] : null, rest = p.Length > 2 ? p[2] : null;
+        try
+        {
+            switch (verb)
+            {
+                case "wait":
+                    float s = float.Parse(path, CultureInfo.InvariantCulture);
+                    Console.WriteLine("ok wait " + path);
+                    return s;
+                case "back":
+                    EngineDriver.PressKey(KeyCode.Escape);
+                    break;
+                case "screen":
+                    PrintScreen();
+                    return 0;
+                case "click":
+                {
+                    var go = Resolve(path);
+                    var b = go.GetComponent<Button>();
+                    if (b == null) throw new Exception("no Button on " + path);
+                    if (!go.activeInHierarchy) throw new Exception(path + " is inactive");
+                    if (!b.interactable) throw new Exception(path + " is not interactable");
+                    Invoke(() => b.onClick.Invoke());
+                    break;
+                }
+                case "call":
+                    Call(Resolve(path), rest);
+                    break;
+                case "type":
+                {
+                    var f = Get<InputField>(path);
+                    f.text = rest ?? "";
+                    Invoke(() => f.onEndEdit.Invoke(f.text));
+                    break;
+                }
+                case "toggle":
+                {
+                    var t = Get<Toggle>(path);
+                    if (rest != "on" && rest != "off") throw new Exception("toggle needs on|off");
+                    Invoke(() => t.isOn = rest == "on");
+                    break;
+                }
+                case "select":
+                {
+                    var d = Get<Dropdown>(path);
+                    int i = int.Parse(rest ?? "");
+                    Invoke(() => d.value = i);
+                    break;
+                }
+                default:
+                    throw new Exception("unknown command " + verb);
+            }
+            Console.WriteLine("ok " + line);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("error: " + e.Message);
+        }
+        return 0;
+    }
+
+    // 界面事件里抛出的异常像 Unity 一样记入日志，命令本身算执行了
+    static void Invoke(Action a)
+    {
+        try { a(); }
+        catch (Exception e) { Debug.LogException(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e); }
+    }
+
+    static T Get<T>(string path) where T : Component
+    {
+        var c = Resolve(path).GetComponent<T>();
+        if (c == null) throw new Exception("no " + typeof(T).Name + " on " + path);
+        return c;
+    }
+
+    static void Call(GameObject go, string rest)
+    {
+        if (string.IsNullOrEmpty(rest)) throw new Exception("call needs <path> <Method> [arg]");
+        string[] p = rest.Split(new[] { ' ' }, 2);
+        string name = p[0], arg = p.Length > 1 ? p[1] : null;
+        int n = arg == null ? 0 : 1;
+        foreach (var mb in go.GetComponents<MonoBehaviour>())
+        {
+            var m = mb.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+                .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == n);
+            if (m == null) continue;
+            object[] a = n == 0 ? new object[0]
+                : new[] { Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
+            Invoke(() => m.Invoke(mb, a));
+            return;
+        }
+        throw new Exception("no public " + name + "(" + (n == 0 ? "" : "arg") + ") on " + go.name);
+    }
+
+    static UIEngine Engine => StuffObject<UIEngine>.Stuff;
+
+    static Transform Root()
+    {
+        var top = Engine.Top;
+        if (top == null) throw new Exception("no page yet");
+        return top.transform.parent;
+    }
+
+    // UIEngine 的栈不公开：根下的页面里 FindPage<T>() 认得的就在栈中，兄弟次序即栈序（显示时移到最后）
+    static List<Page> Stack()
+    {
+        var find = typeof(UIEngine).GetMethod("FindPage");
+        var list = new List<Page>();
+        foreach (Transform t in Root())
+        {
+            var p = t.GetComponent<Page>();
+            if (p != null && find.MakeGenericMethod(p.GetType()).Invoke(Engine, null) == (object)p) list.Add(p);
+        }
+        return list;
+    }
+
+    static List<Floating> Floatings()
+    {
+        var list = new List<Floating>();
+        foreach (Transform t in Root())
+        {
+            var f = t.GetComponent<Floating>();
+            if (f != null && t.gameObject.activeSelf) list.Add(f);
+        }
+        return list;
+    }
+
+    static GameObject Resolve(string path)
+    {
+        if (string.IsNullOrEmpty(path)) throw new Exception("missing path");
+        string[] p = path.Split(new[] { '/' }, 2);
+        Transform first = null;
+        foreach (Transform t in Root())
+            if (t.name == p[0] && (first == null || (!first.gameObject.activeSelf && t.gameObject.activeSelf))) first = t;
+        Transform found = first == null ? null : p.Length == 1 ? first : first.Find(p[1]);
+        if (found == null) throw new Exception("not found: " + path);
+        return found.gameObject;
+    }
+
+    static void PrintScreen()
+    {
+        var top = Engine.Top;
+        if (top == null) { Console.WriteLine("pages: (none)"); return; }
+        Console.WriteLine(("pages: " + string.Join(" > ", Stack().Select(p => p.name))).TrimEnd());
+        var floats = Floatings();
+        Console.WriteLine(("floatings: " + string.Join(", ", floats.Select(f => f.name))).TrimEnd());
+        Dump(top.transform, top.name);
+        foreach (var f in floats) Dump(f.transform, f.name);
+    }
+
+    static void Dump(Transform t, string path)
+    {
+        if (!t.gameObject.activeSelf) return;
+        var v = new List<string>();
+        if (t.GetComponent<Button>() != null) v.Add("[button]");
+        var text = t.GetComponent<Text>();
+        if (text != null) v.Add(Quote(text.text));
+        var input = t.GetComponent<InputField>();
+        if (input != null) v.Add("input " + Quote(input.text));
+        var toggle = t.GetComponent<Toggle>();
+        if (toggle != null) v.Add("toggle " + (toggle.isOn ? "on" : "off"));
+        var image = t.GetComponent<Image>();
+        if (image != null && image.sprite != null) v.Add("sprite " + image.sprite.name);
+        if (v.Count > 0) Console.WriteLine(path + ": " + string.Join(" ", v));
+        foreach (Transform c in t) Dump(c, path + "/" + c.name);
+    }
+
+    static string Quote(string s) => "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
+}

@@ -1,0 +1,62 @@
+// Stand-in for Unity's plain state-only components (audio, legacy Animation, SpriteRenderer), TextAnchor and attributes.
+using System;
+
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        private bool m_Playing;
+        public AudioClip clip;
+        public float volume = 1f;
+        public float pitch = 1f;
+        public bool loop;
+        public bool mute;
+        public bool playOnAwake = true;
+
+        public bool isPlaying { get { return m_Playing; } }
+        public void Play() { m_Playing = clip != null; }
+        public void Stop() { m_Playing = false; }
+        public void Pause() { m_Playing = false; }
+        public void PlayOneShot(AudioClip clip) { }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { }
+    }
+
+    // 旧版动画：只记播放状态和片段名
+    public class Animation : Behaviour
+    {
+        private string m_Playing;
+        public AnimationClip clip;
+
+        public bool isPlaying { get { return m_Playing != null; } }
+        public bool IsPlaying(string name) { return m_Playing == name; }
+
+        public bool Play()
+        {
+            m_Playing = clip != null ? clip.name : "";
+            return true;
+        }
+
+        public bool Play(string animation)
+        {
+            m_Playing = animation;
+            return true;
+        }
+
+        public void Stop() { m_Playing = null; }
+        public void Stop(string name) { if (m_Playing == name) m_Playing = null; }
+    }
+
+    public class SpriteRenderer : Component
+    {
+        public Sprite sprite;
+        public Color color = Color.white;
+    }
+
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public abstract class PropertyAttribute : Attribute { }
+}
