@@ -145,7 +145,7 @@ namespace UnityEngine
                 if (!b.destroyed && b.m_Started && b.enabled && b.gameObject.activeInHierarchy) Call(b, Msg.LateUpdate);
             s_InEndOfFrame = true;
             foreach (var c in s_Coroutines.ToArray())
-                if (!c.m_Finished && c.m_Kind == WaitKind.EndOfFrame && Time.frameCount >= c.m_ResumeFrame) c.Advance();
+                if (!c.m_Finished && c.m_Kind == WaitKind.EndOfFrame && Time.frameCount >= c.m_ResumeFrame && c.m_Owner != null) c.Advance();
             s_InEndOfFrame = false;
             for (int i = 0; i < s_PendingDestroy.Count; i++)
             {
