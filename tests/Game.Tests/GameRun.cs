@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// One run of the game as the player runs it: engine started on a data folder, GameMain created, driven frame by frame.
+// The servers stand-in is started once per test run when its platform port is not answering, and killed at exit.
+public sealed class GameRun : IDisposable
+{
+    public const int PlatformPort = 18080;
+    public static readonly string RepoRoot = FindRepoRoot();
+    static Process server;
+
+    public string DataPath { get; }
+    public readonly List<string> Exceptions = new List<string>();   // "<Type>: <message>" as logged
+    readonly List<string> traces = new List<string>();
+
+    // dataPath null: a fresh temp folder; pass an earlier run's DataPath to start again on the same PlayerPrefs
+    public GameRun(string dataPath = null)
+    {
+        EnsureServer();
+        DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "gamerun-" + Guid.NewGuid().ToString("N"));
+        EngineDriver.Start(DataPath);
+        Application.logMessageReceived += OnLog;
+        new GameObject("GameMain").AddComponent<GameMain>();
+    }
+
+    public UIEngine UI => StuffObject<UIEngine>.Stuff;
+    public Page Top => UI.Top;
+
+    public bool RunUntil(Func<bool> condition, float timeoutSeconds = 30) => EngineDriver.RunUntil(condition, timeoutSeconds);
+
+    public void Wait(float seconds)
+    {
+        var end = Time.realtimeSinceStartup + seconds;
+        EngineDriver.RunUntil(() => Time.realtimeSinceStartup >= end, seconds + 5);
+    }
+
+    // runs until a page of type T is on top, then two more frames so its Start has run; fails with the top page and the logged exceptions
+    public T WaitForPage<T>(float timeoutSeconds = 30) where T : Page
+    {
+        if (!RunUntil(() => Top is T, timeoutSeconds))
+            throw new Exception("timed out waiting for " + typeof(T).Name + "; top is " + (Top == null ? "none" : Top.name)
+                + "; exceptions:\n" + string.Join("\n", traces));
+        EngineDriver.Step(1f / 60f);
+        EngineDriver.Step(1f / 60f);
+        return (T)Top;
+    }
+
+    // path from a direct child of UIRoot down, e.g. "LoginPage/btnGusetLogin" (an active first element wins)
+    public GameObject Find(string path)
+    {
+        var root = GameObject.Find("UIRoot") ?? throw new Exception("no UIRoot");
+        string[] p = path.Split(new[] { '/' }, 2);
+        Transform first = null;
+        foreach (Transform t in root.transform)
+            if (t.name == p[0] && (first == null || (!first.gameObject.activeSelf && t.gameObject.activeSelf))) first = t;
+        var found = first == null ? null : p.Length == 1 ? first : first.Find(p[1]);
+        return found == null ? throw new Exception("not found: " + path) : found.gameObject;
+    }
+
+    public T Get<T>(string path) where T : Component
+        => Find(path).GetComponent<T>() ?? throw new Exception("no " + typeof(T).Name + " on " + path);
+
+    public string Text(string path) => Get<Text>(path).text;
+
+    public void Click(string path)
+    {
+        var b = Get<Button>(path);
+        if (!b.gameObject.activeInHierarchy || !b.interactable) throw new Exception(path + " is not clickable");
+        b.onClick.Invoke();
+        EngineDriver.Step(1f / 60f);
+    }
+
+    public void Type(string path, string text)
+    {
+        var f = Get<InputField>(path);
+        f.text = text;
+        f.onEndEdit.Invoke(text);
+        EngineDriver.Step(1f / 60f);
+    }
+
+    bool shut;
+
+    public void Shutdown()
+    {
+        if (shut) return;
+        shut = true;
+        EngineDriver.Shutdown();
+    }
+
+    public void Dispose() => Shutdown();
+
+    void OnLog(string condition, string stackTrace, LogType type)
+    {
+        if (type != LogType.Exception) return;
+        Exceptions.Add(condition);
+        traces.Add(condition + "\n" + stackTrace);
+    }
+
+    static string FindRepoRoot()
+    {
+        for (var d = new DirectoryInfo(AppContext.BaseDirectory); d != null; d = d.Parent)
+            if (File.Exists(Path.Combine(d.FullName, "stubs", "server", "server.js"))) return d.FullName;
+        throw new Exception("repo root not found above " + AppContext.BaseDirectory);
+    }
+
+    static bool PortAnswers()
+    {
+        try
+        {
+            using var c = new TcpClient();
+            return c.ConnectAsync("127.0.0.1", PlatformPort).Wait(500) && c.Connected;
+        }
+        catch (Exception) { return false; }
+    }
+
+    static void EnsureServer()
+    {
+        if (server != null && !server.HasExited || PortAnswers()) return;
+        string dir = Path.Combine(RepoRoot, "stubs", "server");
+        if (!Directory.Exists(Path.Combine(dir, "node_modules")))
+            Process.Start(new ProcessStartInfo("npm", "ci") { WorkingDirectory = dir, RedirectStandardOutput = true }).WaitForExit();
+        server = Process.Start(new ProcessStartInfo("node", "server.js") { WorkingDirectory = dir, RedirectStandardOutput = true });
+        server.OutputDataReceived += (s, e) => { };
+        server.BeginOutputReadLine();
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { server.Kill(true); } catch (Exception) { } };
+        var sw = Stopwatch.StartNew();
+        while (!PortAnswers())
+        {
+            if (server.HasExited || sw.Elapsed.TotalSeconds > 20) throw new Exception("servers stand-in did not start");
+            System.Threading.Thread.Sleep(100);
+        }
+    }
+}
