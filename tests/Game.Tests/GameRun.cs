@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Net.Sockets;
 using UnityEngine;
 using UnityEngine.UI;
@@ -25,7 +28,10 @@ public sealed class GameRun : IDisposable
     public GameRun(string dataPath = null)
     {
         EnsureServer();
+        ResetGameStatics();
         DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "gamerun-" + Guid.NewGuid().ToString("N"));
+        if (dataPath == null)
+            AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { Directory.Delete(DataPath, true); } catch (Exception) { } };
         EngineDriver.Start(DataPath);
         Application.logMessageReceived += OnLog;
         new GameObject("GameMain").AddComponent<GameMain>();
@@ -93,6 +99,7 @@ public sealed class GameRun : IDisposable
         if (shut) return;
         shut = true;
         EngineDriver.Shutdown();
+        ResetGameStatics();
     }
 
     public void Dispose() => Shutdown();
@@ -102,6 +109,30 @@ public sealed class GameRun : IDisposable
         if (type != LogType.Exception) return;
         Exceptions.Add(condition);
         traces.Add(condition + "\n" + stackTrace);
+    }
+
+    // A new run is a new player process: the game's static fields (Localization, manifest cache, entrace, login
+    // servers, singletons...) go back to their initial values. Types holding static readonly fields are left alone.
+    static void ResetGameStatics()
+    {
+        var types = new HashSet<Type>();
+        foreach (var t in typeof(GameMain).Assembly.GetTypes())
+            for (var k = t; k != null && k.Assembly == typeof(GameMain).Assembly; k = k.BaseType)
+                if (!k.ContainsGenericParameters) types.Add(k);
+        const BindingFlags flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        foreach (var t in types)
+        {
+            var fields = t.GetFields(flags).Where(f => !f.IsLiteral).ToArray();
+            if (fields.Length == 0 || fields.Any(f => f.IsInitOnly)) continue;
+            foreach (var f in fields) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            if (t.TypeInitializer == null) continue;
+            // ConstructorInfo.Invoke cannot run a type initializer again; a one-call method can
+            var rerun = new DynamicMethod("cctor", null, System.Type.EmptyTypes, t.Module, true);
+            var il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, t.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            rerun.Invoke(null, null);
+        }
     }
 
     static string FindRepoRoot()
