@@ -66,7 +66,8 @@ public class AFPBannerView : MonoBehaviour
         clickTrackerList = StringListJsonDataToNativeStringList(clickTracker);
 
         //Load images
-        RawImage image = GetComponentInChildren<RawImage>();
+        // 横幅此时还隐藏着（Awake 隐藏了它），要连未激活的一起找
+        RawImage image = GetComponentInChildren<RawImage>(true);
         image.texture = data.texture;
         // This gives the image its texture's pixel size, which the scale below then multiplies.
         image.SetNativeSize();

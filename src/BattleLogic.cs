@@ -268,6 +268,7 @@ public class BattleLogic : Singleton<BattleLogic> {
 
 	public void MoveLogic(int site, int planeIndex ){
 		MoveMsg msg = this.GetMoveEvent (site, planeIndex, currentPoint);
+		if (msg == null) return;	// 走过终点：GetMoveEvent 已结束回合
 		JSONObject json = JSONObject.Create (CustomLitJson.JsonMapper.Instance.ToJson (msg));
 		SocketIO.SocketIOEvent e = new SocketIO.SocketIOEvent ("move", json);
 		if (this.CheckGameEnd (site)) {

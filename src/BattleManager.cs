@@ -143,7 +143,7 @@ public class BattleManager : Singleton<BattleManager>
         PlayerInfo robot = new PlayerInfo();
         robot.name = "Computer";
         robot.uid = "computer";
-        robot.Color = 3;
+        robot.Color = colorList[2];
         robot.icon = UnityEngine.Random.Range(1, 12).ToString();
         robot.coin = 0;
         robot.hp = 5;

@@ -87,6 +87,7 @@ public static class BindService
         Dictionary<string, string> param = new Dictionary<string, string>();
         param["access"] = fbAccess;
         await NetworkManager.Stuff.RequestMustSuccessAsync(LoginNetwork.BIND_REMOVE, param, firstBranch);
+        LoginInfo.Stuff.bindInfoList.RemoveAll(b => b.sdk == "fb");
         Debug.Log("[BindService] complete");
     }
 

@@ -15,12 +15,14 @@ public class ExchangeLogPage : Page
 
     private void Start()
     {
+        btnClose.onClick.AddListener(() => StuffObject<UIEngine>.Stuff.Back());
         for (int i = 0; i < 10; i++)
         {
             GameObject go = GameObject.Instantiate(goTeamp);
             go.transform.parent = transLstParent;
             go.transform.localScale = Vector3.one;
             ExchangeLogItem item = go.GetComponent<ExchangeLogItem>();
+            item.btnClick.onClick.AddListener(() => StuffObject<UIEngine>.Stuff.Forward<ExchangeLogDetailPage>());
             itemLst.Add(item);
         }
 	}

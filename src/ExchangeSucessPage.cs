@@ -27,6 +27,10 @@ public class ExchangeSucessPage : Page
 
         textName.text = item.name[Localization.mLanguageIndex];
         textNum.text = "x1";
+        if (StuffObject<GameInfo>.Stuff.roleData.address == null)
+        {
+            return; // 虚拟物品可能没有收货地址
+        }
         textFirstName.text = StuffObject<GameInfo>.Stuff.roleData.address.firstName;
         textLastName.text = StuffObject<GameInfo>.Stuff.roleData.address.lastName;
         textPhoneNum.text = StuffObject<GameInfo>.Stuff.roleData.address.phone;

@@ -110,6 +110,7 @@ public class ExchangeTipsMgr : MonoBehaviour
         {
             procValue = 0.7f + ( ( ( float )count / exchangItem.sub[0].num ) - 0.2f ) / 3.75f;
         }
+        procValue = Mathf.Min( procValue, 1f ); // 已超过最贵商品时满格，否则填充循环不会结束
 
         Sequence seq = DOTween.Sequence();
         seq.Append( transform.DOLocalMove( new Vector3( -2, 0, 0 ), 0.3f ).OnComplete( () =>

@@ -63,11 +63,11 @@ public class LoginPage : Page
                 AutoLoginManager.Stuff.Work = false;
                 if (branch == "fb")
                 {
-                    Login("fb");
+                    await Login("fb");
                 }
                 else if (branch == "guest")
                 {
-                    Login("guest");
+                    await Login("guest");
                 }
             }
             catch
@@ -79,7 +79,7 @@ public class LoginPage : Page
         }
     }
 
-    private async void Login(string branch)
+    private async Task Login(string branch)
     {
         LoginService.GetThirdLoginAccessTokenAsync = GetThirdLoginAccessTokenAsync;
         await LoginService.Login(branch);
@@ -132,10 +132,10 @@ public class LoginPage : Page
         }
     }
 
-    private void onFbLoginClick()
+    private async void onFbLoginClick()
     {
         StuffObject<UIEngine>.Stuff.HideFlaoting<DashboardFloating>();
-        Login("fb");
+        await Login("fb");
     }
 
     private void onSolroriaLoginClick()
@@ -143,10 +143,10 @@ public class LoginPage : Page
         Util.Dialog(DialogStyle.DS_ConfirmOnly, "", "closed", null);
     }
 
-    private void onGuestLoginCllick()
+    private async void onGuestLoginCllick()
     {
         StuffObject<UIEngine>.Stuff.HideFlaoting<DashboardFloating>();
-        Login("guest");
+        await Login("guest");
     }
 
     public override bool OnGlobleBack()

@@ -11,7 +11,9 @@ public class PISocketTest : MonoBehaviour
     public void Connect()
     {
         string uri = "ws://{0}:{1}/socket.io/?EIO=4&transport=websocket&token={2}";
-        uri = string.Format(uri, "192.168.1.200", "85", "testTOKEN");
+        // 地址取当前入口的配置 piSocket（host:port），令牌取 PlayerPrefs piSocketToken
+        string[] addr = EntraceManager.GetConfigOfCurrentEntrace("piSocket").Split(':');
+        uri = string.Format(uri, addr[0], addr[1], PlayerPrefs.GetString("piSocketToken"));
         StuffObject<WebSocketManager>.Stuff.Connect(uri);
         StuffObject<WebSocketManager>.Stuff.On("open", ScoketOpen);
         StuffObject<WebSocketManager>.Stuff.On("join", BattleJoin);
@@ -63,7 +65,8 @@ public class PISocketTest : MonoBehaviour
             Debug.Log("url : " + info.url + ":" + info.port);
         }
         sid = StuffObject<WebSocketManager>.Stuff.sid;
-        string uri = "ws://{0}:{1}/socket.io/?EIO=4&transport=websocket&bid={2}&uid={3}";
+        // 对战服的路径是 /socket.io/s（同 BattleManager）
+        string uri = "ws://{0}:{1}/socket.io/s?EIO=4&transport=websocket&bid={2}&uid={3}";
         uri = string.Format(uri, info.url, info.port, info.id, sid);
         Debug.Log(uri);
         StuffObject<WebSocketManager>.Stuff.Close();

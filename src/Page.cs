@@ -39,6 +39,8 @@ public class Page : MonoBehaviour
     // 激活物体（首次时先跑页面的 Awake），再依次回调；回调里若已导航到别的页面就停下，返回是否仍在栈顶
     internal bool Show(UIEngine engine, bool push)
     {
+        // 引导层下面的页面一直显示着，重新回到栈顶时不再重复 OnActive
+        bool wasActive = Active;
         Active = true;
         gameObject.SetActive(true);
         OnNavigatedTo();
@@ -46,7 +48,10 @@ public class Page : MonoBehaviour
         {
             return false;
         }
-        OnActive();
+        if (!wasActive)
+        {
+            OnActive();
+        }
         if (push && !pushed && engine.Top == this)
         {
             pushed = true;

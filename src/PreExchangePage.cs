@@ -20,7 +20,7 @@ public class PreExchangePage : Page
 
     public override void OnNavigatedTo()
     {
-        bool isBindFb = false;
+        bool isBindFb = BindService.IsAlreadyBindFB;
         bool isBindSolroria = false;
 
         goBindFb.SetActive(isBindFb);
@@ -47,6 +47,7 @@ public class PreExchangePage : Page
         try
         {
             await BindService.BindFaceBookAsync();
+            OnNavigatedTo();
         }
         catch (Exception ex)
         {

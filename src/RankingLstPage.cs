@@ -39,6 +39,7 @@ public class RankingLstPage : Page
         {
             for (int i = 0; i < tabTitleList.Count; i++)
             {
+                tabTitleList[i].onValueChanged.AddListener(OnVauelChanged); // 先挂监听：首次打开时第一页签打开即显示总榜
                 if (i==0)
                 {
                     tabTitleList[i].isOn = true;
@@ -51,7 +52,6 @@ public class RankingLstPage : Page
                 {
                     tabTitleList[i].group = toggleGroup;
                 }
-                tabTitleList[i].onValueChanged.AddListener(OnVauelChanged);
             }
         }  
     }

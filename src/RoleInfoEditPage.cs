@@ -82,9 +82,10 @@ public class RoleInfoEditPage : Page
 
         List<AllianceRow> rows = StuffObject<StaticData>.Stuff.AllianceTable.RowList;
         unionList.Data(rows);
-        unionList.SetSelectedIndex(selectUnionId);
+        int unionIndex = rows.FindIndex(r => r.id == selectUnionId);
+        unionList.SetSelectedIndex(unionIndex);
 
-        selectUnionIcon(rows[selectUnionId]);
+        selectUnionIcon(rows[unionIndex]);
     }
 
     void OnExchangeSelectedEventHandler(UILoopItem item)

@@ -84,6 +84,8 @@ public class SceneSwitchTask : CouroutineTask.CoroutineTask
         if (!SceneTaskCenter.locked)
         {
             SceneTaskCenter.locked = true;
+            // 记下离开的场景，SceneBackTask 才能返回
+            SceneStack.Ins.Push(new SceneData(SceneManager.GetActiveScene().name, m_Data));
 
             var op = SceneManager.LoadSceneAsync(m_Name);
             yield return op;

@@ -6,6 +6,7 @@ using UnityEngine.UI;
 public class StorePage : Page
 {
     public Button btnClose;
+    public Button btnLog;
     public Toggle toggleTicket;
     public Toggle toggleGold;
     public Toggle toggleChip;
@@ -16,6 +17,7 @@ public class StorePage : Page
     void Start()
     {
         btnClose.onClick.AddListener(onCloseClick);
+        btnLog.onClick.AddListener(() => StuffObject<UIEngine>.Stuff.Forward<ExchangeLogPage>());
         toggleTicket.onValueChanged.AddListener(on => { if (on) ShowTab(StoreType.TicketStore); });
         toggleGold.onValueChanged.AddListener(on => { if (on) ShowTab(StoreType.GoldStore); });
         toggleChip.onValueChanged.AddListener(on => { if (on) ShowTab(StoreType.ChipStore); });
@@ -78,16 +80,23 @@ public class StorePage : Page
         if (data.storeType != StoreType.TicketStore)
         {
             // 金币、筹码为现金购买，本版本不提供
-            Util.Dialog(DialogStyle.DS_ConfirmOnly, "", "closed", null);
+            Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Get("PI_STORE_CLOSED"), null);
             return;
         }
-        // 兑换成功页显示收货信息，先要求填写
-        if (StuffObject<GameInfo>.Stuff.roleData.address == null)
+        // 游客兑换前先绑定账号
+        if (BindService.IsGuestBranchLogined && !BindService.IsAlreadyBindFB)
+        {
+            StuffObject<UIEngine>.Stuff.Forward<PreExchangePage>();
+            return;
+        }
+        ExchangeItemsRow row = StuffObject<StaticData>.Stuff.ExchangeItemsTable[data.id];
+        // 实物兑换成功页显示收货信息，先要求填写
+        if (row.virtualGoods == 0 && StuffObject<GameInfo>.Stuff.roleData.address == null)
         {
             StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage", null);
             return;
         }
-        StuffObject<UIEngine>.Stuff.Forward("ExchangeConfirmPage", StuffObject<StaticData>.Stuff.ExchangeItemsTable[data.id]);
+        StuffObject<UIEngine>.Stuff.Forward("ExchangeConfirmPage", row);
     }
 
     private void onCloseClick()

@@ -42,10 +42,10 @@ public class UIEngine : StuffObject<UIEngine>
     public Page Forward(string pageName, object param = null)
     {
         Page page = Load(pageName);
-        Page old = Top;
-        if (old != null)
+        // 引导层盖在页面上，下面的页面保持显示（GuidePage 要找到并克隆它的按钮）；其它页面盖住时一并隐藏
+        if (!(page is GuidePage))
         {
-            old.Hide();
+            HideAll();
         }
         // 已在栈里的页面移到栈顶（每个名字只有一个实例）
         stack.Remove(page);
@@ -79,7 +79,7 @@ public class UIEngine : StuffObject<UIEngine>
             return Forward<T>(param);
         }
         Page target = stack[index];
-        Top.Hide();
+        HideAll();
         stack.RemoveRange(index + 1, stack.Count - index - 1);
         target.param = param;
         Show(target, false);
@@ -202,6 +202,14 @@ public class UIEngine : StuffObject<UIEngine>
         prefab.SetActive(active);
         go.name = prefabName;
         return go;
+    }
+
+    private void HideAll()
+    {
+        foreach (Page p in stack.ToArray())
+        {
+            p.Hide();
+        }
     }
 
     // 出栈；若是栈顶则隐藏它并重新显示下面的页面

@@ -1,4 +1,4 @@
-// Stand-in for the native (Java) bridge: the launch URL comes from GAME_LAUNCH_URL; other calls answer "".
+// Stand-in for the native (Java) bridge: the launch URL comes from GAME_LAUNCH_URL (sync or by callback); other calls answer "".
 using System;
 
 public static class NativeBridge
@@ -14,6 +14,6 @@ public static class NativeBridge
 
     public static void InvokeCall(string clazz, string method, string arg, Action<string> callback)
     {
-        callback?.Invoke("");
+        callback?.Invoke(SyncCall(clazz, method));
     }
 }

@@ -64,7 +64,8 @@ function platformLogin(q) {
     let guid;
     if (q.token) {
         guid = byFb[q.token];
-        if (!guid) { guid = uid('g'); accounts[guid] = { guid, binds: [] }; byFb[q.token] = guid; }
+        // an account made by a Facebook sign-in is bound to it from the start
+        if (!guid) { guid = uid('g'); accounts[guid] = { guid, binds: [{ _id: uid('b'), sdk: 'fb', guid, token: q.token }] }; byFb[q.token] = guid; }
     } else if (q.username) {
         guid = byGuest[q.username];
         if (!guid) { guid = uid('g'); accounts[guid] = { guid, binds: [] }; byGuest[q.username] = guid; }
@@ -86,6 +87,7 @@ const platform = {
         if (!f.token || acc.binds.some(b => b.sdk === 'fb')) fail('PI_BIND_FAIL');
         if (f.guid !== g.guid && roleOf(f.guid)) fail('PI_BIND_FAIL');   // that fb account already plays a role
         byFb[f.token] = g.guid;
+        if (f.guid !== g.guid) accounts[f.guid].binds = accounts[f.guid].binds.filter(x => x.token !== f.token);
         acc.binds.push({ _id: uid('b'), sdk: 'fb', guid: g.guid, token: f.token });
         return 'ok';
     },
@@ -97,6 +99,15 @@ const platform = {
         return 'ok';
     },
     '/logger': (q) => { console.log('[stat]', q.name || JSON.stringify(q)); return 'ok'; },
+    // test setup only (tests and player runs, not the game): give a role items by its name
+    '/test/give': (q) => { const r = Object.values(roles).find(x => x.name === q.name) || fail('PI_NO_ROLE'); add(r, +q.id, +q.num); return r.items[q.id]; },
+    // test setup only: move the weekly draw's clock by whole days; add wins to a role (by its name) on the leaderboards
+    '/test/clock': (q) => (ctShiftDays = +q.days || 0),
+    '/test/win': (q) => {
+        const r = Object.values(roles).find(x => x.name === q.name) || fail('PI_NO_ROLE');
+        for (const k of rankKeys()) { const t = wins[k] = wins[k] || {}; t[r._id] = (t[r._id] || 0) + (+q.num || 1); }
+        return 0;
+    },
 };
 
 // ---- game state ----
@@ -104,6 +115,12 @@ const sessions = {};   // cookie val -> guid
 const roles = {};      // role _id -> role record (+ private fields guid, items, daily)
 let roleSeq = 100000;
 const wins = {};       // ranking key -> {roleId: wins}
+// robots already on the leaderboards (120, so that the ranking list's paging reaches its 100 cap): 120..1 wins
+const rankBots = {};
+for (let i = 1; i <= 120; i++) {
+    rankBots['rb' + i] = { _id: 'rb' + i, name: 'Robot' + i, lv: 1, icon: '1' };
+    for (const k of rankKeys()) (wins[k] = wins[k] || {})['rb' + i] = 121 - i;
+}
 const treasure = { issues: {}, records: [], winners: [] }; // issues["sign|key"] = [roleIds]
 
 function roleOf(guid) { return Object.values(roles).find(r => r.guid === guid); }
@@ -118,7 +135,7 @@ function today(r) {
     const d = ymd(new Date());
     if (!r.daily || r.dailyDate !== d) {
         r.dailyDate = d;
-        r.daily = { login: 1, battle: 0, wcShare: 0, wcAd: 0, wcUse: 0, offlineBattle: 0, gladTime: 0, adTime: null };
+        r.daily = { login: 1, battle: 0, wcShare: 0, wcAd: 0, wcUse: 0, offlineBattle: 0, gladTime: 0, adTime: { num: 0, max: BASE.adTurnNum } };
         r.ExDays++;
         r.items[LOTTERY] = Math.max(r.items[LOTTERY] || 0, LOTTERY_DAILY);
     }
@@ -136,14 +153,16 @@ function rankKeys() { const d = new Date(); const m = new Date(d.getFullYear(), 
 function diceLeft(d) { return WC_NUMS.reduce((s, w) => s + Math.min(Math.floor(d[w.key] / w.arg) * w.num, w.max), 0) - d.wcUse; }
 
 // treasure: the issue in progress of the current week; an issue is drawn when musr bets are in
+let ctShiftDays = 0;
+const ctNow = () => new Date(Date.now() + ctShiftDays * 864e5);
 function ctCurrent() {
-    const sign = monday(new Date());
+    const sign = monday(ctNow());
     let key = 1;
     while (key < TREASURE.max && (treasure.issues[sign + '|' + key] || []).length >= TREASURE.musr) key++;
     return { sign, key, num: (treasure.issues[sign + '|' + key] || []).length };
 }
 function ctSettle() {   // bets of past weeks' unfilled issues become refundable
-    const now = ymd(new Date());
+    const now = ymd(ctNow());
     for (const rec of treasure.records) if (rec.val === 1 && ymd(new Date(dateOf(rec.time).getTime() + 7 * 864e5)) <= now) rec.val = 3;
 }
 
@@ -197,20 +216,20 @@ const game = {
         add(r, AD_REWARD.id, AD_REWARD.num);
         return BASE.adNocoinNum - d.gladTime;
     },
-    '/ad/reduceTime': (q, r) => {   // opens today's ad record (DailyData.adTime {num, max}) without using an ad
+    '/ad/reduceTime': (q, r) => {   // sent before the day's first ad (all adTurnNum left); keeps the record, uses no ad
         const d = today(r);
         d.adTime = { num: d.adTime ? d.adTime.num : 0, max: BASE.adTurnNum };
         return remainAds(d);
     },
     '/shop/exchangeShop/address': (q, r) => {
-        for (const k of ['firstName', 'lastName', 'phone', 'email', 'address']) if (!q[k]) fail('PI_EXCHANGE_12');
+        for (const k of ['firstName', 'lastName', 'phone', 'email', 'address']) if (!q[k]) fail('PI_ADDRESS_INCOMPLETE');
         r.address = { firstName: q.firstName, lastName: q.lastName, phone: q.phone, email: q.email, address: q.address };
         return 0;
     },
     '/shop/exchangeShop/getAddress': (q, r) => r.address,
     '/shop/exchangeShop/buy': (q, r) => {
-        const row = EXCHANGE[q.itemId] || fail('PI_EXCHANGE_12');
-        if (!row.virtualGoods && !r.address) fail('PI_EXCHANGE_12');
+        const row = EXCHANGE[q.itemId] || fail('PI_EXCHANGE_NO_ITEM');
+        if (!row.virtualGoods && !r.address) fail('PI_EXCHANGE_NO_ADDRESS');
         take(r, TICKET, row.cost, 'PI_NO_ENOUGH_COUPONS');
         if (row.give) add(r, row.give.id, row.give.num);
         r.exchanges.push({ itemId: +q.itemId, time: Date.now() });
@@ -218,9 +237,10 @@ const game = {
     },
     '/getter/sort': (q, r) => {
         const tab = wins[q.key] || {};
-        const all = Object.keys(tab).filter(id => roles[id] && tab[id] > 0).sort((a, b) => tab[b] - tab[a] || a.localeCompare(b));
+        const who = (id) => roles[id] || rankBots[id];
+        const all = Object.keys(tab).filter(id => who(id) && tab[id] > 0).sort((a, b) => tab[b] - tab[a] || a.localeCompare(b));
         const si = Math.max(0, +q.si || 0), ei = q.ei === undefined ? si + 19 : +q.ei;
-        const rows = all.slice(si, ei + 1).map((id, i) => ({ _id: id, name: roles[id].name, lv: roles[id].lv, val: tab[id], sort: si + i, icon: roles[id].icon }));
+        const rows = all.slice(si, ei + 1).map((id, i) => ({ _id: id, name: who(id).name, lv: who(id).lv, val: tab[id], sort: si + i, icon: who(id).icon }));
         return { sort: all.indexOf(r._id), rows };
     },
     '/invite/inviteFriend': (q, r) => {
@@ -287,11 +307,11 @@ const game = {
         take(r, LOTTERY, 1, 'PI_NO_LOTTERY');
         const i = rnd(0, LOTTERY_SLOTS.length - 1), x = LOTTERY_SLOTS[i];
         add(r, x.id, x.num);
-        return { id: i + 1, item: x.id, num: x.num };
+        return i;   // the wheel's slot (0-based); the prize goes out in the cache
     },
     '/active/lottery/share': (q, r) => {
         const d = today(r);
-        if (r.lotteryShareDay === r.dailyDate) fail('PI_NO_LOTTERY');
+        if (r.lotteryShareDay === r.dailyDate) fail('PI_REWARD_TAKEN');   // one shared turn a day
         r.lotteryShareDay = r.dailyDate;
         add(r, LOTTERY, 1);
         return r.items[LOTTERY];
@@ -300,7 +320,7 @@ const game = {
     '/treasure/data': () => ctCurrent(),
     '/treasure/submit': (q, r) => {
         const c = ctCurrent(), k = c.sign + '|' + c.key;
-        if (c.num >= TREASURE.musr) fail('PI_TREASURE_main_15');
+        if (c.key >= TREASURE.max || c.num >= TREASURE.musr) fail('PI_TREASURE_main_15');   // issue max: the week's draws are over
         const list = treasure.issues[k] = treasure.issues[k] || [];
         if (list.includes(r._id)) fail('PI_TREASURE_main_12');
         take(r, TICKET, TREASURE.price, 'PI_NO_ENOUGH_COUPONS');
@@ -344,12 +364,27 @@ function envelope(res, code, err, ret, cache) {
     res.writeHead(200, { 'Content-Type': 'application/json; charset=utf-8' });
     res.end(body);
 }
+// Plain files on the platform port (downloads, uploads, ad creatives and trackers): PUT/POST stores the body under
+// /files/<name> and echoes it back; GET answers a stored body (404 if none); GET /files/ lists the requests seen.
+const stored = {}, fileLog = [];
+function files(req, res, u, raw) {
+    const name = decodeURIComponent(u.pathname.slice(7));
+    if (!name) { res.writeHead(200, { 'Content-Type': 'application/json' }); return res.end(JSON.stringify(fileLog)); }
+    fileLog.push(req.method + ' ' + name + u.search);
+    if (req.method === 'PUT' || req.method === 'POST') stored[name] = { type: req.headers['content-type'] || 'application/octet-stream', raw };
+    const f = stored[name];
+    if (!f) { res.writeHead(404); return res.end(); }
+    res.writeHead(200, { 'Content-Type': f.type, 'Content-Length': f.raw.length });
+    res.end(f.raw);
+}
 function serve(table, isGame) {
     return (req, res) => {
         const u = new URL(req.url, 'http://x');
-        let body = '';
-        req.on('data', c => { body += c; });
+        const chunks = [];
+        req.on('data', c => { chunks.push(c); });
         req.on('end', () => {
+            const raw = Buffer.concat(chunks), body = raw.toString();
+            if (!isGame && u.pathname.startsWith('/files/')) return files(req, res, u, raw);
             const q = Object.fromEntries(u.searchParams);
             if (body && /urlencoded/.test(req.headers['content-type'] || '')) Object.assign(q, Object.fromEntries(new URLSearchParams(body)));
             let path = u.pathname.replace(/\/+$/, '') || '/';
@@ -381,6 +416,7 @@ const queueIo = new Server({ cors: { origin: '*' } });
 const waiting = {};    // battle type -> [{sock, info}]
 const rooms = {};      // code -> {code, master, members:[{sock, info}], started}
 const battles = {};    // id -> battle
+const queueSid = {};   // queue socket id -> role id (a battle connection may name its player by it)
 
 function playerInfo(r, site) {
     return { uid: r._id, name: r.name, icon: r.icon, union: r.union, coin: r.items[GOLD] || 0, hp: 5, site: site || 0, Color: 0,
@@ -432,6 +468,7 @@ queueIo.on('connection', (sock) => {
     const r = roles[rid];
     if (!r || sessions[cookie] !== r.guid) { sock.emit('errmsg', { code: 1, msg: 'logout' }); sock.disconnect(true); return; }
     sock.data.role = r;
+    queueSid[sock.id] = r._id;
     sock.on('join', (type) => {
         type = +(typeof type === 'object' && type ? Object.values(type)[0] : type);
         const bt = BATTLE_TYPES[type];
@@ -439,7 +476,7 @@ queueIo.on('connection', (sock) => {
         if ((r.items[bt.sub.id] || 0) < bt.sub.num) return sock.emit('errmsg', { code: 3, msg: 'not enough coins' });
         dropFromQueue(sock);
         (waiting[type] = waiting[type] || []).push({ sock, info: playerInfo(r) });
-        sock.emit('join', { id: '', type });
+        sock.emit('join', { id: '', type, this: sock.id });
         tryMatch(type);
     });
     sock.on('room_create', () => {
@@ -654,7 +691,8 @@ function onMessage(b, p, m) {
     }
 }
 battleIo.on('connection', (sock) => {
-    const b = battles[sock.handshake.query.bid], p = b && b.players.find(x => x.uid === sock.handshake.query.uid && !x.robot);
+    const q = sock.handshake.query, uid = queueSid[q.uid] || q.uid;
+    const b = battles[q.bid], p = b && b.players.find(x => x.uid === uid && !x.robot);
     if (!p) { sock.emit('roomEmpty', {}); sock.disconnect(true); return; }
     sock.join(b.id);
     const back = !p.online;

@@ -113,7 +113,7 @@ public sealed class GameRun : IDisposable
 
     // A new run is a new player process: the game's static fields (Localization, manifest cache, entrace, login
     // servers, singletons...) go back to their initial values. Types holding static readonly fields are left alone.
-    static void ResetGameStatics()
+    public static void ResetGameStatics()
     {
         var types = new HashSet<Type>();
         foreach (var t in typeof(GameMain).Assembly.GetTypes())
@@ -152,7 +152,7 @@ public sealed class GameRun : IDisposable
         catch (Exception) { return false; }
     }
 
-    static void EnsureServer()
+    public static void EnsureServer()
     {
         if (server != null && !server.HasExited || PortAnswers()) return;
         string dir = Path.Combine(RepoRoot, "stubs", "server");

@@ -1,4 +1,4 @@
-// Stands in for the Facebook SDK (Facebook.Unity): sign-in as the test user named by FB_TEST_USER (default "fbuser1").
+// Stands in for the Facebook SDK (Facebook.Unity): sign-in as the test user named by FB_TEST_USER (default "fbuser1"; "cancel": the user cancels).
 using System;
 using System.Collections.Generic;
 
@@ -56,13 +56,18 @@ namespace Facebook.Unity
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
+            if (User == "cancel")
+            {
+                callback?.Invoke(new Result { Cancelled = true });
+                return;
+            }
             AccessToken.CurrentAccessToken = new AccessToken("fbtoken-" + User, User);
             callback?.Invoke(new Result { AccessToken = AccessToken.CurrentAccessToken });
         }
 
         public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
-        // Only "me" is known: id, name and picture.data.url (empty) of the signed-in user.
+        // Only "me" is known: id, name and picture.data.url (a file on the servers stand-in) of the signed-in user.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             Result r = new Result();
@@ -73,7 +78,7 @@ namespace Facebook.Unity
             {
                 r.ResultDictionary["id"] = token.UserId;
                 r.ResultDictionary["name"] = token.UserId;
-                r.ResultDictionary["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "" } } } };
+                r.ResultDictionary["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "http://127.0.0.1:18080/files/fbpic-" + token.UserId + ".png" } } } };
             }
             callback?.Invoke(r);
         }

@@ -164,7 +164,7 @@ namespace UnityEngine
             var cur = fi.GetValue(c);
             if (IsRef(ft))
             {
-                if (cur == null) fi.SetValue(c, MakeChild(go, fi.Name, ft, fd, depth));
+                if (cur == null) fi.SetValue(c, (object)Owner(go, ft) ?? MakeChild(go, fi.Name, ft, fd, depth));
                 return;
             }
             var count = Prop(fd, "count");
@@ -183,6 +183,15 @@ namespace UnityEngine
                 for (int i = 0; i < n; i++) list.Add(MakeChild(go, fi.Name + i, ft.GetGenericArguments()[0], fd, depth));
                 fi.SetValue(c, list);
             }
+        }
+
+        // a field typed as a game script that the object or an ancestor carries refers to it (e.g. a panel's owning page)
+        static Component Owner(GameObject go, Type t)
+        {
+            if (!typeof(MonoBehaviour).IsAssignableFrom(t) || t.Assembly == typeof(Object).Assembly) return null;
+            for (var p = go.transform; p != null; p = p.parent)
+                if (p.gameObject.GetComponent(t) != null) return p.gameObject.GetComponent(t);
+            return null;
         }
 
         static bool IsRef(Type t) { return t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t); }

@@ -145,4 +145,25 @@ namespace UnityEngine.Networking
         string fileName { get; }
         string contentType { get; }
     }
+
+    public class MultipartFormDataSection : IMultipartFormSection
+    {
+        public MultipartFormDataSection(string name, string data) { sectionName = name; sectionData = Encoding.UTF8.GetBytes(data); }
+        public string sectionName { get; }
+        public byte[] sectionData { get; }
+        public string fileName { get { return null; } }
+        public string contentType { get { return null; } }
+    }
+
+    public class MultipartFormFileSection : IMultipartFormSection
+    {
+        public MultipartFormFileSection(string name, byte[] data, string fileName, string contentType)
+        {
+            sectionName = name; sectionData = data; this.fileName = fileName; this.contentType = contentType;
+        }
+        public string sectionName { get; }
+        public byte[] sectionData { get; }
+        public string fileName { get; }
+        public string contentType { get; }
+    }
 }

@@ -1,0 +1,200 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J21 battle against the computer (BattleLogic plays the server's part), J25's offline controls: quit dialog, sound toggles, record panel
+public class OfflineBattleTests
+{
+    static BattleManager BM => BattleManager.ins;
+
+    // new role (the guide's two main-page steps), then the main page's offline button -> search page meets the computer -> board
+    static BattlePage StartOffline(GameRun run, bool newRole = true)
+    {
+        if (newRole)
+        {
+            run.WaitForPage<LoginPage>();
+            run.Click("LoginPage/btnGusetLogin");
+            run.WaitForPage<RoleCreatPage>();
+            run.Type("RoleCreatPage/namInput", "Off" + new System.Random().Next(100000, 999999));
+            run.Click("RoleCreatPage/btnContinue");
+            run.WaitForPage<GuidePage>().onNextStepClick1();
+            Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
+            ((GuidePage)run.Top).onNextStepClick1();
+            run.WaitForPage<MainPage>();
+        }
+        run.Click("MainPage/btnPlayOffLine");
+        run.WaitForPage<BattleSearchPage>();
+        Assert.True(run.RunUntil(() => run.Text("BattleSearchPage/player3/name") == "Computer", 5));
+        return run.WaitForPage<BattlePage>(10);
+    }
+
+    // the player clicks every own piece (only a ready one acts) and rolls when it is his turn, until the result page
+    static void PlayToEnd(GameRun run, BattlePage page, Action roll)
+    {
+        Time.timeScale = 20;
+        string me = GameInfo.Stuff.roleData._id;
+        Assert.True(run.RunUntil(() =>
+        {
+            if (run.Top is BattleResultPage) return true;
+            if (BM.currentPlayer != me) return false;
+            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.BtnClick();
+            roll();
+            return false;
+        }, 240), "no result page; exceptions: " + string.Join("; ", run.Exceptions));
+    }
+
+    [Fact]
+    public void GameAgainstTheComputerPlayedToTheResultThroughThePages()
+    {
+        using var run = new GameRun();
+        var page = StartOffline(run);
+        string me = GameInfo.Stuff.roleData._id;
+        Assert.Equal("Computer", run.Text("BattlePage/playerInfoPanel2/playerNameText"));
+        Assert.False(run.Find("BattlePage/playerInfoPanel1").activeSelf);
+        Assert.NotEqual(BM.playerList[0].Color, BM.playerList[2].Color);
+        Assert.Equal(8, page.pieceDic.Count);
+
+        // the page's own counting is checked against the messages it is given
+        int sixes = 0, kills = 0, deaths = 0, outs = 0;
+        var onRoll = BM.delegateRollResponse;
+        BM.delegateRollResponse = m => { if (m.uid == me && m.point == 6) sixes++; onRoll(m); };
+        var onMove = BM.delegateMoveResponse;
+        BM.delegateMoveResponse = m =>
+        {
+            int eaten = m.ret.Count(e => e.type == 0);
+            if (m.ret.Any(e => e.type == 0 && e.uid == me)) deaths += eaten; else kills += eaten;
+            onMove(m);
+        };
+        var onOut = BM.delegateOutHomeResponse;
+        BM.delegateOutHomeResponse = m => { Assert.Equal(6, BM.currentPoint); if (m.ret[0].uid == me) outs++; onOut(m); };
+        PlayToEnd(run, page, () => page.playerInfoPanel[0].SendPiece());
+
+        bool won = BM.gameEndPlayerList[0] == me;
+        var result = (BattleResultPage)run.Top;
+        Assert.Equal(won, result.SuccessObj.activeSelf);
+        Assert.Equal(won, page.pieceDic.Values.Count(p => p.uid == me && p.currentType == 3) == 4);
+        Assert.True(outs >= 1);
+        Assert.Equal(kills.ToString(), run.Text("BattlePage/recordPanel/killValue"));
+        Assert.Equal(deaths.ToString(), run.Text("BattlePage/recordPanel/deadValue"));
+        Assert.Equal(sixes.ToString(), run.Text("BattlePage/recordPanel/sexValue"));
+        // offline reward (120) only for a finished player: the server's counts come back in the reply's cache
+        Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == (won ? 1050 : 1000), 5));
+        Assert.Equal(won ? 1 : 0, GameInfo.Stuff.dailyManager.Today.offlineBattle);
+
+        result.BtnClose();
+        Assert.True(run.RunUntil(() => run.UI.FindPage<BattlePage>() == null && run.Top is MainPage, 5));
+        Assert.Equal(won ? "1050" : "1000", run.Text("MainPage/textGoldNum"));
+        Assert.Empty(run.Exceptions);
+    }
+
+    [Fact]
+    public void PlayerRollingSixesWinsAndGetsTheOfflineReward()
+    {
+        using var run = new GameRun();
+        var page = StartOffline(run);
+        string me = GameInfo.Stuff.roleData._id;
+        int sixes = 0;
+        // BattleLogic's own debug roll shortens the game: a six, or what a piece lacks to reach the end (56) exactly
+        PlayToEnd(run, page, () =>
+        {
+            if (BM.IsRollAniming || BM.IsPlayPieceAnim || BM.CheckGameEnd()) return;
+            var near = page.pieceDic.Values.FirstOrDefault(p => p.uid == me && p.currentType > 0 && p.currentIndex > 50 && p.currentIndex < 56);
+            int point = near == null ? 6 : 56 - near.currentIndex;
+            if (point == 6) sixes++;
+            BM.DebugRoll(point);
+        });
+        Assert.Equal(me, BM.gameEndPlayerList[0]);
+        Assert.Equal(sixes.ToString(), run.Text("BattlePage/recordPanel/sexValue"));
+        var result = (BattleResultPage)run.Top;
+        Assert.True(result.SuccessObj.activeSelf);
+        Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 1050, 5));
+        Assert.Equal(1, GameInfo.Stuff.dailyManager.Today.offlineBattle);
+        Assert.Equal("+50", run.Text("BattleResultPage/grid/playerTemplate(Clone)/coinText"));
+        Assert.Empty(run.Exceptions);
+    }
+
+    // BattleLogic's rules through its own calls (site 1 me, site 3 the computer), read back as BattleManager reads them;
+    // no frame runs, so the computer never acts on its own
+    [Fact]
+    public void LogicTurnsCapturesSafeCellsAndTheEnd()
+    {
+        using var run = new GameRun();
+        run.WaitForPage<LoginPage>();
+        GameInfo.Stuff.roleData = new RoleData { _id = "me" };
+        var logic = Singleton<BattleLogic>.ins;
+        logic.InitLogic();
+        var ev = new List<SocketIO.SocketIOEvent>();
+        logic.delegateRollDice = logic.delegateMove = logic.delegateOutHome = logic.delegateRoundOver = logic.delegateGameEnd = ev.Add;
+        T Last<T>(string name) => CustomLitJson.JsonMapperHelper.ToObject<T>(ev.Last(e => e.name == name).data.ToString());
+        string Next() { logic.RoundOver(); return Last<StartMsg>("roundOver").uid; }
+        // a roll of mine; then the given piece moves unless the roll already moved my only movable piece
+        List<MoveEventMsg> Go(int site, int plane, int point)
+        {
+            ev.Clear();
+            logic.RollLogic(1, point);
+            if (!ev.Any(e => e.name == "move")) logic.MoveLogic(site, plane);
+            return ev.Any(e => e.name == "move") ? Last<MoveMsg>("move").ret : null;
+        }
+
+        // a six gives another turn, twice; the third passes the turn
+        for (int i = 0; i < 3; i++) { logic.RollLogic(1, 6); Assert.Equal(i < 2 ? "me" : "computer", Next()); }
+        Assert.Equal("me", Next());
+        // the computer's piece out (own start, board cell 26) and 29 cells on: board cell 3, not safe
+        logic.OutHomeLogic(3, 1);
+        for (int i = 0; i < 5; i++) Go(3, 1, 5);
+        Assert.Equal(29, Go(3, 1, 4)[0].p);
+        // my piece out on a six, then a 3 moves my only piece by itself onto cell 3: the computer's piece goes home
+        logic.RollLogic(1, 6);
+        logic.OutHomeLogic(1, 1);
+        Assert.Equal(0, Last<MoveMsg>("out_home").ret[0].p);
+        var ret = Go(1, 1, 3);
+        Assert.Equal(new[] { "me:3:1", "computer:0:0" }, ret.Select(e => e.uid + ":" + e.p + ":" + e.type));
+        Assert.Equal("me", Next());    // a capture gives another turn
+        // no capture on a safe cell (the computer's start, board cell 26)
+        logic.OutHomeLogic(3, 2);
+        for (int i = 0; i < 4; i++) Go(1, 1, 5);
+        Assert.Single(Go(1, 1, 3));
+        // into the home column (51-55), then a move past the end (56) is no move and ends the turn
+        for (int i = 0; i < 4; i++) Go(1, 1, 6);
+        Assert.Equal("me:54:2", Go(1, 1, 4).Select(e => e.uid + ":" + e.p + ":" + e.type).Single());
+        Assert.Null(Go(1, 1, 3));
+        Assert.Equal("computer", Last<StartMsg>("roundOver").uid);
+        Assert.Equal("me", Next());
+        // exactly 56 finishes the piece and gives another turn
+        Assert.Equal(3, Go(1, 1, 2)[0].type);
+        Assert.Equal("me", Next());
+        Assert.Empty(run.Exceptions);
+    }
+
+    [Fact]
+    public void QuitDialogTogglesSoundAndLeavesTheBattle()
+    {
+        using var run = new GameRun();
+        var page = StartOffline(run);
+        page.BtnClose();
+        var quit = run.WaitForPage<BattleQuitPage>();
+        Assert.False(quit.btnSE.isOn);
+        quit.btnSE.isOn = true; quit.ChangeSE(true);
+        quit.btnVolume.isOn = true; quit.ChangeVolume(true);
+        Assert.Equal(0f, VideoMgr.Stuff.m_se_source.volume);
+        Assert.Equal(0f, VideoMgr.Stuff.m_music_source.volume);
+        quit.BtnCancelQuitBattle();
+        run.WaitForPage<BattlePage>();
+        page.BtnClose();
+        quit = run.WaitForPage<BattleQuitPage>();
+        Assert.True(quit.btnSE.isOn && quit.btnVolume.isOn);
+        quit.btnSE.isOn = false; quit.ChangeSE(false);
+        Assert.NotEqual(0f, VideoMgr.Stuff.m_se_source.volume);
+
+        quit.BtnConfirmQuitBattle();
+        run.WaitForPage<MainPage>();
+        Assert.Null(run.UI.FindPage<BattlePage>());
+        Assert.All(BM.playerList, Assert.Null);
+        // a second game after leaving starts clean
+        page = StartOffline(run, false);
+        Assert.Equal(8, page.pieceDic.Count);
+        Assert.Empty(run.Exceptions);
+    }
+}

@@ -1,0 +1,86 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// J22 matched online battle (queue and battle servers of the servers stand-in, robots in the free seats), J26 extra-ad page
+public class OnlineBattleTests
+{
+    static BattleManager BM => BattleManager.ins;
+
+    static void NewRole(GameRun run)
+    {
+        run.WaitForPage<LoginPage>();
+        run.Click("LoginPage/btnGusetLogin");
+        run.WaitForPage<RoleCreatPage>();
+        run.Type("RoleCreatPage/namInput", "On" + new System.Random().Next(100000, 999999));
+        run.Click("RoleCreatPage/btnContinue");
+        run.WaitForPage<GuidePage>().onNextStepClick1();
+        Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
+        ((GuidePage)run.Top).onNextStepClick1();
+        run.WaitForPage<MainPage>();
+    }
+
+    // ready page: mode 2 (500 gold), red; 121, the search page, the queue's robot, the battle server's board
+    static BattlePage Match(GameRun run)
+    {
+        var ready = run.WaitForPage<BattleReadyPage>();
+        ready.BtnRightModel();
+        Assert.True(run.RunUntil(() => run.Text("BattleReadyPage/consumeText") == "500", 5));
+        ready.redToggle.isOn = true;
+        ready.yelllowToggle.isOn = false;
+        ready.ChangeToogle(true);
+        ready.BtnPlay();
+        run.WaitForPage<BattleSearchPage>();
+        Assert.True(run.RunUntil(() => run.Find("BattleSearchPage/player3").activeSelf, 20));
+        return run.WaitForPage<BattlePage>(15);
+    }
+
+    [Fact]
+    public void MatchedBattleWithARobotTurnsEscapeResultAndExtraAd()
+    {
+        using var run = new GameRun();
+        NewRole(run);
+        string me = GameInfo.Stuff.roleData._id;
+        run.Click("MainPage/btnPlayOnLine");
+        var page = Match(run);
+        var robot = BM.playerList[2];
+        Assert.True(robot.isRobot);
+        Assert.Equal(robot.name, run.Text("BattlePage/playerInfoPanel2/playerNameText"));
+        Assert.Equal(robot.name, StaticData.Stuff.AutoNameFirstTable[int.Parse(robot.uid.Substring(1, 2))].fName + " "
+            + StaticData.Stuff.AutoNameFirstTable[int.Parse(robot.uid.Substring(3, 2))].fName);
+        Assert.Equal(3, BM.playerList[0].Color);
+        Assert.Equal(1, robot.Color);
+        Assert.Equal("500", run.Text("BattlePage/playerInfoPanel0/coinText"));
+
+        // server rolls until a six brings a piece out; the robot's turns pass back to me
+        Time.timeScale = 10;
+        int robotRolls = 0;
+        var onRoll = BM.delegateRollResponse;
+        BM.delegateRollResponse = m => { if (m.uid == robot.uid) robotRolls++; onRoll(m); };
+        Assert.True(run.RunUntil(() =>
+        {
+            if (page.pieceDic.Values.Any(p => p.uid == me && p.currentType == 1)) return true;
+            if (BM.currentPlayer == me) page.playerInfoPanel[0].SendPiece();
+            return false;
+        }, 90));
+        Assert.True(robotRolls >= 1 || BM.currentPoint == 6);
+
+        // escape: a loss, 119 settles it on the server (one match played)
+        page.BtnClose();
+        run.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
+        var result = run.WaitForPage<BattleResultPage>(15);
+        Assert.False(result.SuccessObj.activeSelf);
+        Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.totalMatch == 1, 10));
+        Assert.Equal(500, GameInfo.Stuff.itemManager.Coin);
+
+        // J26: a second loss at 500 leaves 0 gold: the extra-ad page offers the ad, 110 pays 200
+        result.BtnClose();
+        Match(run);
+        run.Find("BattlePage").GetComponent<BattlePage>().BtnClose();
+        run.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
+        Assert.True(run.RunUntil(() => run.Top != null && run.Top.name == "ExADWatchPage", 15));
+        run.Click("ExADWatchPage/btnWatch");
+        Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 200, 15));
+        Assert.Empty(run.Exceptions);
+    }
+}
