@@ -52,7 +52,7 @@ public class OnlineBattleTests
         Assert.Equal(1, robot.Color);
         Assert.Equal("500", run.Text("BattlePage/playerInfoPanel0/coinText"));
 
-        // server rolls until a six brings a piece out; the robot's turns pass back to me
+        // server rolls until a six brings a piece out (the player picks it); the robot's turns pass back to me
         Time.timeScale = 10;
         int robotRolls = 0;
         var onRoll = BM.delegateRollResponse;
@@ -60,7 +60,9 @@ public class OnlineBattleTests
         Assert.True(run.RunUntil(() =>
         {
             if (page.pieceDic.Values.Any(p => p.uid == me && p.currentType == 1)) return true;
-            if (BM.currentPlayer == me) page.playerInfoPanel[0].SendPiece();
+            if (BM.currentPlayer != me) return false;
+            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.BtnClick();   // a six: pick a piece
+            page.playerInfoPanel[0].SendPiece();
             return false;
         }, 90));
         Assert.True(robotRolls >= 1 || BM.currentPoint == 6);
@@ -78,7 +80,7 @@ public class OnlineBattleTests
         Match(run);
         run.Find("BattlePage").GetComponent<BattlePage>().BtnClose();
         run.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
-        Assert.True(run.RunUntil(() => run.Top != null && run.Top.name == "ExADWatchPage", 15));
+        Assert.Equal("ExADWatchPage", run.WaitForPage<ADWatchPage>(15).name);
         run.Click("ExADWatchPage/btnWatch");
         Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 200, 15));
         Assert.Empty(run.Exceptions);
