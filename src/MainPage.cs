@@ -116,7 +116,7 @@ public class MainPage : Page
             {
                 string param = PlayerPrefs.GetInt(StuffObject<GameInfo>.Stuff.roleData._id + "_IsRoom") + "&"
                                + PlayerPrefs.GetInt(StuffObject<GameInfo>.Stuff.roleData._id + "_BattleColor") + "&"
-                               + PlayerPrefs.GetInt(StuffObject<GameInfo>.Stuff.roleData._id + "_FriendRoom");
+                               + PlayerPrefs.GetString(StuffObject<GameInfo>.Stuff.roleData._id + "_FriendRoom");
                 StuffObject<UIEngine>.Stuff.Forward<BattleReconnectPage>(param);
             }
         }

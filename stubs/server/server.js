@@ -42,7 +42,8 @@ const EXCHANGE = { 1: { cost: 100, virtualGoods: 0 }, 2: { cost: 300, virtualGoo
 // TreasureTable (one row a week, key = Monday yyyymmdd): price item.num tickets, musr bets an issue, max issues
 const TREASURE = { price: 10, musr: 3, max: 10 };
 const SAFE = new Set([0, 8, 13, 21, 26, 34, 39, 47]);   // BattleSafeTable ifsafe=1 at key pos+1 (absolute track cell)
-const TURN_MS = 20000, ROBOT_WAIT_MS = 3000, ROBOT_ROLL_MS = 1000;
+// robots fill a match after ROBOT_WAIT_MS: longer than the search page's 10 s before Cancel is enabled
+const TURN_MS = 20000, ROBOT_WAIT_MS = +(process.env.ROBOT_WAIT_MS || 12000), ROBOT_ROLL_MS = 1000;
 const ANNOUNCES = [{ _id: '1', cid: 1, sdk: 'all', sid: [1], sort: 1, name: 'Welcome', TType: 1, status: 1, hot: '1', img: '',
     content: 'Welcome to the test servers.' }];
 

@@ -7,7 +7,7 @@ public class OnlineBattleTests
 {
     static BattleManager BM => BattleManager.ins;
 
-    static void NewRole(GameRun run)
+    internal static void NewRole(GameRun run)
     {
         run.WaitForPage<LoginPage>();
         run.Click("LoginPage/btnGusetLogin");
@@ -21,7 +21,7 @@ public class OnlineBattleTests
     }
 
     // ready page: mode 2 (500 gold), red; 121, the search page, the queue's robot, the battle server's board
-    static BattlePage Match(GameRun run)
+    internal static BattlePage Match(GameRun run)
     {
         var ready = run.WaitForPage<BattleReadyPage>();
         ready.BtnRightModel();
