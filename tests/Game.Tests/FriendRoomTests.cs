@@ -73,11 +73,7 @@ public class FriendRoomTests
 
     static void NewRole(GameRun run)
     {
-        run.WaitForPage<LoginPage>();
-        run.Click("LoginPage/btnGusetLogin");
-        run.WaitForPage<RoleCreatPage>();
-        run.Type("RoleCreatPage/namInput", "Fo" + new Random().Next(100000, 999999));
-        run.Click("RoleCreatPage/btnContinue");
+        run.CreateGuestRole("Fo");
         run.WaitForPage<GuidePage>().onNextStepClick1();
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
         ((GuidePage)run.Top).onNextStepClick1();

@@ -42,6 +42,18 @@ public sealed class GameRun : IDisposable
 
     public bool RunUntil(Func<bool> condition, float timeoutSeconds = 30) => EngineDriver.RunUntil(condition, timeoutSeconds);
 
+    // a new guest logs in and creates a role named after the prefix; the name is returned
+    public string CreateGuestRole(string prefix)
+    {
+        WaitForPage<LoginPage>();
+        Click("LoginPage/btnGusetLogin");
+        WaitForPage<RoleCreatPage>();
+        string name = prefix + new System.Random().Next(100000, 999999);
+        Type("RoleCreatPage/namInput", name);
+        Click("RoleCreatPage/btnContinue");
+        return name;
+    }
+
     public void Wait(float seconds)
     {
         var end = Time.realtimeSinceStartup + seconds;

@@ -14,12 +14,7 @@ public class LobbyTests
     // MainPage, click the store button, talk on StorePage), each step sent with 126; then the day's announcements
     static string NewRole(GameRun run)
     {
-        run.WaitForPage<LoginPage>();
-        run.Click("LoginPage/btnGusetLogin");
-        run.WaitForPage<RoleCreatPage>();
-        string name = "Lb" + new System.Random().Next(100000, 999999);
-        run.Type("RoleCreatPage/namInput", name);
-        run.Click("RoleCreatPage/btnContinue");
+        string name = run.CreateGuestRole("Lb");
         var guide = run.WaitForPage<GuidePage>();
         Assert.Equal("Welcome! Win battles to collect gold, chips and tickets.", guide.textTalk.text);
         Assert.True(run.Find("MainPage").activeSelf);   // the guide overlays the page

@@ -19,12 +19,7 @@ public class MiniGameTests
     // new guest role on the main page (the guide's two main-page steps played as its Inspector wiring does)
     static string NewRole(GameRun run)
     {
-        run.WaitForPage<LoginPage>();
-        run.Click("LoginPage/btnGusetLogin");
-        run.WaitForPage<RoleCreatPage>();
-        string name = "Mg" + new System.Random().Next(100000, 999999);
-        run.Type("RoleCreatPage/namInput", name);
-        run.Click("RoleCreatPage/btnContinue");
+        string name = run.CreateGuestRole("Mg");
         run.WaitForPage<GuidePage>().onNextStepClick1();
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
         ((GuidePage)run.Top).onNextStepClick1();

@@ -14,11 +14,7 @@ public class OfflineBattleTests
     {
         if (newRole)
         {
-            run.WaitForPage<LoginPage>();
-            run.Click("LoginPage/btnGusetLogin");
-            run.WaitForPage<RoleCreatPage>();
-            run.Type("RoleCreatPage/namInput", "Off" + new System.Random().Next(100000, 999999));
-            run.Click("RoleCreatPage/btnContinue");
+            run.CreateGuestRole("Off");
             run.WaitForPage<GuidePage>().onNextStepClick1();
             Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
             ((GuidePage)run.Top).onNextStepClick1();

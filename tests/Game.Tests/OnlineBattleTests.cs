@@ -9,11 +9,7 @@ public class OnlineBattleTests
 
     internal static void NewRole(GameRun run)
     {
-        run.WaitForPage<LoginPage>();
-        run.Click("LoginPage/btnGusetLogin");
-        run.WaitForPage<RoleCreatPage>();
-        run.Type("RoleCreatPage/namInput", "On" + new System.Random().Next(100000, 999999));
-        run.Click("RoleCreatPage/btnContinue");
+        run.CreateGuestRole("On");
         run.WaitForPage<GuidePage>().onNextStepClick1();
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
         ((GuidePage)run.Top).onNextStepClick1();

@@ -70,11 +70,7 @@ public class ReconnectTests
         Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", "https://play.example/launch?room=" + code);
         try
         {
-            run.WaitForPage<LoginPage>();
-            run.Click("LoginPage/btnGusetLogin");
-            run.WaitForPage<RoleCreatPage>();
-            run.Type("RoleCreatPage/namInput", "Ln" + new System.Random().Next(100000, 999999));
-            run.Click("RoleCreatPage/btnContinue");
+            run.CreateGuestRole("Ln");
             run.WaitForPage<GuidePage>().onNextStepClick1();
             Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
             ((GuidePage)run.Top).onNextStepClick1();

@@ -13,12 +13,7 @@ public class StoreTests
     // the store then opens ExchengeGuidePage, whose close sends step Count+1 (126) and leaves it for good
     static string NewRoleAfterGuide(GameRun run)
     {
-        run.WaitForPage<LoginPage>();
-        run.Click("LoginPage/btnGusetLogin");
-        run.WaitForPage<RoleCreatPage>();
-        string name = "St" + new System.Random().Next(100000, 999999);
-        run.Type("RoleCreatPage/namInput", name);
-        run.Click("RoleCreatPage/btnContinue");
+        string name = run.CreateGuestRole("St");
         Assert.True(run.RunUntil(() => run.UI.FindPage<MainPage>() != null));
         int count = StaticData.Stuff.GuideStepTable.Count;
         Request(run, 126, "step", count.ToString());
