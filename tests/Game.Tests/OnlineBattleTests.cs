@@ -41,7 +41,7 @@ public class OnlineBattleTests
         var page = Match(run);
         var robot = BM.playerList[2];
         Assert.True(robot.isRobot);
-        Assert.Equal(robot.name, run.Text("BattlePage/playerInfoPanel2/playerNameText"));
+        Assert.True(run.RunUntil(() => run.Text("BattlePage/playerInfoPanel2/playerNameText") == robot.name, 5));
         Assert.Equal(robot.name, StaticData.Stuff.AutoNameFirstTable[int.Parse(robot.uid.Substring(1, 2))].fName + " "
             + StaticData.Stuff.AutoNameFirstTable[int.Parse(robot.uid.Substring(3, 2))].fName);
         Assert.Equal(3, BM.playerList[0].Color);
