@@ -42,6 +42,14 @@ public sealed class GameRun : IDisposable
 
     public bool RunUntil(Func<bool> condition, float timeoutSeconds = 30) => EngineDriver.RunUntil(condition, timeoutSeconds);
 
+    // one command through the game's own NetworkManager, run until its reply is in (its cache updates GameInfo)
+    public System.Threading.Tasks.Task Request(int cmd, Dictionary<string, string> form = null)
+    {
+        var t = NetworkManager.Stuff.RequestMustSuccessAsync(cmd, form ?? new Dictionary<string, string>());
+        Assert.True(RunUntil(() => t.IsCompleted));
+        return t;
+    }
+
     // a new guest logs in and creates a role named after the prefix; the name is returned
     public string CreateGuestRole(string prefix)
     {

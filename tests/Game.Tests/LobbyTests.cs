@@ -37,12 +37,6 @@ public class LobbyTests
         return name;
     }
 
-    static void Request(GameRun run, int cmd)
-    {
-        Task t = NetworkManager.Stuff.RequestMustSuccessAsync<object>(cmd, new Dictionary<string, string>());
-        Assert.True(run.RunUntil(() => t.IsCompleted));
-    }
-
     // another player, on the real routes: platform login, game login, a role, then 116 naming roleId as inviter
     static void InviteBy(string roleId)
     {
@@ -136,13 +130,13 @@ public class LobbyTests
 
         // J13: any reply with the role's data shows the claim (117) for the invites not yet claimed
         InviteBy(id);
-        Request(run, 104);
+        run.Request(104);
         Assert.Equal("1 friend(s) joined! You got 10 chips.", run.WaitForPage<Dialog>().textInfo.text);
         run.Click("Dialog/btnOk");
         run.WaitForPage<MainPage>();
         Assert.Equal("10", run.Text("MainPage/textChipNum"));
         for (int i = 0; i < 4; i++) InviteBy(id);
-        Request(run, 104);
+        run.Request(104);
         Assert.Equal("4 friend(s) joined! You got 80 chips and 5 tickets.", run.WaitForPage<Dialog>().textInfo.text);
         run.Click("Dialog/btnOk");
         run.WaitForPage<MainPage>();

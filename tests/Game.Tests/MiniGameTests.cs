@@ -40,13 +40,7 @@ public class MiniGameTests
     static void GiveTickets(GameRun run, string name, int num)
     {
         Call($"{Plat}/test/give?name={name}&id=11003&num={num}");
-        Request(run, 103, new Dictionary<string, string>());
-    }
-
-    static void Request(GameRun run, int cmd, Dictionary<string, string> form)
-    {
-        Task t = NetworkManager.Stuff.RequestMustSuccessAsync<object>(cmd, form);
-        Assert.True(run.RunUntil(() => t.IsCompleted));
+        run.Request(103);
     }
 
     // another player through the servers' commands (platform login, game login, role creation); returns its bet URL (128)
@@ -281,7 +275,7 @@ public class MiniGameTests
         using var run = new GameRun();
         string name = NewRole(run);
         GiveTickets(run, name, 30);
-        Request(run, 112, new Dictionary<string, string> { ["firstName"] = "A", ["lastName"] = "B", ["phone"] = "9000000000",
+        run.Request(112, new Dictionary<string, string> { ["firstName"] = "A", ["lastName"] = "B", ["phone"] = "9000000000",
             ["email"] = "a@b.cd", ["address"] = "x" });
         try
         {

@@ -16,7 +16,7 @@ public class StoreTests
         string name = run.CreateGuestRole("St");
         Assert.True(run.RunUntil(() => run.UI.FindPage<MainPage>() != null));
         int count = StaticData.Stuff.GuideStepTable.Count;
-        Request(run, 126, "step", count.ToString());
+        Assert.True(run.Request(126, new Dictionary<string, string> { ["step"] = count.ToString() }).IsCompletedSuccessfully);
         GuideCtr.CheckGuide("MainPage");
         run.WaitForPage<AnnounceBoardPage>();   // the day's first main page after the guide
         run.Click("AnnounceBoardPage/btnClose");
@@ -32,22 +32,12 @@ public class StoreTests
         return name;
     }
 
-    // a request through the game's own NetworkManager; its reply's cache updates GameInfo
-    static void Request(GameRun run, int cmd, string key = null, string val = null)
-    {
-        var form = new Dictionary<string, string>();
-        if (key != null) form[key] = val;
-        Task t = NetworkManager.Stuff.RequestMustSuccessAsync(cmd, form);
-        Assert.True(run.RunUntil(() => t.IsCompleted));
-        Assert.True(t.IsCompletedSuccessfully);
-    }
-
     // test setup (server route /test/give), then the game's own item fetch (103) brings the new counts
     static void GiveTickets(GameRun run, string name, int num)
     {
         using (var http = new HttpClient())
             http.GetStringAsync($"http://127.0.0.1:{GameRun.PlatformPort}/test/give?name={name}&id=11003&num={num}").Wait();
-        Request(run, 103);
+        Assert.True(run.Request(103).IsCompletedSuccessfully);
     }
 
     static void PickItem(GameRun run, int index) => run.Click("StorePage/itemList/content/item" + index + "/btnClick");
