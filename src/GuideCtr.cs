@@ -57,12 +57,13 @@ public static class GuideCtr
         }
     }
 
+    // 引导页不留在池里：第二类步骤把 btnTocher 的点击换成了被引导按钮的，下一步要用预制体里的新页面
     private static void CloseGuide()
     {
         UIEngine ui = StuffObject<UIEngine>.Stuff;
         if (ui.FindPage<GuidePage>() != null)
         {
-            ui.RemoveFromStack<GuidePage>();
+            ui.DestroyFromPool("GuidePage");
         }
     }
 }

@@ -19,6 +19,7 @@ public class LocalizationText : Text
     {
         base.Awake();
         LocalizationManager.OnLocalize += Localize;
+        Localize();
     }
 
     protected override void OnDestroy()

@@ -14,9 +14,7 @@ public class AccountTests
     {
         run.Type("RoleCreatPage/namInput", name);
         run.Click("RoleCreatPage/btnContinue");
-        run.WaitForPage<GuidePage>().onNextStepClick1();
-        Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
-        ((GuidePage)run.Top).onNextStepClick1();
+        run.TapThroughGuide();
         run.WaitForPage<MainPage>();
     }
 
@@ -32,7 +30,7 @@ public class AccountTests
     {
         using var first = new GameRun();
         first.WaitForPage<LoginPage>();
-        first.Click("LoginPage/btnGusetLogin");
+        first.Click("LoginPage/loginButtonGroup/btnGusetLogin");
         first.WaitForPage<RoleCreatPage>();
         CreateRole(first, Unique("Gs"));
         string guestId = PlayerPrefs.GetString("guestId"), roleId = GameInfo.Stuff.roleData._id;
@@ -57,7 +55,7 @@ public class AccountTests
             using var run = new GameRun();
             dataPath = run.DataPath;
             run.WaitForPage<LoginPage>();
-            run.Click("LoginPage/btnFbLogin");
+            run.Click("LoginPage/loginButtonGroup/btnFbLogin");
             run.WaitForPage<RoleCreatPage>();
             Assert.Equal("fb", LoginInfo.Stuff.logindBranchInfo[0].branch);
             Assert.True(BindService.IsAlreadyBindFB);          // an account made by Facebook is bound to it
@@ -86,7 +84,7 @@ public class AccountTests
         {
             using var run = new GameRun();
             run.WaitForPage<LoginPage>();
-            run.Click("LoginPage/btnFbLogin");
+            run.Click("LoginPage/loginButtonGroup/btnFbLogin");
             Assert.True(run.RunUntil(() => run.UI.FindPage<MainPage>() != null && GameInfo.Stuff.roleData != null));
             Assert.Equal(roleId, GameInfo.Stuff.roleData._id);
         });
@@ -100,17 +98,17 @@ public class AccountTests
         Assert.True(run.RunUntil(() => run.Find("LoginPage/loginButtonGroup").activeSelf, 10));
 
         // J5
-        run.Click("LoginPage/btnSolroriaLogin");
+        run.Click("LoginPage/loginButtonGroup/btnSolroriaLogin");
         Assert.Equal("closed", run.WaitForPage<Dialog>().textInfo.text);
         run.Click("Dialog/btnOk");
         run.WaitForPage<LoginPage>();
 
         // J6: a gap over 0.5 s starts the count again; the tenth quick tap toggles the mode and the dashboard
-        for (int i = 0; i < 5; i++) page.OnButton("developer");
+        for (int i = 0; i < 5; i++) run.Click("LoginPage/btnDeveloper");
         run.Wait(0.6f);
-        for (int i = 0; i < 9; i++) page.OnButton("developer");
+        for (int i = 0; i < 9; i++) run.Click("LoginPage/btnDeveloper");
         Assert.False(GameStatus.Stuff.developer);
-        page.OnButton("developer");
+        run.Click("LoginPage/btnDeveloper");
         Assert.True(GameStatus.Stuff.developer);
         Assert.Equal("Now in developer mode", run.WaitForPage<Dialog>().textInfo.text);
         run.Click("Dialog/btnOk");
@@ -123,7 +121,7 @@ public class AccountTests
         Assert.ThrowsAny<Exception>(() => EntraceManager.Entrace = "staging");
         drop.value = 1;
         Assert.Equal("http://localhost:18080", EntraceManager.GetConfigOfCurrentEntrace("platform"));
-        for (int i = 0; i < 10; i++) page.OnButton("developer");
+        for (int i = 0; i < 10; i++) run.Click("LoginPage/btnDeveloper");
         run.WaitForPage<Dialog>();
         Assert.False(run.Find("DashboardFloating").activeSelf);
         run.Shutdown();
@@ -133,7 +131,7 @@ public class AccountTests
         next.WaitForPage<LoginPage>();
         Assert.Equal("test", EntraceManager.Entrace);
         Assert.True(next.RunUntil(() => next.Find("LoginPage/loginButtonGroup").activeSelf, 10));
-        next.Click("LoginPage/btnGusetLogin");
+        next.Click("LoginPage/loginButtonGroup/btnGusetLogin");
         next.WaitForPage<RoleCreatPage>();
         Assert.Empty(next.Exceptions);
     }
@@ -143,7 +141,7 @@ public class AccountTests
     {
         using var run = new GameRun();
         run.WaitForPage<LoginPage>();
-        run.Click("LoginPage/btnGusetLogin");
+        run.Click("LoginPage/loginButtonGroup/btnGusetLogin");
         run.WaitForPage<RoleCreatPage>();
         const string length = "The name must be 2 to 16 characters long.", illegal = "The name contains characters or words that are not allowed.";
         foreach (var (name, text) in new[] { ("", length), ("A", length), ("Abcdefghijklmnopq", length), ("Bad<name>", illegal), ("xxfuckxx", illegal) })
@@ -190,7 +188,7 @@ public class AccountTests
         {
             using var run = new GameRun();
             run.WaitForPage<LoginPage>();
-            run.Click("LoginPage/btnGusetLogin");
+            run.Click("LoginPage/loginButtonGroup/btnGusetLogin");
             run.WaitForPage<RoleCreatPage>();
             CreateRole(run, Unique("Bd"));
             string roleId = GameInfo.Stuff.roleData._id;
@@ -208,10 +206,12 @@ public class AccountTests
             Assert.Null(LoginInfo.Stuff.bindInfoList);
             Assert.Null(GameInfo.Stuff.roleData);
             Assert.Null(GameInfo.Stuff.userGameServerInfo);
-            run.Click("LoginPage/btnFbLogin");
+            run.Click("LoginPage/loginButtonGroup/btnFbLogin");
             Assert.True(run.RunUntil(() => run.Top is MainPage && GameInfo.Stuff.roleData != null));
             Assert.Equal(roleId, GameInfo.Stuff.roleData._id);
             Assert.Equal(new[] { "fb" }, LoginInfo.Stuff.logindBranchInfo.ConvertAll(b => b.branch).ToArray());
+            run.WaitForPage<Dialog>();                                  // the Facebook-bind reward (108)
+            run.Click("Dialog/btnOk");
 
             // J10: unbind from the profile edit page; settings then shows what the server holds
             run.Click("MainPage/btnHead");
@@ -228,7 +228,7 @@ public class AccountTests
 
             // J6 on settings: ten quick taps on the version; the login page then shows the dashboard
             var settings = (SettingPage)run.Top;
-            for (int i = 0; i < 10; i++) settings.OnVersionButton();
+            for (int i = 0; i < 10; i++) run.Click("SettingPage/textVersion");
             Assert.Equal("Now in developer mode", run.WaitForPage<Dialog>().textInfo.text);
             run.Click("Dialog/btnOk");
             run.WaitForPage<SettingPage>();
@@ -236,7 +236,7 @@ public class AccountTests
             // the server no longer maps the Facebook user to this account
             Logout(run);
             Assert.True(run.Find("DashboardFloating").activeSelf);
-            run.Click("LoginPage/btnFbLogin");
+            run.Click("LoginPage/loginButtonGroup/btnFbLogin");
             run.WaitForPage<RoleCreatPage>();
             Assert.Empty(run.Exceptions);
         });

@@ -74,9 +74,7 @@ public class FriendRoomTests
     static void NewRole(GameRun run)
     {
         run.CreateGuestRole("Fo");
-        run.WaitForPage<GuidePage>().onNextStepClick1();
-        Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
-        ((GuidePage)run.Top).onNextStepClick1();
+        run.TapThroughGuide();
         run.WaitForPage<MainPage>();
     }
 

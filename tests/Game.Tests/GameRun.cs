@@ -54,12 +54,28 @@ public sealed class GameRun : IDisposable
     public string CreateGuestRole(string prefix)
     {
         WaitForPage<LoginPage>();
-        Click("LoginPage/btnGusetLogin");
+        Click("LoginPage/loginButtonGroup/btnGusetLogin");
         WaitForPage<RoleCreatPage>();
         string name = prefix + new System.Random().Next(100000, 999999);
         Type("RoleCreatPage/namInput", name);
         Click("RoleCreatPage/btnContinue");
         return name;
+    }
+
+    // a new role's guide as the player taps it: talk, the store button, talk on the store, then the exchange guide, the store and the day's announcements closed
+    public void TapThroughGuide()
+    {
+        for (int step = 0; step < 3; step++)
+        {
+            Assert.True(RunUntil(() => Top is GuidePage && GameInfo.Stuff.roleData.step == step));
+            Click("GuidePage/btnTocher");
+        }
+        WaitForPage<ExchengeGuidePage>();
+        Click("ExchengeGuidePage/btnClose");
+        WaitForPage<StorePage>();
+        Click("StorePage/btnClose");
+        WaitForPage<AnnounceBoardPage>();
+        Click("AnnounceBoardPage/btnClose");
     }
 
     public void Wait(float seconds)
@@ -79,7 +95,7 @@ public sealed class GameRun : IDisposable
         return (T)Top;
     }
 
-    // path from a direct child of UIRoot down, e.g. "LoginPage/btnGusetLogin" (an active first element wins)
+    // path from a direct child of UIRoot down, e.g. "LoginPage/loginButtonGroup/btnGusetLogin" (an active first element wins)
     public GameObject Find(string path)
     {
         var root = GameObject.Find("UIRoot") ?? throw new Exception("no UIRoot");

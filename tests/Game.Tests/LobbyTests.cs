@@ -18,15 +18,15 @@ public class LobbyTests
         var guide = run.WaitForPage<GuidePage>();
         Assert.Equal("Welcome! Win battles to collect gold, chips and tickets.", guide.textTalk.text);
         Assert.True(run.Find("MainPage").activeSelf);   // the guide overlays the page
-        guide.onNextStepClick1();
+        run.Click("GuidePage/btnTocher");
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
         Assert.True(run.Find("GuidePage/coloneParent/btnStore(Clone)").activeSelf);
         run.Click("GuidePage/btnTocher");                // the real store button's handler, then 126
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 2 && run.Top is GuidePage));
         Assert.True(run.Find("StorePage").activeSelf);
         Assert.False(run.Find("MainPage").activeSelf);
-        Assert.Equal("Exchange your tickets for prizes here.", guide.textTalk.text);
-        guide.onNextStepClick1();
+        Assert.Equal("Exchange your tickets for prizes here.", run.Text("GuidePage/textTalk"));
+        run.Click("GuidePage/btnTocher");
         run.WaitForPage<ExchengeGuidePage>();
         run.Click("ExchengeGuidePage/btnClose");
         run.WaitForPage<StorePage>();
@@ -292,12 +292,13 @@ public class LobbyTests
         string url = null;
         Application.LogCallback onLog = (c, s, t) => { if (c.StartsWith("OpenURL: ")) url = c.Substring(9); };
         Application.logMessageReceived += onLog;
-        run.Get<SettingPage>("SettingPage").OnBtnPrivacty();      // wired in the prefab
+        run.Click("SettingPage/btnPrivacy");
         Application.logMessageReceived -= onLog;
         Assert.Equal("http://game.example/privacy", url);
 
         run.Click("SettingPage/btnRules");                        // J20: RuleInfoNewPage
         run.WaitForPage<RuleInfoNewPage>();
+        Assert.StartsWith("掷出6", run.Text("RuleInfoNewPage/textRule"));
         run.Click("RuleInfoNewPage/btnClose");
         run.WaitForPage<SettingPage>();
         run.Click("SettingPage/btnClose");

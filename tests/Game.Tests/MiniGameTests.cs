@@ -20,9 +20,7 @@ public class MiniGameTests
     static string NewRole(GameRun run)
     {
         string name = run.CreateGuestRole("Mg");
-        run.WaitForPage<GuidePage>().onNextStepClick1();
-        Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
-        ((GuidePage)run.Top).onNextStepClick1();
+        run.TapThroughGuide();
         run.WaitForPage<MainPage>();
         return name;
     }
@@ -300,7 +298,7 @@ public class MiniGameTests
             var list = run.Find("CrazyTreasureRecordPage/uiList/content").transform;
             Assert.True(run.RunUntil(() => list.childCount == 1 && run.Find(item + "/btnGet").activeSelf));
             Assert.Equal("Refund", run.Text(item + "/textDEsc"));
-            run.Get<CrazyTreasureRecordItem>(item).onBtnGetClick();
+            run.Click(item + "/btnGet");
             var prompt = run.WaitForPage<SinglePromptItemPage>();
             Assert.Equal("Refunded", prompt.textTitle.text);
             Assert.Equal("10", prompt.textNum.text);

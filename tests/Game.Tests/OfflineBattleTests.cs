@@ -15,9 +15,7 @@ public class OfflineBattleTests
         if (newRole)
         {
             run.CreateGuestRole("Off");
-            run.WaitForPage<GuidePage>().onNextStepClick1();
-            Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
-            ((GuidePage)run.Top).onNextStepClick1();
+            run.TapThroughGuide();
             run.WaitForPage<MainPage>();
         }
         run.Click("MainPage/btnPlayOffLine");

@@ -10,9 +10,7 @@ public class OnlineBattleTests
     internal static void NewRole(GameRun run)
     {
         run.CreateGuestRole("On");
-        run.WaitForPage<GuidePage>().onNextStepClick1();
-        Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
-        ((GuidePage)run.Top).onNextStepClick1();
+        run.TapThroughGuide();
         run.WaitForPage<MainPage>();
     }
 

@@ -71,9 +71,7 @@ public class ReconnectTests
         try
         {
             run.CreateGuestRole("Ln");
-            run.WaitForPage<GuidePage>().onNextStepClick1();
-            Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
-            ((GuidePage)run.Top).onNextStepClick1();
+            run.TapThroughGuide();
             run.WaitForPage<BattleCreateRoomPage>(15);
             Assert.Equal(code, run.Text("BattleCreateRoomPage/RoomNumber"));
             Assert.True(run.RunUntil(() => joined == GameInfo.Stuff.roleData._id, 10));

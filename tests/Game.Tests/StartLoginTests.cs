@@ -14,13 +14,13 @@ public class StartLoginTests
         // J1: LoadingPage hands over to LoginPage, which shows its buttons
         run.WaitForPage<LoginPage>();
         Assert.True(run.RunUntil(() => run.Find("LoginPage/loginButtonGroup").activeSelf, 10));
-        Assert.True(run.Find("LoginPage/btnGusetLogin").activeInHierarchy);
-        Assert.True(run.Find("LoginPage/btnFbLogin").activeInHierarchy);
-        Assert.True(run.Find("LoginPage/btnSolroriaLogin").activeInHierarchy);
+        Assert.True(run.Find("LoginPage/loginButtonGroup/btnGusetLogin").activeInHierarchy);
+        Assert.True(run.Find("LoginPage/loginButtonGroup/btnFbLogin").activeInHierarchy);
+        Assert.True(run.Find("LoginPage/loginButtonGroup/btnSolroriaLogin").activeInHierarchy);
         Assert.Equal(1f, run.Get<Slider>("LoadingPage/loadingProc").value);
 
         // J2: a new guest id is made and kept; no role yet -> RoleCreatPage
-        run.Click("LoginPage/btnGusetLogin");
+        run.Click("LoginPage/loginButtonGroup/btnGusetLogin");
         run.WaitForPage<RoleCreatPage>();
         Assert.True(Guid.TryParse(PlayerPrefs.GetString("guestId"), out _));
         Assert.Equal("guest", AutoLoginManager.Stuff.Branch);

@@ -66,6 +66,7 @@ public class StoreTests
 
         // gold tab: ShopSimpleTable rows priced in INR; no real-money purchase, a click only tells so
         run.Get<Toggle>("StorePage/toggleGold").isOn = true;
+        Assert.False(run.Get<Toggle>("StorePage/toggleTicket").isOn);   // one tab group
         run.Wait(0.1f);
         Assert.Equal("INR", run.Text("StorePage/itemList/content/item2/textMoney"));
         Assert.Equal("10", run.Text("StorePage/itemList/content/item2/textPrice"));

@@ -101,7 +101,12 @@ namespace UnityEngine
 
     public class Font : Object { }
 
-    public class AnimationClip : Object { }
+    // 只有长度和片段末尾的一个动画事件（方法名），循环播放
+    public class AnimationClip : Object
+    {
+        internal float m_Length;
+        internal string m_Event;
+    }
 
     public sealed class AssetBundle : Object
     {

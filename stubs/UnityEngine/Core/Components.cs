@@ -22,16 +22,29 @@ namespace UnityEngine
     }
 
     // 旧版动画：只记播放状态和片段名
-    public class Animation : Behaviour
+    // 带片段的动画启用时自动播放，随帧走时间，每到片段末尾调一次动画事件
+    public class Animation : MonoBehaviour
     {
         private string m_Playing;
+        private float m_Time;
         public AnimationClip clip;
+
+        void OnEnable() { if (clip != null) Play(); }
+
+        void Update()
+        {
+            if (clip == null || clip.m_Length <= 0 || m_Playing != clip.name || (m_Time += Time.deltaTime) < clip.m_Length) return;
+            m_Time -= clip.m_Length;
+            if (clip.m_Event != null)
+                foreach (var c in gameObject.GetComponents<MonoBehaviour>()) c.GetType().GetMethod(clip.m_Event)?.Invoke(c, null);
+        }
 
         public bool isPlaying { get { return m_Playing != null; } }
         public bool IsPlaying(string name) { return m_Playing == name; }
 
         public bool Play()
         {
+            m_Time = 0;
             m_Playing = clip != null ? clip.name : "";
             return true;
         }

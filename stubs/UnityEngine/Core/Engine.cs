@@ -7,6 +7,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -377,6 +378,8 @@ namespace UnityEngine
                 var ft = f.FieldType;
                 var v = f.GetValue(src);
                 if (Copyable(ft)) f.SetValue(dst, Remap(v, map));
+                else if (v is UnityEventBase ev)
+                    foreach (var p in ev.m_Persistent) ((UnityEventBase)f.GetValue(dst)).m_Persistent.Add(new KeyValuePair<Object, string[]>((Object)Remap(p.Key, map), p.Value));
                 else if (ft.IsArray && Copyable(ft.GetElementType()))
                 {
                     if (v == null) { f.SetValue(dst, null); continue; }

@@ -118,8 +118,84 @@ namespace UnityEngine
             var root = new GameObject(name);
             root.m_IsPrefab = true;
             var def = FindType(name);
+            s_Joins.Clear();
             Fill(root, desc, def != null && typeof(MonoBehaviour).IsAssignableFrom(def) ? def : null, 0);
+            foreach (var j in s_Joins.ToArray()) Join(root, j.Key, j.Value);
+            // 图集里的精灵预制体：空白占位精灵，以资源名命名
+            var sr = root.GetComponent<SpriteRenderer>();
+            if (sr != null && sr.sprite == null) sr.sprite = Load<Sprite>(path);
             return root;
+        }
+
+        // 编辑器在预制体里做的事，整棵树建好后再做：
+        // "parent" 挂到同一预制体里某个名字的物体下；"set" 设序列化字段（引用写物体名）；
+        // "onClick"/"onValueChanged"/... 连持久监听到本物体或上层物体的公开方法（"方法名 参数"）；"clip" 动画片段，片段末尾的动画事件调本物体上的方法
+        static readonly List<KeyValuePair<GameObject, JsonElement>> s_Joins = new List<KeyValuePair<GameObject, JsonElement>>();
+
+        static void Join(GameObject root, GameObject go, JsonElement desc)
+        {
+            foreach (var p in desc.EnumerateObject())
+            {
+                if (p.Name == "parent") go.transform.SetParent(Named(root.transform, p.Value.GetString()).transform, false);
+                else if (p.Name == "set")
+                    foreach (var f in p.Value.EnumerateObject()) Set(root, go, f.Name, f.Value);
+                else if (p.Name == "clip")
+                {
+                    var clip = new AnimationClip { name = go.name, m_Length = p.Value.GetProperty("length").GetSingle(), m_Event = Prop(p.Value, "event")?.GetString() };
+                    go.GetComponent<Animation>().clip = clip;
+                }
+                else if (p.Name.StartsWith("on") && p.Value.ValueKind == JsonValueKind.String)
+                {
+                    var ev = go.m_Components.Select(c => Member(c, p.Name)).FirstOrDefault(e => e is Events.UnityEventBase) as Events.UnityEventBase;
+                    string[] call = p.Value.GetString().Split(new[] { ' ' }, 2);
+                    Component target = null;
+                    for (var t = go.transform; t != null && target == null; t = t.parent)
+                        target = t.gameObject.m_Components.FirstOrDefault(c => c.GetType().GetMethods().Any(m => m.Name == call[0]));
+                    if (ev == null || target == null) Debug.LogWarning("Prefab " + root.name + ": cannot join " + go.name + "." + p.Name + " to " + call[0]);
+                    else ev.AddPersistent(target, call[0], call.Length > 1 ? call[1] : null);
+                }
+            }
+        }
+
+        static object Member(Component c, string name)
+        {
+            var t = c.GetType();
+            var pi = t.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            if (pi != null) return pi.GetValue(c);
+            var fi = t.GetField(name, BindingFlags.Public | BindingFlags.Instance);
+            return fi?.GetValue(c);
+        }
+
+        static void Set(GameObject root, GameObject go, string field, JsonElement v)
+        {
+            foreach (var c in go.m_Components)
+                for (var k = c.GetType(); k != null; k = k.BaseType)
+                {
+                    var fi = k.GetField(field, BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                    if (fi == null) continue;
+                    var ft = fi.FieldType;
+                    object val;
+                    if (IsRef(ft))
+                    {
+                        var target = Named(root.transform, v.GetString());
+                        val = ft == typeof(GameObject) ? target : (object)target.GetComponent(ft);
+                    }
+                    else val = v.ValueKind == JsonValueKind.String ? v.GetString() : JsonSerializer.Deserialize(v.GetRawText(), ft);
+                    fi.SetValue(c, val);
+                    return;
+                }
+            Debug.LogWarning("Prefab " + root.name + ": no field " + field + " on " + go.name);
+        }
+
+        static GameObject Named(Transform t, string name)
+        {
+            if (t.name == name) return t.gameObject;
+            foreach (Transform c in t)
+            {
+                var r = Named(c, name);
+                if (r != null) return r;
+            }
+            return null;
         }
 
         static void Fill(GameObject go, JsonElement? desc, Type defType, int depth)
@@ -152,6 +228,7 @@ namespace UnityEngine
                         var fd = Prop(fieldDescs, fi.Name);
                         if (fi.DeclaringType.Assembly != typeof(Object).Assembly || fd.HasValue) FillField(go, c, fi, fd, depth);
                     }
+            if (desc.HasValue) s_Joins.Add(new KeyValuePair<GameObject, JsonElement>(go, desc.Value));
             var children = Prop(desc, "children");
             if (children.HasValue)
                 foreach (var ch in children.Value.EnumerateObject())

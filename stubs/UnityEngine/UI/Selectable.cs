@@ -21,7 +21,7 @@ namespace UnityEngine.UI
         [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
-        // 只有代码加的监听：不随 Instantiate 复制
+        // 代码加的监听不随 Instantiate 复制，预制体里连上的随之复制
         private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick

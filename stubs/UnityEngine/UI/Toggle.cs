@@ -13,7 +13,7 @@ namespace UnityEngine.UI
 
         [SerializeField] private ToggleGroup m_Group;
         [SerializeField] private bool m_IsOn;
-        [NonSerialized] public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleEvent onValueChanged = new ToggleEvent();
 
         public bool isOn
         {
