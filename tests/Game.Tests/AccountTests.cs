@@ -161,6 +161,7 @@ public class AccountTests
         Assert.Equal(16, name16.Length);
         Assert.Equal(name16, GameInfo.Stuff.roleData.name);
         Assert.Equal("5", GameInfo.Stuff.roleData.Icon);
+        Assert.Equal("photo_005", run.Get<Image>("MainPage/headIcon").sprite.name);
         Assert.Equal(StaticData.Stuff.AllianceTable.RowList[2].id, GameInfo.Stuff.roleData.union);
         Assert.Empty(run.Exceptions);
     }
