@@ -81,16 +81,17 @@ public class FriendRoomTests
     // the game creates a room, the friend joins by its code, the owner starts; returns the battle page
     static BattlePage OpenRoomAndStart(GameRun run, Friend friend)
     {
-        run.WaitForPage<BattleRoomPage>().BtnCreateRoom();
+        run.WaitForPage<BattleRoomPage>();
+        run.Click("BattleRoomPage/btnCreateRoom");
         var room = run.WaitForPage<BattleCreateRoomPage>();
         Assert.True(run.RunUntil(() => room.RoomNumber.text.Length == 6, 10));
         string code = room.RoomNumber.text;
-        room.BtnShareRoom();
+        run.Click("BattleCreateRoomPage/btnShareRoom");
         Assert.EndsWith(code, SystemShare.LastShared.Split('\n')[1]);
         friend.Join(code);
         Assert.True(run.RunUntil(() => room.playerList[1].playerNameText.text == friend.Name, 10));
         Assert.True(run.RunUntil(() => friend.Got.Any(g => g.ev == "room" && g.data.Contains(GameInfo.Stuff.roleData.name)), 10));
-        room.BtnStart();
+        run.Click("BattleCreateRoomPage/btnStarObj");
         Assert.True(run.RunUntil(() => friend.Has("success"), 10));
         string bid = JsonNode.Parse(friend.Got.First(g => g.ev == "success").data)[1]["id"].ToString();
         friend.EnterBattle(bid);
@@ -103,12 +104,14 @@ public class FriendRoomTests
         using var run = new GameRun();
         using var friend = new Friend();
         NewRole(run);
-        run.WaitForPage<MainPage>().BtnEnterBattleRoom();
+        run.Click("MainPage/btnEnterBattleRoom");
 
         // a wrong code: the server's error text, back on the room page
-        run.WaitForPage<BattleRoomPage>().BtnJoinRoom();
+        run.WaitForPage<BattleRoomPage>();
+        run.Click("BattleRoomPage/btnJoinRoom");
+        run.WaitForPage<BattleJoinPage>();
         run.Type("BattleJoinPage/inputField", "000000");
-        run.WaitForPage<BattleJoinPage>().BtnJoin();
+        run.Click("BattleJoinPage/btnJoin");
         Assert.Equal("Room not found.", run.WaitForPage<Dialog>(10).textInfo.text);
         run.Click("Dialog/btnOk");
 
@@ -121,8 +124,8 @@ public class FriendRoomTests
             if (page.pieceDic.Values.Any(p => p.uid == me && p.currentType == 1)) return true;
             if (BM.currentPlayer == me && BM.currentPoint == 6)
             {
-                foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.BtnClick();
-                page.playerInfoPanel[0].SendPiece();
+                foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.btnClick.onClick.Invoke();
+                run.Click("BattlePage/playerInfoPanel0/DiceRoot");
             }
             else BM.DebugRoll(6);
             return false;
@@ -148,18 +151,18 @@ public class FriendRoomTests
         friend.Send(new JsonObject { ["_mt"] = "escape" });
         var result = run.WaitForPage<BattleResultPage>(20);
         Assert.True(result.SuccessObj.activeSelf);
-        result.BtnClose();
+        run.Click("BattleResultPage/btnClose");
         run.WaitForPage<BattleRoomPage>();
 
         // a new room: the friend joins and leaves (its seat empties, start greys out), then the owner leaves
-        run.Find("BattleRoomPage").GetComponent<BattleRoomPage>().BtnCreateRoom();
+        run.Click("BattleRoomPage/btnCreateRoom");
         var room = run.WaitForPage<BattleCreateRoomPage>();
         Assert.True(run.RunUntil(() => room.RoomNumber.text.Length == 6, 10));
         friend.Join(room.RoomNumber.text);
         Assert.True(run.RunUntil(() => room.playerList[1].player.activeSelf && room.btnStartImage.color == UnityEngine.Color.white, 10));
         friend.LeaveRoom();
-        Assert.True(run.RunUntil(() => !room.playerList[1].player.activeSelf && room.btnStartImage.color == UnityEngine.Color.grey, 10));
-        room.BtnClose();
+        Assert.True(run.RunUntil(() => !run.Find("BattleCreateRoomPage/playerList1/player/playerNameText").activeInHierarchy && room.btnStartImage.color == UnityEngine.Color.grey, 10));
+        run.Click("BattleCreateRoomPage/btnClose");
         run.WaitForPage<BattleRoomPage>();
         Assert.Empty(run.Exceptions);
     }
@@ -170,7 +173,7 @@ public class FriendRoomTests
         using var run = new GameRun();
         using var friend = new Friend();
         NewRole(run);
-        run.WaitForPage<MainPage>().BtnEnterBattleRoom();
+        run.Click("MainPage/btnEnterBattleRoom");
         var page = OpenRoomAndStart(run, friend);
         string me = GameInfo.Stuff.roleData._id;
         var panel = page.playerInfoPanel[2];
@@ -179,11 +182,11 @@ public class FriendRoomTests
         // my turn's timer runs down
         Assert.True(run.RunUntil(() => page.playerInfoPanel[0].TimeImage.fillAmount < 0.99f, 5));
         // an emoji to the friend: the server passes it on naming the target
-        page.BtnFace3();
-        page.faceGrid.GetComponentsInChildren<enjoyUnit>()[1].BtnClick();
-        Assert.True(run.RunUntil(() => friend.Got.Any(g => g.ev == "face" && g.data.Contains("2&" + friend.Id)), 10));
+        run.Click("BattlePage/playerInfoPanel2/btnFace/btnFace3");
+        run.Click("BattlePage/facePanel/faceGrid/tempEnjoyUnit(Clone)");
+        Assert.True(run.RunUntil(() => friend.Got.Any(g => g.ev == "face" && g.data.Contains("1&" + friend.Id)), 10));
         // the friend's profile from 121
-        panel.GetUserInfo();
+        run.Click("BattlePage/playerInfoPanel2/headImage");
         Assert.Equal(friend.Name, run.WaitForPage<RoleInfoPage>(10).texPlayerName.text);
         run.Click("RoleInfoPage/btnClose");
         run.WaitForPage<BattlePage>();
@@ -196,8 +199,9 @@ public class FriendRoomTests
         // the friend is back; my escape through the quit dialog reaches it
         friend.EnterBattle(BM.BattleID);
         Assert.True(run.RunUntil(() => friend.Got.Count(g => g.ev == "battleConnect") == 2, 10));
-        page.BtnClose();
-        run.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
+        run.Click("BattlePage/btnCloseObj");
+        run.WaitForPage<BattleQuitPage>();
+        run.Click("BattleQuitPage/btnConfirmQuitBattle");
         Assert.True(run.RunUntil(() => friend.Got.Any(g => g.ev == "someone_escape" && g.data.Contains(me)), 10));
         run.WaitForPage<BattleRoomPage>(15);   // one who escapes a room battle goes straight back to the room
         Assert.Empty(run.Exceptions);

@@ -33,7 +33,7 @@ public class OfflineBattleTests
         {
             if (run.Top is BattleResultPage) return true;
             if (BM.currentPlayer != me) return false;
-            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.BtnClick();
+            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.btnClick.onClick.Invoke();
             roll();
             return false;
         }, 240), "no result page; exceptions: " + string.Join("; ", run.Exceptions));
@@ -63,7 +63,7 @@ public class OfflineBattleTests
         };
         var onOut = BM.delegateOutHomeResponse;
         BM.delegateOutHomeResponse = m => { Assert.Equal(6, BM.currentPoint); if (m.ret[0].uid == me) outs++; onOut(m); };
-        PlayToEnd(run, page, () => page.playerInfoPanel[0].SendPiece());
+        PlayToEnd(run, page, () => run.Click("BattlePage/playerInfoPanel0/DiceRoot"));
 
         bool won = BM.gameEndPlayerList[0] == me;
         var result = (BattleResultPage)run.Top;
@@ -77,7 +77,7 @@ public class OfflineBattleTests
         Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == (won ? 1050 : 1000), 5));
         Assert.Equal(won ? 1 : 0, GameInfo.Stuff.dailyManager.Today.offlineBattle);
 
-        result.BtnClose();
+        run.Click("BattleResultPage/btnClose");
         Assert.True(run.RunUntil(() => run.UI.FindPage<BattlePage>() == null && run.Top is MainPage, 5));
         Assert.Equal(won ? "1050" : "1000", run.Text("MainPage/textGoldNum"));
         Assert.Empty(run.Exceptions);
@@ -167,22 +167,24 @@ public class OfflineBattleTests
     {
         using var run = new GameRun();
         var page = StartOffline(run);
-        page.BtnClose();
+        run.Click("BattlePage/recordPanel/btnDetailPanel");
+        Assert.Equal(180f, page.recordPanel.arrowImage.transform.eulerAngles.z);
+        run.Click("BattlePage/btnCloseObj");
         var quit = run.WaitForPage<BattleQuitPage>();
         Assert.False(quit.btnSE.isOn);
-        quit.btnSE.isOn = true; quit.ChangeSE(true);
-        quit.btnVolume.isOn = true; quit.ChangeVolume(true);
+        quit.btnSE.isOn = true;
+        quit.btnVolume.isOn = true;
         Assert.Equal(0f, VideoMgr.Stuff.m_se_source.volume);
         Assert.Equal(0f, VideoMgr.Stuff.m_music_source.volume);
-        quit.BtnCancelQuitBattle();
+        run.Click("BattleQuitPage/btnCancelQuitBattle");
         run.WaitForPage<BattlePage>();
-        page.BtnClose();
+        run.Click("BattlePage/btnCloseObj");
         quit = run.WaitForPage<BattleQuitPage>();
         Assert.True(quit.btnSE.isOn && quit.btnVolume.isOn);
-        quit.btnSE.isOn = false; quit.ChangeSE(false);
+        quit.btnSE.isOn = false;
         Assert.NotEqual(0f, VideoMgr.Stuff.m_se_source.volume);
 
-        quit.BtnConfirmQuitBattle();
+        run.Click("BattleQuitPage/btnConfirmQuitBattle");
         run.WaitForPage<MainPage>();
         Assert.Null(run.UI.FindPage<BattlePage>());
         Assert.All(BM.playerList, Assert.Null);

@@ -18,12 +18,10 @@ public class OnlineBattleTests
     internal static BattlePage Match(GameRun run)
     {
         var ready = run.WaitForPage<BattleReadyPage>();
-        ready.BtnRightModel();
+        run.Click("BattleReadyPage/BtnRight");
         Assert.True(run.RunUntil(() => run.Text("BattleReadyPage/consumeText") == "500", 5));
         ready.redToggle.isOn = true;
-        ready.yelllowToggle.isOn = false;
-        ready.ChangeToogle(true);
-        ready.BtnPlay();
+        run.Click("BattleReadyPage/BtnPlayImage");
         run.WaitForPage<BattleSearchPage>();
         Assert.True(run.RunUntil(() => run.Find("BattleSearchPage/player3").activeSelf, 20));
         return run.WaitForPage<BattlePage>(15);
@@ -55,25 +53,27 @@ public class OnlineBattleTests
         {
             if (page.pieceDic.Values.Any(p => p.uid == me && p.currentType == 1)) return true;
             if (BM.currentPlayer != me) return false;
-            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.BtnClick();   // a six: pick a piece
-            page.playerInfoPanel[0].SendPiece();
+            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.btnClick.onClick.Invoke();   // a six: pick a piece
+            run.Click("BattlePage/playerInfoPanel0/DiceRoot");
             return false;
         }, 90));
         Assert.True(robotRolls >= 1 || BM.currentPoint == 6);
 
-        // escape: a loss, 119 settles it on the server (one match played)
+        // escape: a loss, 119 settles it on the server (one match played); a matched battle hides btnCloseObj, so its handler is called
         page.BtnClose();
-        run.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
+        run.WaitForPage<BattleQuitPage>();
+        run.Click("BattleQuitPage/btnConfirmQuitBattle");
         var result = run.WaitForPage<BattleResultPage>(15);
         Assert.False(result.SuccessObj.activeSelf);
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.totalMatch == 1, 10));
         Assert.Equal(500, GameInfo.Stuff.itemManager.Coin);
 
         // J26: a second loss at 500 leaves 0 gold: the extra-ad page offers the ad, 110 pays 200
-        result.BtnClose();
+        run.Click("BattleResultPage/btnClose");
         Match(run);
         run.Find("BattlePage").GetComponent<BattlePage>().BtnClose();
-        run.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
+        run.WaitForPage<BattleQuitPage>();
+        run.Click("BattleQuitPage/btnConfirmQuitBattle");
         Assert.Equal("ExADWatchPage", run.WaitForPage<ADWatchPage>(15).name);
         run.Click("ExADWatchPage/btnWatch");
         Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 200, 15));

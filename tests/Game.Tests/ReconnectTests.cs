@@ -15,12 +15,13 @@ public class ReconnectTests
         using var run = new GameRun();
         OnlineBattleTests.NewRole(run);
         run.Click("MainPage/btnPlayOnLine");
-        run.WaitForPage<BattleReadyPage>().BtnPlay();
+        run.WaitForPage<BattleReadyPage>();
+        run.Click("BattleReadyPage/BtnPlayImage");
         var search = run.WaitForPage<BattleSearchPage>();
-        search.BtnCancelEvent();   // too early: ignored
+        run.Click("BattleSearchPage/BtnCancel");   // too early: ignored
         Assert.Same(search, run.Top);
         Assert.True(run.RunUntil(() => search.BtnCancelImage.color == Color.white, 11));
-        search.BtnCancelEvent();
+        run.Click("BattleSearchPage/BtnCancel");
         run.WaitForPage<BattleReadyPage>();
         run.Wait(3);
         Assert.IsType<BattleReadyPage>(run.Top);

@@ -136,7 +136,7 @@ namespace UnityEngine
         {
             foreach (var p in desc.EnumerateObject())
             {
-                if (p.Name == "parent") go.transform.SetParent(Named(root.transform, p.Value.GetString()).transform, false);
+                if (p.Name == "parent") go.transform.SetParent(Near(go, p.Value.GetString()).transform, false);
                 else if (p.Name == "set")
                     foreach (var f in p.Value.EnumerateObject()) Set(root, go, f.Name, f.Value);
                 else if (p.Name == "clip")
@@ -177,7 +177,7 @@ namespace UnityEngine
                     object val;
                     if (IsRef(ft))
                     {
-                        var target = Named(root.transform, v.GetString());
+                        var target = Near(go, v.GetString());
                         val = ft == typeof(GameObject) ? target : (object)target.GetComponent(ft);
                     }
                     else val = v.ValueKind == JsonValueKind.String ? v.GetString() : JsonSerializer.Deserialize(v.GetRawText(), ft);
@@ -185,6 +185,18 @@ namespace UnityEngine
                     return;
                 }
             Debug.LogWarning("Prefab " + root.name + ": no field " + field + " on " + go.name);
+        }
+
+        // 名字从本物体起逐层向上找，列表里的每个元素找到自己的那个；"a/b" 是名为 a 的物体下的路径
+        static GameObject Near(GameObject go, string name)
+        {
+            string[] p = name.Split(new[] { '/' }, 2);
+            for (var t = go.transform; t != null; t = t.parent)
+            {
+                var r = Named(t, p[0]);
+                if (r != null) return p.Length == 1 ? r : r.transform.Find(p[1]).gameObject;
+            }
+            return null;
         }
 
         static GameObject Named(Transform t, string name)
