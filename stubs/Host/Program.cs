@@ -162,18 +162,8 @@ public static class Program
         return top.transform.parent;
     }
 
-    // UIEngine 的栈不公开：根下的页面里 FindPage<T>() 认得的就在栈中，兄弟次序即栈序（显示时移到最后）
-    static List<Page> Stack()
-    {
-        var find = typeof(UIEngine).GetMethod("FindPage");
-        var list = new List<Page>();
-        foreach (Transform t in Root())
-        {
-            var p = t.GetComponent<Page>();
-            if (p != null && find.MakeGenericMethod(p.GetType()).Invoke(Engine, null) == (object)p) list.Add(p);
-        }
-        return list;
-    }
+    // UIEngine 的栈不公开，反射读出；页面按对象名列出（预制名可与类名不同）
+    static List<Page> Stack() => (List<Page>)typeof(UIEngine).GetField("stack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Engine);
 
     static List<Floating> Floatings()
     {
@@ -189,11 +179,20 @@ public static class Program
     static GameObject Resolve(string path)
     {
         if (string.IsNullOrEmpty(path)) throw new Exception("missing path");
-        string[] p = path.Split(new[] { '/' }, 2);
-        Transform first = null;
+        string[] p = path.Split('/');
+        Transform found = null;
         foreach (Transform t in Root())
-            if (t.name == p[0] && (first == null || (!first.gameObject.activeSelf && t.gameObject.activeSelf))) first = t;
-        Transform found = first == null ? null : p.Length == 1 ? first : first.Find(p[1]);
+            if (t.name == p[0] && (found == null || (!found.gameObject.activeSelf && t.gameObject.activeSelf))) found = t;
+        // 逐段往下找；"name#2" 取同名的第二个子物体
+        for (int i = 1; i < p.Length && found != null; i++)
+        {
+            string[] s = p[i].Split('#');
+            int n = s.Length > 1 ? int.Parse(s[1]) : 1;
+            Transform next = null;
+            foreach (Transform c in found)
+                if (c.name == s[0] && --n == 0) { next = c; break; }
+            found = next;
+        }
         if (found == null) throw new Exception("not found: " + path);
         return found.gameObject;
     }
@@ -211,7 +210,8 @@ public static class Program
 
     static void Dump(Transform t, string path)
     {
-        if (!t.gameObject.activeSelf) return;
+        var image = t.GetComponent<Image>();
+        if (!t.gameObject.activeSelf) { if (image != null) Console.WriteLine(path + ": image off"); return; }
         var v = new List<string>();
         if (t.GetComponent<Button>() != null) v.Add("[button]");
         var text = t.GetComponent<Text>();
@@ -220,10 +220,20 @@ public static class Program
         if (input != null) v.Add("input " + Quote(input.text));
         var toggle = t.GetComponent<Toggle>();
         if (toggle != null) v.Add("toggle " + (toggle.isOn ? "on" : "off"));
-        var image = t.GetComponent<Image>();
-        if (image != null && image.sprite != null) v.Add("sprite " + image.sprite.name);
+        if (image != null)
+        {
+            v.Add("image " + (image.enabled ? "on" : "off"));
+            if (image.sprite != null) v.Add("sprite " + image.sprite.name);
+            if (image.fillAmount < 1) v.Add("fill " + image.fillAmount.ToString(CultureInfo.InvariantCulture));
+        }
         if (v.Count > 0) Console.WriteLine(path + ": " + string.Join(" ", v));
-        foreach (Transform c in t) Dump(c, path + "/" + c.name);
+        var seen = new Dictionary<string, int>();
+        foreach (Transform c in t)
+        {
+            int n;
+            seen[c.name] = n = seen.TryGetValue(c.name, out n) ? n + 1 : 1;
+            Dump(c, path + "/" + c.name + (n > 1 ? "#" + n : ""));
+        }
     }
 
     static string Quote(string s) => "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
