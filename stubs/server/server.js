@@ -367,13 +367,15 @@ function envelope(res, code, err, ret, cache) {
 }
 // Plain files on the platform port (downloads, uploads, ad creatives and trackers): PUT/POST stores the body under
 // /files/<name> and echoes it back; GET answers a stored body (404 if none); GET /files/ lists the requests seen.
+// fbpic-<user>.png, unless stored, is the Facebook sign-in stand-in's picture of that user (a 1x1 PNG).
 const stored = {}, fileLog = [];
+const FB_PIC = { type: 'image/png', raw: Buffer.from('iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGMwSDgAAAIUAVF6s6xeAAAAAElFTkSuQmCC', 'base64') };
 function files(req, res, u, raw) {
     const name = decodeURIComponent(u.pathname.slice(7));
     if (!name) { res.writeHead(200, { 'Content-Type': 'application/json' }); return res.end(JSON.stringify(fileLog)); }
     fileLog.push(req.method + ' ' + name + u.search);
     if (req.method === 'PUT' || req.method === 'POST') stored[name] = { type: req.headers['content-type'] || 'application/octet-stream', raw };
-    const f = stored[name];
+    const f = stored[name] || (/^fbpic-/.test(name) && FB_PIC);
     if (!f) { res.writeHead(404); return res.end(); }
     res.writeHead(200, { 'Content-Type': f.type, 'Content-Length': f.raw.length });
     res.end(f.raw);

@@ -89,6 +89,8 @@ public class AccountTests
             run.Click("LoginPage/btnFbLogin");
             Assert.True(run.RunUntil(() => run.UI.FindPage<MainPage>() != null && GameInfo.Stuff.roleData != null));
             Assert.Equal(roleId, GameInfo.Stuff.roleData._id);
+            // the picture chosen at role creation (the servers stand-in's 1x1 PNG) is the main page's head icon
+            Assert.True(run.RunUntil(() => run.Get<Image>("MainPage/headIcon").sprite?.texture.width == 1));
         });
     }
 

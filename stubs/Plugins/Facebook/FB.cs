@@ -1,4 +1,5 @@
-// Stands in for the Facebook SDK (Facebook.Unity): sign-in as the test user named by FB_TEST_USER (default "fbuser1"; "cancel": the user cancels).
+// Stands in for the Facebook SDK (Facebook.Unity): sign-in as the test user named by FB_TEST_USER (default "fbuser1"; "cancel": the user cancels);
+// the user's picture is FB_PICTURE_URL + "fbpic-<user>.png" (default the servers stand-in's files).
 using System;
 using System.Collections.Generic;
 
@@ -47,6 +48,7 @@ namespace Facebook.Unity
         public static bool IsInitialized { get; private set; }
 
         static string User { get { return Environment.GetEnvironmentVariable("FB_TEST_USER") ?? "fbuser1"; } }
+        static string PictureUrl { get { return Environment.GetEnvironmentVariable("FB_PICTURE_URL") ?? "http://127.0.0.1:18080/files/"; } }
 
         public static void Init(InitDelegate onInitComplete = null)
         {
@@ -67,7 +69,7 @@ namespace Facebook.Unity
 
         public static void LogOut() { AccessToken.CurrentAccessToken = null; }
 
-        // Only "me" is known: id, name and picture.data.url (a file on the servers stand-in) of the signed-in user.
+        // Only "me" is known: id, name and picture.data.url (under FB_PICTURE_URL) of the signed-in user.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             Result r = new Result();
@@ -78,7 +80,7 @@ namespace Facebook.Unity
             {
                 r.ResultDictionary["id"] = token.UserId;
                 r.ResultDictionary["name"] = token.UserId;
-                r.ResultDictionary["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", "http://127.0.0.1:18080/files/fbpic-" + token.UserId + ".png" } } } };
+                r.ResultDictionary["picture"] = new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "url", PictureUrl + "fbpic-" + token.UserId + ".png" } } } };
             }
             callback?.Invoke(r);
         }
