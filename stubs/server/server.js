@@ -10,38 +10,30 @@ const QUEUE_PORT = +process.env.QUEUE_PORT || 18082;
 const BATTLE_PORT = +process.env.BATTLE_PORT || 18083;
 const COOKIE_KEY = 'sess';
 
-// ---- numbers shared with the client's static tables ----
+// ---- numbers shared with the client's static tables (read from them) ----
+const table = (n) => require('fs').readFileSync(`${__dirname}/../../src/Resources/StaticData/${n}`, 'utf8');
+const json = (n) => JSON.parse(table(n + '.json'));
 const GOLD = 11001, CHIP = 11002, TICKET = 11003, LOTTERY = 11004;
 const START_ITEMS = { [GOLD]: 1000, [CHIP]: 0, [TICKET]: 0 };
-const BASE = { adTurnNum: 5, adNocoinNum: 3, adNocoin: 100, emojiCostKey: GOLD, emojiCostVal: 10, exchangeDays: 1,
-    exchangeRupee: 10, offlineRewardNum: 5, offlineRewardItemNum: 50, crazyTreasureOpen: 1 };
-const AD_REWARD = { id: GOLD, num: 200 };                 // AdRewardTable["1"].item[0] (ads 109 and 110)
+const BASE = Object.fromEntries(table('BaseTable.txt').split('|').map(kv => kv.split('`')).map(([k, v]) => [k, +v]));
+const AD_REWARD = json('AdRewardTable')[1].item[0];      // ads 109 and 110
 const BIND_REWARD = [{ id: GOLD, num: 1000 }];           // 108
-// BattleTypesTable: sub = entry cost, coin[1] = winner's gold, reward[0] = winner's extra item, players = seats
-const BATTLE_TYPES = {
-    1: { sub: { id: GOLD, num: 100 }, coin: [0, 190], reward: [{ id: CHIP, num: 1 }], players: 2 },
-    2: { sub: { id: GOLD, num: 500 }, coin: [0, 950], reward: [{ id: CHIP, num: 5 }], players: 2 },
-    3: { sub: { id: GOLD, num: 2000 }, coin: [0, 3800], reward: [{ id: CHIP, num: 20 }], players: 2 },
-    4: { sub: { id: GOLD, num: 200 }, coin: [0, 700], reward: [{ id: CHIP, num: 3 }], players: 4 },
-};
-const INVITE_GIFTS = [null, [{ id: CHIP, num: 10 }], [{ id: CHIP, num: 10 }], [{ id: CHIP, num: 20 }], [{ id: CHIP, num: 20 }],
-    [{ id: CHIP, num: 30 }, { id: TICKET, num: 5 }]];   // InviteGiftTable "1".."5"
+// BattleTypesTable: sub = entry cost, coin[1] = winner's gold, reward = winner's extra items; players = seats (4 at table 4)
+const BATTLE_TYPES = json('BattleTypesTable');
+for (const id in BATTLE_TYPES) BATTLE_TYPES[id].players = id === '4' ? 4 : 2;
+const INVITE_GIFTS = json('InviteGiftTable');            // rows "1".."5": item (id 0 = none)
 // WcNumsTable rows: dice granted = min(floor(count/arg)*num, max)
-const WC_NUMS = [{ key: 'login', arg: 1, num: 1, max: 1 }, { key: 'battle', arg: 2, num: 1, max: 3 },
-    { key: 'wcShare', arg: 1, num: 1, max: 1 }, { key: 'wcAd', arg: 1, num: 1, max: 3 }];
-const WC_BOARD = 24;                                     // WcRewardTable "1".."24" (squares of the dice board)
-const wcReward = (sq) => ({ id: sq % 6 === 0 ? CHIP : GOLD, num: sq % 6 === 0 ? 2 : 20 * (1 + (sq % 5)) });
-const wcRound = (r) => ({ id: r % 5 === 0 ? TICKET : CHIP, num: r % 5 === 0 ? 5 : 5 + r });  // WcRoundTable "1".."10"
+const WC_NUMS = Object.values(json('WcNumsTable'));
+const WC_REWARD = json('WcRewardTable'), WC_ROUND = json('WcRoundTable');   // squares of the dice board; rewards of laps
 // Lottery wheel (LotteryTable): subItem = LOTTERY turns, LOTTERY_DAILY turns a day at any level, 8 slots
 const LOTTERY_DAILY = 3;
 const LOTTERY_SLOTS = [{ id: GOLD, num: 50 }, { id: GOLD, num: 100 }, { id: CHIP, num: 1 }, { id: GOLD, num: 200 },
     { id: CHIP, num: 3 }, { id: GOLD, num: 500 }, { id: TICKET, num: 1 }, { id: CHIP, num: 10 }];
-// ExchangeItemsTable: cost = sub[0].num tickets; virtual goods credit an item at once
-const EXCHANGE = { 1: { cost: 100, virtualGoods: 0 }, 2: { cost: 300, virtualGoods: 0 },
-    3: { cost: 50, virtualGoods: 1, give: { id: GOLD, num: 5000 } } };
-// TreasureTable (one row a week, key = Monday yyyymmdd): price item.num tickets, musr bets an issue, max issues
-const TREASURE = { price: 10, musr: 3, max: 10 };
-const SAFE = new Set([0, 8, 13, 21, 26, 34, 39, 47]);   // BattleSafeTable ifsafe=1 at key pos+1 (absolute track cell)
+// ExchangeItemsTable: cost = sub[0].num tickets; virtual goods credit an item at once (the table only names it)
+const EXCHANGE = json('ExchangeItemsTable'), EXCHANGE_GIVE = { 3: { id: GOLD, num: 5000 } };
+// TreasureTable: price item.num tickets, musr bets an issue, max issues a week
+const TREASURE = Object.values(json('TreasureTable'))[0];
+const SAFE = new Set(Object.values(json('BattleSafeTable')).filter(x => x.ifsafe).map(x => x.id - 1));   // absolute track cells
 // robots fill a match after ROBOT_WAIT_MS: longer than the search page's 10 s before Cancel is enabled
 const TURN_MS = 20000, ROBOT_WAIT_MS = +(process.env.ROBOT_WAIT_MS || 12000), ROBOT_ROLL_MS = 1000;
 const ANNOUNCES = [{ _id: '1', cid: 1, sdk: 'all', sid: [1], sort: 1, name: 'Welcome', TType: 1, status: 1, hot: '1', img: '',
@@ -231,8 +223,8 @@ const game = {
     '/shop/exchangeShop/buy': (q, r) => {
         const row = EXCHANGE[q.itemId] || fail('PI_EXCHANGE_NO_ITEM');
         if (!row.virtualGoods && !r.address) fail('PI_EXCHANGE_NO_ADDRESS');
-        take(r, TICKET, row.cost, 'PI_NO_ENOUGH_COUPONS');
-        if (row.give) add(r, row.give.id, row.give.num);
+        take(r, TICKET, row.sub[0].num, 'PI_NO_ENOUGH_COUPONS');
+        if (row.virtualGoods) add(r, EXCHANGE_GIVE[row.id].id, EXCHANGE_GIVE[row.id].num);
         r.exchanges.push({ itemId: +q.itemId, time: Date.now() });
         return r.items[TICKET];
     },
@@ -253,9 +245,9 @@ const game = {
         return inv.inviteFriend.inviteNum;
     },
     '/invite/getGift': (q, r) => {
-        const f = r.inviteFriend, top = Math.min(f.inviteNum, INVITE_GIFTS.length - 1);
+        const f = r.inviteFriend, top = Math.min(f.inviteNum, Object.keys(INVITE_GIFTS).length);
         if (top <= f.getGiftNum) fail('PI_INVITE_ERROR');
-        for (let i = f.getGiftNum + 1; i <= top; i++) INVITE_GIFTS[i].forEach(x => add(r, x.id, x.num));
+        for (let i = f.getGiftNum + 1; i <= top; i++) INVITE_GIFTS[i].item.forEach(x => x.id && add(r, x.id, x.num));
         f.getGiftNum = top;
         return String(top);
     },
@@ -291,14 +283,14 @@ const game = {
         d.wcUse++;
         const random = rnd(1, 6);
         let pos = r.wcArr[0] + random;
-        if (pos > WC_BOARD) {
-            const x = wcRound((r.wcArr[1] % 10) + 1);
-            add(r, x.id, x.num);
+        if (!WC_REWARD[pos]) {   // past the board's last square
+            const x = WC_ROUND[(r.wcArr[1] % Object.keys(WC_ROUND).length) + 1];
+            add(r, x.item, x.num);
             pos = 0;
             r.wcArr = [0, r.wcArr[1] + 1];
         } else {
-            const x = wcReward(pos);
-            add(r, x.id, x.num);
+            const x = WC_REWARD[pos];
+            add(r, x.item, x.num);
             r.wcArr = [pos, r.wcArr[1]];
         }
         return { random };
@@ -324,7 +316,7 @@ const game = {
         if (c.key >= TREASURE.max || c.num >= TREASURE.musr) fail('PI_TREASURE_main_15');   // issue max: the week's draws are over
         const list = treasure.issues[k] = treasure.issues[k] || [];
         if (list.includes(r._id)) fail('PI_TREASURE_main_12');
-        take(r, TICKET, TREASURE.price, 'PI_NO_ENOUGH_COUPONS');
+        take(r, TICKET, TREASURE.item.num, 'PI_NO_ENOUGH_COUPONS');
         list.push(r._id);
         treasure.records.push({ _id: uid('t'), val: 1, uid: r._id, key: c.key, time: c.sign });
         if (list.length >= TREASURE.musr) {   // draw
@@ -338,7 +330,7 @@ const game = {
         ctSettle();
         const rec = treasure.records.find(x => x.uid === r._id && x.time === +q.time && x.key === +q.key && x.val === 3) || fail('PI_REFUND_FAIL');
         rec.val = 4;
-        add(r, TICKET, TREASURE.price);
+        add(r, TICKET, TREASURE.item.num);
         return 0;
     },
     '/treasure/record': (q, r) => {
