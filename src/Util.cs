@@ -28,26 +28,12 @@ public static class Util
         StuffObject<UIEngine>.Stuff.Forward<SinglePromptItemPage>().SetInfo(title, itemId, num);
     }
 
-    // 头像：长度大于 5 的是网络图片地址（编码过），否则是头像图集序号
+    // 头像：交给 UserInfoHeadIcon.setHeadIcon（长度大于 5 的是网络图片地址，否则是头像图集序号）
     public static void setHeadIcon(Image image, string icon)
     {
-        if (icon != null && icon.Length > 5)
-        {
-            NetImgLoaderTask task = new NetImgLoaderTask(decodeUrl(icon), obj =>
-            {
-                if (image != null)
-                {
-                    image.sprite = (Sprite)obj;
-                }
-            });
-            GameMain.Ins.RunTask(task);
-            return;
-        }
-        if (string.IsNullOrEmpty(icon))
-        {
-            icon = "1";
-        }
-        image.sprite = Single<ResLoader>.Instance.loadSprite("HeadIconAtlase", "photo_" + string.Format("{0:D3}", int.Parse(icon)));
+        UserInfoHeadIcon head = image.GetComponent<UserInfoHeadIcon>() ?? image.gameObject.AddComponent<UserInfoHeadIcon>();
+        head.headIcon = image;
+        head.setHeadIcon(icon);
     }
 
     // "#RRGGBB" 或 "RRGGBBAA"，# 可省略
