@@ -41,11 +41,6 @@ public class GameMain : MonoBehaviour
         taskManager.RunTask(task);
     }
 
-    public void RunTask(ThreadTask task)
-    {
-        taskManager.RunTask(task);
-    }
-
     // 启动链接带房间号（...?room=123456）时直接加入好友房间
     public void CheckFriendRoom()
     {

@@ -22,10 +22,6 @@ namespace CustomLitJson
         public bool IsArray { get { return d.IsArray; } }
         public bool IsObject { get { return d.IsObject; } }
         public bool IsString { get { return d.IsString; } }
-        public bool IsInt { get { return d.IsInt; } }
-        public bool IsLong { get { return d.IsLong; } }
-        public bool IsDouble { get { return d.IsDouble; } }
-        public bool IsBoolean { get { return d.IsBoolean; } }
 
         // The plain value of a string, number or boolean; null for objects and arrays.
         internal object Value
@@ -46,10 +42,6 @@ namespace CustomLitJson
 
         public static explicit operator int(JsonData j) { return Convert.ToInt32(j.Value, CultureInfo.InvariantCulture); }
         public static explicit operator long(JsonData j) { return Convert.ToInt64(j.Value, CultureInfo.InvariantCulture); }
-        public static explicit operator float(JsonData j) { return Convert.ToSingle(j.Value, CultureInfo.InvariantCulture); }
-        public static explicit operator double(JsonData j) { return Convert.ToDouble(j.Value, CultureInfo.InvariantCulture); }
-        public static explicit operator bool(JsonData j) { return Convert.ToBoolean(j.Value, CultureInfo.InvariantCulture); }
-        public static explicit operator string(JsonData j) { return j == null ? null : j.ToString(); }
 
         public int TryGet(string key, int defaultValue)
         {

@@ -17,7 +17,6 @@ namespace CustomLitJson
 
         public JsonData ToObject(string json) { return JsonData.Wrap(Parse(json)); }
         public T ToObject<T>(string json) { return (T)Map(typeof(T), Parse(json)); }
-        public object ToObject(Type type, string json) { return Map(type, Parse(json)); }
         public string ToJson(object obj) { return Write(obj); }
 
         // LitJson reads and writes only objects and arrays at the top: a value travels inside a one-element array.

@@ -112,7 +112,6 @@ namespace DG.Tweening
     public static class TweenSettingsExtensions
     {
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
         public static T SetEase<T>(this T t, Ease ease) where T : Tween { return t; } // eases are not modelled: linear
         public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.relative = isRelative; return t; }
         public static T Play<T>(this T t) where T : Tween { t.isPlaying = true; return t; }

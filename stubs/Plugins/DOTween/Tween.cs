@@ -17,7 +17,7 @@ namespace DG.Tweening
         internal object target;
         internal int loops = 1;
         internal LoopType loopType;
-        internal float delay, delayed, elapsed, start; // elapsed: time inside the tween (all loops); start: place in a parent sequence
+        internal float elapsed, start; // elapsed: time inside the tween (all loops); start: place in a parent sequence
         internal float content;                        // time inside one cycle as last rendered
         internal bool relative, isPlaying = true, isNested, isComplete, killed, rendered;
 
@@ -150,18 +150,6 @@ namespace DG.Tweening
 
         public static Sequence Sequence() { return Add(new Sequence()); }
 
-        public static int Kill(object target, bool complete = false)
-        {
-            int n = 0;
-            foreach (Tween t in active.ToArray())
-            {
-                if (t.killed || t.isNested || !Equals(t.target, target)) continue;
-                t.Kill(complete);
-                n++;
-            }
-            return n;
-        }
-
         internal static T Add<T>(T t) where T : Tween
         {
             if (runner == null) // none yet, or destroyed by the engine's shutdown
@@ -189,14 +177,7 @@ namespace DG.Tweening
                 if (t.killed || t.isNested) { active.Remove(t); continue; }
                 if (!t.isPlaying) continue;
                 if (t.TargetGone) { t.Kill(); continue; }
-                float step = dt;
-                if (t.delayed < t.delay)
-                {
-                    t.delayed += dt;
-                    if (t.delayed < t.delay) continue;
-                    step = t.delayed - t.delay;
-                }
-                t.GoTo(t.elapsed + step);
+                t.GoTo(t.elapsed + dt);
                 if (t.isComplete) t.Kill();
             }
         }

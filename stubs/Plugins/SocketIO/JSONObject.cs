@@ -27,8 +27,6 @@ public class JSONObject
         }
     }
 
-    public static JSONObject Create() { return new JSONObject { type = Type.OBJECT }; }
-    public static JSONObject Create(long val) { return new JSONObject { type = Type.NUMBER, n = val }; }
     public static JSONObject StringObject(string val) { return new JSONObject { type = Type.STRING, str = val }; }
 
     public static JSONObject Create(string json)

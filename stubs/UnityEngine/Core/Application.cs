@@ -6,15 +6,11 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+    public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-        LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
-    }
+    public enum RuntimePlatform { OSXEditor = 0, Android = 11 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public class Application
     {
@@ -118,8 +114,6 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        public int value;
-
         public static int NameToLayer(string layerName)
         {
             switch (layerName)

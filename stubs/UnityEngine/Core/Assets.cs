@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         private readonly byte[] m_Bytes;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { m_Bytes = Encoding.UTF8.GetBytes(text); }
         internal TextAsset(byte[] bytes) { m_Bytes = bytes; }
 
         public byte[] bytes { get { return m_Bytes; } }
@@ -91,13 +89,9 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         internal AudioClip() { }
-        public float length { get { return 0f; } }
     }
 
-    public enum AudioType
-    {
-        UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24
-    }
+    public enum AudioType { WAV = 20 }
 
     public class Font : Object { }
 

@@ -19,8 +19,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
     }
@@ -81,17 +79,6 @@ namespace UnityEngine
             return co;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.m_Owner, this)) routine.Stop();
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Engine.s_Coroutines.ToArray())
-                if (ReferenceEquals(c.m_Owner, this) && c.m_Root == routine) c.Stop();
-        }
-
         public void StopCoroutine(string methodName)
         {
             foreach (var c in Engine.s_Coroutines.ToArray())
@@ -102,11 +89,6 @@ namespace UnityEngine
         {
             foreach (var c in Engine.s_Coroutines.ToArray())
                 if (ReferenceEquals(c.m_Owner, this)) c.Stop();
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Engine.s_Invokes.Add(new Engine.InvokeEntry { owner = this, name = methodName, time = Time.time + time });
         }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
@@ -122,16 +104,6 @@ namespace UnityEngine
         public void CancelInvoke(string methodName)
         {
             Engine.s_Invokes.RemoveAll(e => ReferenceEquals(e.owner, this) && e.name == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.s_Invokes.Exists(e => ReferenceEquals(e.owner, this));
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.s_Invokes.Exists(e => ReferenceEquals(e.owner, this) && e.name == methodName);
         }
     }
 }

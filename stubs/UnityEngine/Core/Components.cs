@@ -8,17 +8,12 @@ namespace UnityEngine
         private bool m_Playing;
         public AudioClip clip;
         public float volume = 1f;
-        public float pitch = 1f;
         public bool loop;
-        public bool mute;
-        public bool playOnAwake = true;
 
         public bool isPlaying { get { return m_Playing; } }
         public void Play() { m_Playing = clip != null; }
         public void Stop() { m_Playing = false; }
-        public void Pause() { m_Playing = false; }
         public void PlayOneShot(AudioClip clip) { }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 
     // 旧版动画：只记播放状态和片段名

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine scheduler and yield instructions (WaitForSeconds, WaitUntil, AsyncOperation...).
+// Stand-in for Unity's coroutine scheduler and yield instructions (WaitForSeconds, AsyncOperation...).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -24,30 +24,12 @@ namespace UnityEngine
         public virtual void Reset() { }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitUntil(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return !m_Predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> m_Predicate;
-        public WaitWhile(Func<bool> predicate) { m_Predicate = predicate; }
-        public override bool keepWaiting { get { return m_Predicate(); } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         volatile bool m_Done;
         Action<AsyncOperation> m_Completed;
-        internal float m_Progress;
 
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : m_Progress; } }
-        public bool allowSceneActivation = true;
-        public int priority;
 
         // 完成后再加的处理函数立即调用（与 Unity 相同）
         public event Action<AsyncOperation> completed
@@ -74,7 +56,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Root;
         internal readonly string m_MethodName;
         readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         readonly List<Coroutine> m_Waiters = new List<Coroutine>();
@@ -87,7 +68,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator root, string methodName)
         {
             m_Owner = owner;
-            m_Root = root;
             m_MethodName = methodName;
             m_Stack.Push(root);
         }

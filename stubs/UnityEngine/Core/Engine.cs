@@ -311,7 +311,7 @@ namespace UnityEngine
         }
 
         // ---- instantiate ----
-        internal static Object Instantiate(Object original, Transform parent, bool hasPos, Vector3 pos, Quaternion rot)
+        internal static Object Instantiate(Object original, Transform parent)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -322,7 +322,6 @@ namespace UnityEngine
                 if (kv.Key is Component sc) CopyFields(sc, (Component)kv.Value, map);
             root.name = src.name + "(Clone)";
             if (parent != null) { root.transform.m_Parent = parent; parent.m_Children.Add(root.transform); }
-            if (hasPos) { root.transform.position = pos; root.transform.rotation = rot; }
             Activate(root);
             return original is GameObject ? root : map[original];
         }

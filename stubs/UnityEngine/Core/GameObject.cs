@@ -13,8 +13,6 @@ namespace UnityEngine
         [NonSerialized] private readonly Transform m_Transform;
         public int layer;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name)
         {
             this.name = name;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object: names, fake-null, Instantiate, Destroy, DontDestroyOnLoad, FindObjectOfType.
+// Stand-in for UnityEngine.Object: names, fake-null, Instantiate, Destroy, DontDestroyOnLoad.
 using System;
 using System.Threading;
 
@@ -17,8 +17,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public int GetInstanceID() { return m_Id; }
-
         static bool IsNull(Object o) { return ReferenceEquals(o, null) || o.destroyed; }
 
         public static bool operator ==(Object a, Object b)
@@ -29,8 +27,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-
-        public static implicit operator bool(Object o) { return !IsNull(o); }
 
         public override bool Equals(object other)
         {
@@ -60,26 +56,7 @@ namespace UnityEngine
             if (go != null) go.transform.root.gameObject.m_DontDestroy = true;
         }
 
-        public static Object Instantiate(Object original) { return Engine.Instantiate(original, null, false, default, default); }
-        public static Object Instantiate(Object original, Transform parent) { return Engine.Instantiate(original, parent, false, default, default); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null, false, default, default); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Instantiate(original, parent, false, default, default); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Engine.Instantiate(original, parent, false, default, default); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Engine.Instantiate(original, null, true, position, rotation); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Engine.Instantiate(original, parent, true, position, rotation); }
-
-        public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (var go in Engine.s_All.ToArray())
-            {
-                if (!go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) return go;
-                foreach (var c in go.m_Components)
-                    if (type.IsInstanceOfType(c)) return c;
-            }
-            return null;
-        }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Engine.Instantiate(original, null); }
+        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Engine.Instantiate(original, parent); }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-        public Vector3 localEulerAngles { get { return m_LocalEuler; } set { m_LocalEuler = value; } }
 
         public Vector3 position
         {
@@ -30,7 +29,6 @@ namespace UnityEngine
         }
 
         public Quaternion localRotation { get { return Quaternion.Euler(m_LocalEuler); } set { m_LocalEuler = value.eulerAngles; } }
-        public Quaternion rotation { get { return Quaternion.Euler(eulerAngles); } set { eulerAngles = value.eulerAngles; } }
 
         public Transform parent
         {
@@ -65,8 +63,6 @@ namespace UnityEngine
 
         public int childCount { get { return m_Children.Count; } }
 
-        public Transform GetChild(int index) { return m_Children[index]; }
-
         public Transform Find(string n)
         {
             var t = this;
@@ -78,8 +74,6 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() { return m_Parent == null ? 0 : m_Parent.m_Children.IndexOf(this); }
-
         public void SetSiblingIndex(int index)
         {
             if (m_Parent == null) return;
@@ -89,7 +83,6 @@ namespace UnityEngine
         }
 
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
     }
@@ -98,25 +91,7 @@ namespace UnityEngine
     public sealed class RectTransform : Transform
     {
         private Vector2 m_SizeDelta = new Vector2(100, 100);
-        private Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
-        private Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);
-        private Vector2 m_Pivot = new Vector2(0.5f, 0.5f);
 
         public Vector2 sizeDelta { get { return m_SizeDelta; } set { m_SizeDelta = value; } }
-        public Vector2 anchorMin { get { return m_AnchorMin; } set { m_AnchorMin = value; } }
-        public Vector2 anchorMax { get { return m_AnchorMax; } set { m_AnchorMax = value; } }
-        public Vector2 pivot { get { return m_Pivot; } set { m_Pivot = value; } }
-
-        // 锚点居中的朴素做法：anchoredPosition 即 localPosition 的 x、y
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
-
-        public Rect rect
-        {
-            get { return new Rect(-m_Pivot.x * m_SizeDelta.x, -m_Pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); }
-        }
     }
 }

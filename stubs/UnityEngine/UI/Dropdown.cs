@@ -11,13 +11,11 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] private string m_Text;
-            [SerializeField] private Sprite m_Image;
 
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
 
             public string text { get { return m_Text; } set { m_Text = value; } }
-            public Sprite image { get { return m_Image; } set { m_Image = value; } }
         }
 
         [Serializable]

@@ -46,23 +46,7 @@ namespace UnityEngine.UI
             set { m_Text = value ?? ""; }
         }
 
-        public int fontSize
-        {
-            get { return m_FontSize; }
-            set { m_FontSize = value; }
-        }
-
         // 粗略排版：每字宽半个字号，行高一个字号，超出 RectTransform 宽度则折行
-        public virtual float preferredWidth
-        {
-            get
-            {
-                int longest = 0;
-                foreach (var line in m_Text.Split('\n')) longest = Math.Max(longest, line.Length);
-                return longest * m_FontSize * 0.5f;
-            }
-        }
-
         public virtual float preferredHeight
         {
             get
