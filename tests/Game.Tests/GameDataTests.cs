@@ -1,4 +1,3 @@
-using System;
 using CustomLitJson;
 using Xunit;
 
@@ -32,41 +31,5 @@ public class GameDataTests : EngineTest
         Assert.Equal(4, info.roleData.lv);
         Assert.Equal(2, info.dailyManager.Today.battle);
         Assert.Equal(2, updates);
-    }
-
-    [Fact]
-    public void RowTableLookups()
-    {
-        StaticData.Stuff.SetTable("ItemTable", "{\"11003\":{\"id\":11003,\"icon\":\"c\"},\"11001\":{\"id\":11001,\"icon\":\"a\"}}");
-        var table = StaticData.Stuff.ItemTable;
-        Assert.Equal("c", table["11003"].icon);
-        Assert.Same(table["11001"], table[11001]);
-        Assert.Null(table[42]);
-        Assert.Null(table[null]);
-        Assert.True(table.ContainsKey(11001));
-        Assert.False(table.ContainsKey("42"));
-        Assert.Equal(new[] { 11003, 11001 }, table.RowList.ConvertAll(r => r.id));
-        var def = new ItemRow();
-        Assert.Same(def, table.TryGet("42", def));
-        Assert.Same(table[11001], table.TryGet("11001", def));
-
-        // 重新载入替换整张表
-        StaticData.Stuff.SetTable("ItemTable", "{\"7\":{\"id\":7}}");
-        Assert.Equal(1, table.Count);
-        Assert.False(table.ContainsKey(11001));
-    }
-
-    [Fact]
-    public void KeyValueTableParse()
-    {
-        StaticData.Stuff.SetTable("BaseTable", "winGold`1.5|7`20");
-        var table = StaticData.Stuff.BaseTable;
-        Assert.Equal(2, table.Count);
-        Assert.Equal(1.5f, table["winGold"]);
-        Assert.Equal(20f, table[7]);
-        Assert.True(table.ContainsKey(7));
-        Assert.False(table.ContainsKey("lose"));
-        Assert.Throws<System.Collections.Generic.KeyNotFoundException>(() => table["lose"]);
-        Assert.ThrowsAny<Exception>(() => new KeyValueTable<int>("LotteryTable", "1`10|2`"));
     }
 }

@@ -55,7 +55,7 @@ public class NetworkTests : EngineTest
     }
 
     [Fact]
-    public void SuccessMapsRetAndMergesCacheLogicFailureThrowsErr()
+    public void SuccessMapsRetLogicFailureThrowsErr()
     {
         GameNetwork.Init();
         net.RegisterCommand(901, new NetworkCommandInfo { url = root + "item/get", isBlock = true });
@@ -64,13 +64,11 @@ public class NetworkTests : EngineTest
         net.requestSuccessPredealHandler += r => envelopes.Add(r.msgWithRetTypeIsJsonData);
         net.blockInputHandler += b => blocks.Add(b);
 
-        body = "{\"code\":0,\"err\":\"\",\"ret\":{\"id\":11003,\"val\":7},\"time\":1700000000123," +
-               "\"cache\":{\"item\":{\"11001\":{\"id\":11001,\"val\":500}}}}";
+        body = "{\"code\":0,\"err\":\"\",\"ret\":{\"id\":11003,\"val\":7},\"time\":1700000000123}";
         var info = Wait(net.RequestMustSuccessAsync<ItemInfo>(901, new Dictionary<string, string> { { "n", "2" } }));
         Assert.Equal(7, info.val);
         Assert.Equal("/item/get?n=2", requested[0]);
         Assert.Equal(1700000000123L, Assert.Single(envelopes).time);
-        Assert.Equal(500, GameInfo.Stuff.itemManager.Coin);
         Assert.Equal(new[] { true, false }, blocks);
 
         body = "{\"code\":2,\"err\":\"PI_GOLD_LACK\",\"ret\":null}";

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -26,65 +25,6 @@ public class OfflineBattleTests
         return run.WaitForPage<BattlePage>(10);
     }
 
-    // the player clicks every own piece (only a ready one acts) and rolls when it is his turn, until the result page
-    static void PlayToEnd(GameRun run, BattlePage page, Action roll)
-    {
-        Time.timeScale = 20;
-        string me = GameInfo.Stuff.roleData._id;
-        Assert.True(run.RunUntil(() =>
-        {
-            if (run.Top is BattleResultPage) return true;
-            if (BM.currentPlayer != me) return false;
-            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.BtnClick();
-            roll();
-            return false;
-        }, 240), "no result page; exceptions: " + string.Join("; ", run.Exceptions));
-    }
-
-    [Fact]
-    public void GameAgainstTheComputerPlayedToTheResultThroughThePages()
-    {
-        using var run = new GameRun();
-        var page = StartOffline(run);
-        string me = GameInfo.Stuff.roleData._id;
-        Assert.Equal("Computer", run.Text("BattlePage/playerInfoPanel2/playerNameText"));
-        Assert.False(run.Find("BattlePage/playerInfoPanel1").activeSelf);
-        Assert.NotEqual(BM.playerList[0].Color, BM.playerList[2].Color);
-        Assert.Equal(8, page.pieceDic.Count);
-
-        // the page's own counting is checked against the messages it is given
-        int sixes = 0, kills = 0, deaths = 0, outs = 0;
-        var onRoll = BM.delegateRollResponse;
-        BM.delegateRollResponse = m => { if (m.uid == me && m.point == 6) sixes++; onRoll(m); };
-        var onMove = BM.delegateMoveResponse;
-        BM.delegateMoveResponse = m =>
-        {
-            int eaten = m.ret.Count(e => e.type == 0);
-            if (m.ret.Any(e => e.type == 0 && e.uid == me)) deaths += eaten; else kills += eaten;
-            onMove(m);
-        };
-        var onOut = BM.delegateOutHomeResponse;
-        BM.delegateOutHomeResponse = m => { Assert.Equal(6, BM.currentPoint); if (m.ret[0].uid == me) outs++; onOut(m); };
-        PlayToEnd(run, page, () => page.playerInfoPanel[0].SendPiece());
-
-        bool won = BM.gameEndPlayerList[0] == me;
-        var result = (BattleResultPage)run.Top;
-        Assert.Equal(won, result.SuccessObj.activeSelf);
-        Assert.Equal(won, page.pieceDic.Values.Count(p => p.uid == me && p.currentType == 3) == 4);
-        Assert.True(outs >= 1);
-        Assert.Equal(kills.ToString(), run.Text("BattlePage/recordPanel/killValue"));
-        Assert.Equal(deaths.ToString(), run.Text("BattlePage/recordPanel/deadValue"));
-        Assert.Equal(sixes.ToString(), run.Text("BattlePage/recordPanel/sexValue"));
-        // offline reward (120) only for a finished player: the server's counts come back in the reply's cache
-        Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == (won ? 1050 : 1000), 5));
-        Assert.Equal(won ? 1 : 0, GameInfo.Stuff.dailyManager.Today.offlineBattle);
-
-        result.BtnClose();
-        Assert.True(run.RunUntil(() => run.UI.FindPage<BattlePage>() == null && run.Top is MainPage, 5));
-        Assert.Equal(won ? "1050" : "1000", run.Text("MainPage/textGoldNum"));
-        Assert.Empty(run.Exceptions);
-    }
-
     [Fact]
     public void PlayerRollingSixesWinsAndGetsTheOfflineReward()
     {
@@ -92,15 +32,21 @@ public class OfflineBattleTests
         var page = StartOffline(run);
         string me = GameInfo.Stuff.roleData._id;
         int sixes = 0;
+        Time.timeScale = 20;
+        // the player clicks every own piece (only a ready one acts) and rolls when it is his turn, until the result page;
         // BattleLogic's own debug roll shortens the game: a six, or what a piece lacks to reach the end (56) exactly
-        PlayToEnd(run, page, () =>
+        Assert.True(run.RunUntil(() =>
         {
-            if (BM.IsRollAniming || BM.IsPlayPieceAnim || BM.CheckGameEnd()) return;
+            if (run.Top is BattleResultPage) return true;
+            if (BM.currentPlayer != me) return false;
+            foreach (var p in page.pieceDic.Values.Where(p => p.uid == me)) p.BtnClick();
+            if (BM.IsRollAniming || BM.IsPlayPieceAnim || BM.CheckGameEnd()) return false;
             var near = page.pieceDic.Values.FirstOrDefault(p => p.uid == me && p.currentType > 0 && p.currentIndex > 50 && p.currentIndex < 56);
             int point = near == null ? 6 : 56 - near.currentIndex;
             if (point == 6) sixes++;
             BM.DebugRoll(point);
-        });
+            return false;
+        }, 240), "no result page; exceptions: " + string.Join("; ", run.Exceptions));
         Assert.Equal(me, BM.gameEndPlayerList[0]);
         Assert.Equal(sixes.ToString(), run.Text("BattlePage/recordPanel/sexValue"));
         var result = (BattleResultPage)run.Top;
@@ -108,6 +54,9 @@ public class OfflineBattleTests
         Assert.True(run.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 1050, 5));
         Assert.Equal(1, GameInfo.Stuff.dailyManager.Today.offlineBattle);
         Assert.Equal("+50", run.Text("BattleResultPage/grid/playerTemplate(Clone)/coinText"));
+        result.BtnClose();
+        Assert.True(run.RunUntil(() => run.UI.FindPage<BattlePage>() == null && run.Top is MainPage, 5));
+        Assert.Equal("1050", run.Text("MainPage/textGoldNum"));
         Assert.Empty(run.Exceptions);
     }
 

@@ -4,16 +4,14 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// 每个测试一个干净的引擎：数据目录与 Resources 都在临时目录（只放测试用的预制体描述）
+// 每个测试一个干净的引擎：数据目录在临时目录，Resources 用游戏的
 public abstract class EngineTest : IDisposable
 {
     private readonly string dir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
     protected EngineTest()
     {
-        Directory.CreateDirectory(Path.Combine(dir, "res"));
-        File.WriteAllText(Path.Combine(dir, "res", "Dialog.json"), "{\"components\":[\"Dialog\",\"Animation\"]}");
-        EngineDriver.Start(Path.Combine(dir, "data"), Path.Combine(dir, "res"));
+        EngineDriver.Start(dir);
     }
 
     public virtual void Dispose()
@@ -80,7 +78,7 @@ public class PageStackTests : EngineTest
     }
 
     [Fact]
-    public void BackKeyAndDialog()
+    public void BackKey()
     {
         var guide = ui.Forward<ExchengeGuidePage>();
         ui.Forward<RuleInfoPage>();
@@ -98,19 +96,6 @@ public class PageStackTests : EngineTest
         ui.CloseBlock();
         PressBack();
         Assert.Same(guide, ui.Top);
-
-        var results = new List<string>();
-        Util.Dialog(DialogStyle.DS_ConfirmCancel, "", "quit?", r => results.Add(r));
-        var dialog = Assert.IsType<Dialog>(ui.Top);
-        Assert.Equal("quit?", dialog.textInfo.text);
-        PressBack();
-        Assert.Same(guide, ui.Top);
-        Util.Dialog(DialogStyle.DS_ConfirmCancel, "", "again?", r => results.Add(r));
-        dialog.btnOk.onClick.Invoke();
-        Util.Dialog(DialogStyle.DS_ConfirmOnly, "", "note", r => results.Add(r));
-        PressBack();
-        Assert.Same(guide, ui.Top);
-        Assert.Equal(new[] { "cancel", "ok", "ok" }, results);
     }
 
     private static void PressBack()

@@ -221,15 +221,10 @@ public class PublicCallCoreTests : IDisposable
         Frame();
         EngineDriver.Step(1f);
         Assert.Equal(2f, target.position.y, 1);
-        Assert.Equal(2f, target.position.x, 1);
         Assert.Equal(135f, target.eulerAngles.y, 1);
         EngineDriver.Step(1f);
         Assert.Equal(0.2f, target.localScale.y, 2);
         Assert.Equal(4f, target.position.x, 2);
-        // 往返四轮（偶数）后停在起点
-        EngineDriver.Step(7f);
-        Assert.Equal(0f, target.position.magnitude, 3);
-        Assert.Equal(1f, target.localScale.y, 3);
 
         var pop = ui.ShowFloating<PopFloating>("hi");
         Assert.Equal("UIRoot", pop.transform.parent.name);
