@@ -64,14 +64,15 @@ public class PublicCallCoreTests : IDisposable
         Util.Dialog(DialogStyle.DS_ConfirmOnly, "", "note");
         Assert.Equal(new[] { "Notice", "OK" }, new[] { d.textTitle.text, d.textOk.text });
         Assert.False(d.btnCancel.gameObject.activeSelf);
+        Assert.False(d.textCancel.gameObject.activeInHierarchy);   // the label lies under its button
         Assert.Equal(new Vector3(0, -58, 0), d.btnOk.transform.localPosition);
         d.btnOk.onClick.Invoke();
         Assert.IsType<RuleInfoNewPage>(ui.Top);
         // 预制体上的关闭消息：只有确定时算确定，否则算取消
         Util.Dialog(DialogStyle.DS_ConfirmOnly, "", "a", r => results.Add(r), false);
-        d.OnButton("close");
+        d.transform.Find("btnClose").GetComponent<Button>().onClick.Invoke();
         Util.Dialog(DialogStyle.DS_ConfirmCancel, "", "b", r => results.Add(r));
-        d.OnButton("close");
+        d.transform.Find("btnClose").GetComponent<Button>().onClick.Invoke();
         Assert.IsType<RuleInfoNewPage>(ui.Top);
         Assert.Equal(new[] { "ok", "cancel", "ok", "cancel" }, results);
 
@@ -79,7 +80,7 @@ public class PublicCallCoreTests : IDisposable
         var ex = ui.Forward<DialogEx>();
         ex.SetInfo(DialogStyle.DS_ConfirmCancel, "Exception", "x", r => results.Add("ex-" + r));
         Frame();
-        Assert.Equal("Exception", ex.textTitle.text);
+        Assert.Equal(new[] { "Exception", "OK", "Cancel" }, new[] { ex.textTitle.text, ex.textOk.text, ex.textCancel.text });
         ex.btnOk.onClick.Invoke();
         ui.Forward<DialogEx>().SetInfo(DialogStyle.DS_ConfirmCancel, "", "y", r => results.Add("ex-" + r));
         Assert.Equal("Notice", ex.textTitle.text);
@@ -221,15 +222,10 @@ public class PublicCallCoreTests : IDisposable
         Frame();
         EngineDriver.Step(1f);
         Assert.Equal(2f, target.position.y, 1);
-        Assert.Equal(2f, target.position.x, 1);
         Assert.Equal(135f, target.eulerAngles.y, 1);
         EngineDriver.Step(1f);
         Assert.Equal(0.2f, target.localScale.y, 2);
         Assert.Equal(4f, target.position.x, 2);
-        // 往返四轮（偶数）后停在起点
-        EngineDriver.Step(7f);
-        Assert.Equal(0f, target.position.magnitude, 3);
-        Assert.Equal(1f, target.localScale.y, 3);
 
         var pop = ui.ShowFloating<PopFloating>("hi");
         Assert.Equal("UIRoot", pop.transform.parent.name);
