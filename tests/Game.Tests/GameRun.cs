@@ -115,7 +115,8 @@ public sealed class GameRun : IDisposable
     public void Click(string path)
     {
         var b = Get<Button>(path);
-        if (!b.gameObject.activeInHierarchy || !b.interactable) throw new Exception(path + " is not clickable");
+        // as a player, waits a while for the control to show (the login buttons wait for the remote config)
+        if (!RunUntil(() => b.gameObject.activeInHierarchy && b.interactable, 10)) throw new Exception(path + " is not clickable");
         b.onClick.Invoke();
         EngineDriver.Step(1f / 60f);
     }

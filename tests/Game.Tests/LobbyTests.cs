@@ -276,7 +276,7 @@ public class LobbyTests
         run.Click("MainPage/btnSetting");
         run.WaitForPage<SettingPage>();
         Assert.Equal("UID:" + GameInfo.Stuff.roleData._id, run.Text("SettingPage/textUID"));
-        Assert.Equal("v1.1.local", run.Text("SettingPage/textVersion"));
+        Assert.Equal("v1.1.1", run.Text("SettingPage/textVersion"));   // the remote config's static data version
         run.Get<Toggle>("SettingPage/toggleSE").isOn = true;      // on = sound off
         run.Get<Toggle>("SettingPage/toggleMusic").isOn = true;
         run.Get<Toggle>("SettingPage/toggleMusic").isOn = false;
