@@ -34,9 +34,6 @@ namespace UnityEngine
                 foreach (var c in gameObject.GetComponents<MonoBehaviour>()) c.GetType().GetMethod(clip.m_Event)?.Invoke(c, null);
         }
 
-        public bool isPlaying { get { return m_Playing != null; } }
-        public bool IsPlaying(string name) { return m_Playing == name; }
-
         public bool Play()
         {
             m_Time = 0;
@@ -50,17 +47,15 @@ namespace UnityEngine
             return true;
         }
 
-        public void Stop() { m_Playing = null; }
         public void Stop(string name) { if (m_Playing == name) m_Playing = null; }
     }
 
     public class SpriteRenderer : Component
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, MiddleCenter }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }

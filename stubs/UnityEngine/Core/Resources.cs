@@ -24,8 +24,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             var type = systemTypeInstance;
@@ -63,9 +61,6 @@ namespace UnityEngine
             s_Cache[key] = asset;
             return asset;
         }
-
-        public static ResourceRequest LoadAsync(string path) { return LoadAsync(path, typeof(Object)); }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object { return LoadAsync(path, typeof(T)); }
 
         public static ResourceRequest LoadAsync(string path, Type type)
         {

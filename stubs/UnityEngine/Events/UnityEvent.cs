@@ -49,11 +49,6 @@ namespace UnityEngine.Events
             m_Calls.Add(call);
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            m_Calls.RemoveAll(d => d.Equals(call));
-        }
-
         // 调用期间增删监听不影响本次调用
         protected Delegate[] Snapshot()
         {
@@ -65,7 +60,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -78,7 +72,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0)
         {

@@ -45,18 +45,6 @@ namespace UnityEngine.UI
         [SerializeField] protected float m_Value;
         private SliderEvent m_OnValueChanged = new SliderEvent();
 
-        public float minValue
-        {
-            get { return m_MinValue; }
-            set { m_MinValue = value; Set(m_Value); }
-        }
-
-        public float maxValue
-        {
-            get { return m_MaxValue; }
-            set { m_MaxValue = value; Set(m_Value); }
-        }
-
         public virtual float value
         {
             get { return m_Value; }
