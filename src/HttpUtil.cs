@@ -77,7 +77,7 @@ public static class HttpUtil
             {
                 continue;
             }
-            var kvArray = kvstr.Split('=');
+            var kvArray = kvstr.Split(new[] { '=' }, 2);
             var key = kvArray[0];
             var value = "";
             if (kvArray.Length > 1)

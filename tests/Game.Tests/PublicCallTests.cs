@@ -71,9 +71,9 @@ public class PublicCallTests : EngineTest
         Assert.Equal(new[] { 6, 4 }, new[] { tex.width, tex.height });
         Assert.Equal("http error", Fails(HttpUtil.RequestTextureAsync(Files + "none.png")).Message);
 
-        // 已有查询值先解码再编码，新参数覆盖同名旧参数并保留其位置
-        string url = HttpUtil.MakeGetUrl(Files + "conf.json?v=1&n=a%20b", new Dictionary<string, string> { { "q", "x&y=z" }, { "v", "2" } });
-        Assert.Equal(Files + "conf.json?v=2&n=a+b&q=x%26y%3dz", url);
+        // 已有查询值先解码再编码（值里的 = 保留），新参数覆盖同名旧参数并保留其位置
+        string url = HttpUtil.MakeGetUrl(Files + "conf.json?v=1&n=a%20b&sig=YWJjZA==", new Dictionary<string, string> { { "q", "x&y=z" }, { "v", "2" } });
+        Assert.Equal(Files + "conf.json?v=2&n=a+b&sig=YWJjZA%3d%3d&q=x%26y%3dz", url);
         var json = Wait(HttpUtil.RequestJson(url));
         Assert.Equal(2, (int)json["a"][1]);
 
