@@ -105,6 +105,13 @@ public class PublicCallTests : EngineTest
         Assert.NotEmpty(progress);
         Assert.Equal(progress.OrderBy(p => p), progress);
         Assert.All(progress, p => Assert.InRange(p, 0f, 1f));
+        // file:// 地址（LocalAssetPath 下）从磁盘读，没有的文件答错误
+        UnityWebRequest local = null, none = null;
+        w.Get(w.LocalAssetPath() + "/dl/blob.bin", r => local = r);
+        w.Get(w.LocalAssetPath() + "/dl/none.bin", r => none = r);
+        Assert.True(EngineDriver.RunUntil(() => local != null && none != null, 10));
+        Assert.Equal(blob, local.downloadHandler.data);
+        Assert.True(none.isHttpError);
 
         Put("head.png", Png(6, 4), "image/png");
         Put("clip.wav", new byte[64], "audio/wav");

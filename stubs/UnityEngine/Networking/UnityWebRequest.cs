@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Networking.UnityWebRequest, sending the request through System.Net.Http.HttpClient.
+// Stand-in for Unity's UnityEngine.Networking.UnityWebRequest, sending the request through System.Net.Http.HttpClient
+// (file:// URLs are read from disk).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -94,6 +95,15 @@ namespace UnityEngine.Networking
         {
             try
             {
+                // Unity 也读 file:// 地址：从磁盘读，没有的文件同 HTTP 一样答 404
+                if (url.StartsWith("file://"))
+                {
+                    string path = url.Substring(7);
+                    responseCode = File.Exists(path) ? 200 : 404;
+                    if (responseCode == 404) error = "HTTP/1.1 404 Not Found";
+                    if (downloadHandler != null) downloadHandler.ReceiveData(responseCode == 200 ? File.ReadAllBytes(path) : new byte[0]);
+                }
+                else
                 using (var req = new HttpRequestMessage(new HttpMethod(method), url))
                 {
                     if (uploadHandler != null)
