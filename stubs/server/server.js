@@ -449,7 +449,6 @@ function startMatch(type, members, roomCode) {
     const seats = roomCode ? members.length : bt.players;
     const list = members.map(m => ({ uid: m.info.uid, name: m.info.name, icon: m.info.icon, coin: m.info.coin, union: m.info.union, robot: false }));
     while (list.length < seats) { const id = robotUid(ids); ids.push(id); list.push({ uid: id, name: '', icon: '', coin: 0, union: 0, robot: true }); }
-    if (!roomCode) for (const m of members) { const r = roles[m.info.uid]; r.items[bt.sub.id] = Math.max(0, (r.items[bt.sub.id] || 0) - bt.sub.num); }
     const b = createBattle(type, roomCode, list);
     const msg = { id: b.id, type: String(roomCode ? 0 : type), url: HOST, port: BATTLE_PORT,
         player: list.map(p => ({ uid: p.uid, name: p.name, icon: p.icon, coin: p.coin, union: p.union })) };
@@ -625,7 +624,8 @@ function escape(b, p) {
 function checkOver(b) {
     const left = active(b);
     if (b.over || (left.length > 1 && left.some(p => !p.robot))) return;
-    left.forEach(p => { p.out = true; b.order.push(p.uid); });
+    // robots never finish (they only pass): the client ranks them ahead of those who escaped by a plane_end of theirs
+    left.forEach(p => { p.out = true; b.order.push(p.uid); if (p.robot) emitAll(b, 'plane_end', { uid: p.uid }); });
     b.players.filter(p => p.escaped).forEach(p => b.order.push(p.uid));
     b.over = true;
     clearTimeout(b.timer);
@@ -715,7 +715,8 @@ battleIo.on('connection', (sock) => {
     });
 });
 
-// 119: 0 while the battle goes on; once it is over, 1 (win) or 2 (loss) and the role's record and rewards are settled once
+// 119: 0 while the battle goes on; once it is over, 1 (win) or 2 (loss) and the role's record, entry cost and rewards are
+// settled once (until then the client shows the gold less the entry cost)
 function battleResult(id, r) {
     const b = battles[id];
     if (!b) return 3;
@@ -725,12 +726,13 @@ function battleResult(id, r) {
         b.paid.add(r._id);
         const p = b.players.find(x => x.uid === r._id);
         if (p) {
+            const bt = !b.room && BATTLE_TYPES[b.type];
+            if (bt) r.items[bt.sub.id] = Math.max(0, (r.items[bt.sub.id] || 0) - bt.sub.num);
             r.totalMatch++; r.killNumber += p.kills; r.killed += p.deaths;
             today(r).battle++;
             if (win) {
                 r.totalWin++;
                 for (const k of rankKeys()) { wins[k] = wins[k] || {}; wins[k][r._id] = (wins[k][r._id] || 0) + 1; }
-                const bt = !b.room && BATTLE_TYPES[b.type];
                 if (bt) { add(r, GOLD, bt.coin[1]); bt.reward.forEach(x => add(r, x.id, x.num)); }
             }
         }

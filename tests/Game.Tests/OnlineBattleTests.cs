@@ -16,12 +16,11 @@ public class OnlineBattleTests
         run.WaitForPage<MainPage>();
     }
 
-    // ready page: mode 2 (500 gold), red; 121, the search page, the queue's robot, the battle server's board
-    internal static BattlePage Match(GameRun run)
+    // ready page: the mode of that entry cost (500 gold: mode 2), red; 121, the search page, the queue's robots, the battle server's board
+    internal static BattlePage Match(GameRun run, string cost = "500")
     {
         var ready = run.WaitForPage<BattleReadyPage>();
-        ready.BtnRightModel();
-        Assert.True(run.RunUntil(() => run.Text("BattleReadyPage/consumeText") == "500", 5));
+        Assert.True(run.RunUntil(() => { if (run.Text("BattleReadyPage/consumeText") == cost) return true; ready.BtnRightModel(); return false; }, 5));
         ready.redToggle.isOn = true;
         ready.yelllowToggle.isOn = false;
         ready.ChangeToogle(true);

@@ -28,23 +28,29 @@ public class ReconnectTests
         Assert.Empty(run.Exceptions);
     }
 
-    // J24: the game is closed during a matched battle; the next start opens BattleReconnectPage and rejoins the same battle
+    // J24: the game is closed during a matched four-seat battle; the next start opens BattleReconnectPage and rejoins the same
+    // battle, its gold less the entry cost once (119 charges it); escaping then brings the result page
     [Fact]
     public void UnfinishedMatchedBattleComesBackOnTheNextStart()
     {
         using var run = new GameRun();
         OnlineBattleTests.NewRole(run);
         run.Click("MainPage/btnPlayOnLine");
-        OnlineBattleTests.Match(run);
+        OnlineBattleTests.Match(run, "200");
         string battle = BM.BattleID, robot = BM.playerList[2].uid;
         run.Shutdown();
 
         using var next = new GameRun(run.DataPath);
         next.WaitForPage<BattleReconnectPage>(60);
-        next.WaitForPage<BattlePage>(15);
+        var page = next.WaitForPage<BattlePage>(15);
         Assert.Equal(battle, BM.BattleID);
         Assert.True(next.RunUntil(() => BM.reconnectMsg != null && BM.playerList[2] != null, 10));
         Assert.Equal(robot, BM.playerList[2].uid);
+        Assert.Equal("800", next.Text("BattlePage/playerInfoPanel0/coinText"));
+        page.BtnClose();
+        next.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
+        Assert.False(next.WaitForPage<BattleResultPage>(15).SuccessObj.activeSelf);
+        Assert.True(next.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 800, 10));
         Assert.Empty(next.Exceptions);
     }
 
