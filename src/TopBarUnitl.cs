@@ -8,6 +8,17 @@ public class TopBarUnitl : MonoBehaviour
     public Text textChip;
     public Text textTicket;
 
+    // 跟着角色数据的变化刷新
+    void OnEnable()
+    {
+        StuffObject<GameInfo>.Stuff.dataUpdated += refresh;
+    }
+
+    void OnDisable()
+    {
+        StuffObject<GameInfo>.Stuff.dataUpdated -= refresh;
+    }
+
     public void refresh()
     {
         var items = StuffObject<GameInfo>.Stuff.itemManager;

@@ -243,7 +243,9 @@ public class MiniGameTests
         run.Click("Dialog/btnOk");   // 128
         Assert.True(run.RunUntil(() => run.Text("CrazyTreasurePage/btnBetText") == "Bet placed"));
         Assert.Equal(0, Items.Card);
+        Assert.Equal("0", run.Text("CrazyTreasurePage/topUntil/textTicket"));   // the top bar follows the role's data
         GiveTickets(run, name, 10);
+        Assert.Equal("10", run.Text("CrazyTreasurePage/topUntil/textTicket"));
         run.Click("CrazyTreasurePage/btnBet");
         Assert.Equal("You have already bet on this draw.", DialogText(run));
         CloseDialog(run);
