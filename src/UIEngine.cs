@@ -42,8 +42,8 @@ public class UIEngine : StuffObject<UIEngine>
     public Page Forward(string pageName, object param = null)
     {
         Page page = Load(pageName);
-        // 引导层盖在页面上，下面的页面保持显示（GuidePage 要找到并克隆它的按钮）；其它页面盖住时一并隐藏
-        if (!(page is GuidePage))
+        // 引导层和对话框盖在页面上，下面的页面保持显示并照常运行（GuidePage 要找到并克隆它的按钮）；其它页面盖住时一并隐藏
+        if (!(page is GuidePage || page is Dialog || page is DialogEx))
         {
             HideAll();
         }

@@ -229,6 +229,7 @@ public class MiniGameTests
         run.Type("PreExchangeInfoPage/primaryAddress", "1 Main St");
         run.Click("PreExchangeInfoPage/btnUpdate");
         Assert.Equal("Saved.", DialogText(run));
+        Assert.True(run.Find("CrazyTreasurePage").activeSelf);   // under the dialog, the page keeps running
         Assert.Equal("9123456789", GameInfo.Stuff.roleData.address.phone);
         CloseDialog(run);
 
