@@ -9,8 +9,9 @@ public class GameMain : MonoBehaviour
 
     private TaskManager taskManager;
 
-    // 已处理过的启动链接房间号，避免每次回到主界面重复进入
-    private string handledRoom;
+    // 启动链接只读一次（读不出的链接不理会）；其中的房间号进入后清掉，避免每次回到主界面重复进入
+    private bool launchRead;
+    private string launchRoom;
 
     void Awake()
     {
@@ -49,12 +50,16 @@ public class GameMain : MonoBehaviour
     // 启动链接带房间号（...?room=123456）时直接加入好友房间
     public void CheckFriendRoom()
     {
-        string room;
-        if (!IntentService.Param.TryGetValue("room", out room) || string.IsNullOrEmpty(room) || room == handledRoom)
+        if (!launchRead)
+        {
+            launchRead = true;
+            try { IntentService.Param.TryGetValue("room", out launchRoom); } catch (System.Exception) { }
+        }
+        if (string.IsNullOrEmpty(launchRoom))
         {
             return;
         }
-        StartCoroutine(JoinFriendRoom(room));
+        StartCoroutine(JoinFriendRoom(launchRoom));
     }
 
     // 等主界面显示完成后再进入；主界面已不在栈顶（如断线重连页）时不进入
@@ -65,7 +70,7 @@ public class GameMain : MonoBehaviour
         {
             yield break;
         }
-        handledRoom = room;
+        launchRoom = null;
         StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating>(null);
         StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleCreateRoomPage>("1&" + room, null);
     }

@@ -59,10 +59,12 @@ public class ReconnectTests
     public void LaunchLinkJoinsTheFriendRoomWhoseBattleComesBackOnTheNextStart()
     {
         string token;
+        Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", "app://open?room");   // a link without a value is left alone
         using (var first = new GameRun())
         {
             OnlineBattleTests.NewRole(first);
             token = "1|" + GameInfo.Stuff.roleData._id + "|" + GameInfo.Stuff.userGameServerInfo.cookie.val;
+            Assert.Empty(first.Exceptions);
         }
         using var run = new GameRun();
         var owner = new GameObject("owner").AddComponent<SocketIOComponent>();
