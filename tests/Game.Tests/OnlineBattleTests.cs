@@ -14,12 +14,11 @@ public class OnlineBattleTests
         run.WaitForPage<MainPage>();
     }
 
-    // ready page: mode 2 (500 gold), red; 121, the search page, the queue's robot, the battle server's board
-    internal static BattlePage Match(GameRun run)
+    // ready page: the mode of that entry cost (500 gold: mode 2), red; 121, the search page, the queue's robots, the battle server's board
+    internal static BattlePage Match(GameRun run, string cost = "500")
     {
         var ready = run.WaitForPage<BattleReadyPage>();
-        run.Click("BattleReadyPage/BtnRight");
-        Assert.True(run.RunUntil(() => run.Text("BattleReadyPage/consumeText") == "500", 5));
+        Assert.True(run.RunUntil(() => { if (run.Text("BattleReadyPage/consumeText") == cost) return true; run.Click("BattleReadyPage/BtnRight"); return false; }, 5));
         ready.redToggle.isOn = true;
         run.Click("BattleReadyPage/BtnPlayImage");
         run.WaitForPage<BattleSearchPage>();
