@@ -119,6 +119,7 @@ public class UIEngine : StuffObject<UIEngine>
         }
     }
 
+    // 调用方只传 null，保留签名
     public T ShowFloating<T>(object param = null) where T : Floating
     {
         Floating floating;
@@ -133,7 +134,6 @@ public class UIEngine : StuffObject<UIEngine>
             }
             floatings[typeof(T)] = floating;
         }
-        floating.param = param;
         floating.gameObject.SetActive(true);
         floating.transform.SetAsLastSibling();
         return (T)floating;

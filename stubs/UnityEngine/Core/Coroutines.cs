@@ -39,7 +39,8 @@ namespace UnityEngine
         }
 
         // 任意线程可调：在帧循环里标记完成并触发 completed
-        internal void Complete() { Engine.Post(CompleteNow); }
+        readonly int m_Session = Engine.s_Session;
+        internal void Complete() { if (m_Session == Engine.s_Session) Engine.Post(CompleteNow); }
 
         internal void CompleteNow()
         {

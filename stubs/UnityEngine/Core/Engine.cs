@@ -76,9 +76,11 @@ namespace UnityEngine
     // 主线程同步上下文：Post/Send 的工作排进帧循环
     internal sealed class MainThreadContext : SynchronizationContext
     {
+        readonly int m_Session = Engine.s_Session;
+
         public override void Post(SendOrPostCallback d, object state)
         {
-            Engine.Post(() => d(state));
+            if (m_Session == Engine.s_Session) Engine.Post(() => d(state));
         }
 
         public override void Send(SendOrPostCallback d, object state)
@@ -108,6 +110,8 @@ namespace UnityEngine
         internal static SynchronizationContext s_PrevContext;
         internal static int s_MainThread = -1;
         internal static bool s_InEndOfFrame;
+        // 每次 Start/Shutdown 加一：上一次运行里没做完的工作（网络回调、await 的后续）不再回到帧循环，如同播放器已退出
+        internal static int s_Session;
 
         internal static bool IsMainThread { get { return s_MainThread == -1 || Thread.CurrentThread.ManagedThreadId == s_MainThread; } }
 
@@ -115,6 +119,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            s_Session++;
             s_All.Clear(); s_Behaviours.Clear(); s_Coroutines.Clear(); s_Invokes.Clear(); s_PendingDestroy.Clear();
             while (s_Posted.TryDequeue(out _)) { }
             Time.Reset();
