@@ -360,7 +360,7 @@ function envelope(res, code, err, ret, cache) {
 // Plain files on the platform port (downloads, uploads, ad creatives and trackers): PUT/POST stores the body under
 // /files/<name> and echoes it back; GET answers a stored body (404 if none); GET /files/ lists the requests seen.
 // fbpic-<user>.png, unless stored, is the Facebook sign-in stand-in's picture of that user (a 1x1 PNG).
-// conf.json and static.json are the remote config and static data the game loads at its start (useRemoteConf,
+// remote-conf.json and remote-static.json are the remote config and static data the game loads at its start (useRemoteConf,
 // useRemoteStaticData): a TreasureTable row for each week from 8 weeks back to 8 weeks on, made from the table's row.
 const stored = {}, fileLog = [];
 const FB_PIC = { type: 'image/png', raw: Buffer.from('iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAIAAACQd1PeAAAADElEQVR4nGMwSDgAAAIUAVF6s6xeAAAAAElFTkSuQmCC', 'base64') };
@@ -376,8 +376,8 @@ function files(req, res, u, raw) {
 }
 function remote(name, req) {
     let r;
-    if (name === 'conf.json') r = { staticDataUrl: `http://${req.headers.host}/files/static.json`, staticDataSize: '1 KB', staticDataVersion: '1' };
-    else if (name === 'static.json') {
+    if (name === 'remote-conf.json') r = { staticDataUrl: `http://${req.headers.host}/files/remote-static.json`, staticDataSize: '1 KB', staticDataVersion: '1' };
+    else if (name === 'remote-static.json') {
         r = { TreasureTable: {} };
         for (let w = -8; w <= 8; w++) { const sign = monday(new Date(Date.now() + w * 7 * 864e5)); r.TreasureTable[sign] = { ...TREASURE, id: sign }; }
     }

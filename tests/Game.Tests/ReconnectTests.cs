@@ -47,7 +47,7 @@ public class ReconnectTests
         Assert.Equal(battle, BM.BattleID);
         Assert.True(next.RunUntil(() => BM.reconnectMsg != null && BM.playerList[2] != null, 10));
         Assert.Equal(robot, BM.playerList[2].uid);
-        Assert.Equal("800", next.Text("BattlePage/playerInfoPanel0/coinText"));
+        Assert.True(next.RunUntil(() => next.Text("BattlePage/playerInfoPanel0/coinText") == "800", 5));
         page.BtnClose();
         next.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
         Assert.False(next.WaitForPage<BattleResultPage>(15).SuccessObj.activeSelf);
@@ -63,7 +63,7 @@ public class ReconnectTests
         Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", "app://open?room");   // a link without a value is left alone
         using (var first = new GameRun())
         {
-            OnlineBattleTests.NewRole(first);
+            try { OnlineBattleTests.NewRole(first); } finally { Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", null); }
             token = "1|" + GameInfo.Stuff.roleData._id + "|" + GameInfo.Stuff.userGameServerInfo.cookie.val;
             Assert.Empty(first.Exceptions);
         }

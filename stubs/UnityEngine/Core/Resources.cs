@@ -326,8 +326,11 @@ namespace UnityEngine
             {
                 s_AsmCount = asms.Length;
                 s_Types = new Dictionary<string, Type>();
+                string engine = typeof(Component).Assembly.GetName().Name;
                 foreach (var a in asms)
                 {
+                    // 组件只在引擎和引用引擎的程序集里，别的程序集不看
+                    if (a != typeof(Component).Assembly && (a.IsDynamic || !a.GetReferencedAssemblies().Any(r => r.Name == engine))) continue;
                     Type[] ts;
                     try { ts = a.GetTypes(); }
                     catch (ReflectionTypeLoadException e) { ts = e.Types.Where(x => x != null).ToArray(); }
