@@ -33,21 +33,6 @@ public class StorePage : Page
         ShowTab(StoreType.TicketStore);
     }
 
-    protected override void OnActive()
-    {
-        StuffObject<GameInfo>.Stuff.dataUpdated += OnGameInfoUpdated;
-    }
-
-    protected override void OnInactive()
-    {
-        StuffObject<GameInfo>.Stuff.dataUpdated -= OnGameInfoUpdated;
-    }
-
-    private void OnGameInfoUpdated()
-    {
-        topBar.refresh();
-    }
-
     private void ShowTab(StoreType type)
     {
         List<StoreItemData> lst = new List<StoreItemData>();
