@@ -7,7 +7,7 @@ public class Page : MonoBehaviour
 
     private bool pushed;
 
-    // 显示中（OnNavigatedTo 之前置 true，隐藏时置 false）
+    // 在栈顶显示中（OnNavigatedTo 之前置 true，被盖住或隐藏时置 false）
     public bool Active { get; private set; }
 
     public virtual void OnNavigatedTo()
@@ -60,7 +60,8 @@ public class Page : MonoBehaviour
         return engine.Top == this;
     }
 
-    internal void Hide()
+    // 被别的页面盖住：照常回调，物体保持激活，页面上的协程和动画继续
+    internal void Cover()
     {
         if (!Active)
         {
@@ -69,6 +70,12 @@ public class Page : MonoBehaviour
         Active = false;
         OnInactive();
         OnNavigatedFrom();
+    }
+
+    // 出栈时隐藏
+    internal void Hide()
+    {
+        Cover();
         gameObject.SetActive(false);
     }
 }

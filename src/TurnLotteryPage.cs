@@ -29,6 +29,12 @@ namespace TurnLottery
             textTimes.text = Times().ToString();
         }
 
+        // 转动中出栈时协程随页面停止，回来后可以再转
+        void OnDisable()
+        {
+            turning = false;
+        }
+
         // 剩余次数：与主界面相同，未持有抽奖道具时取等级表中的次数
         private int Times()
         {

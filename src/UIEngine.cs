@@ -42,10 +42,10 @@ public class UIEngine : StuffObject<UIEngine>
     public Page Forward(string pageName, object param = null)
     {
         Page page = Load(pageName);
-        // 引导层和对话框盖在页面上，下面的页面保持显示并照常运行（GuidePage 要找到并克隆它的按钮）；其它页面盖住时一并隐藏
+        // 盖住的页面保持激活、照常运行（GuidePage 要找到并克隆它的按钮）；引导层和对话框以外的页面盖上时，它们回调 OnInactive、OnNavigatedFrom
         if (!(page is GuidePage || page is Dialog || page is DialogEx))
         {
-            HideAll();
+            CoverAll();
         }
         // 已在栈里的页面移到栈顶（每个名字只有一个实例）
         stack.Remove(page);
@@ -79,7 +79,11 @@ public class UIEngine : StuffObject<UIEngine>
             return Forward<T>(param);
         }
         Page target = stack[index];
-        HideAll();
+        CoverAll();
+        foreach (Page p in stack.GetRange(index + 1, stack.Count - index - 1))
+        {
+            p.Hide();
+        }
         stack.RemoveRange(index + 1, stack.Count - index - 1);
         target.param = param;
         Show(target, false);
@@ -204,22 +208,19 @@ public class UIEngine : StuffObject<UIEngine>
         return go;
     }
 
-    private void HideAll()
+    private void CoverAll()
     {
         foreach (Page p in stack.ToArray())
         {
-            p.Hide();
+            p.Cover();
         }
     }
 
-    // 出栈；若是栈顶则隐藏它并重新显示下面的页面
+    // 出栈并隐藏；若是栈顶则重新显示下面的页面
     private void Remove(Page page)
     {
         bool wasTop = page == Top;
-        if (wasTop)
-        {
-            page.Hide();
-        }
+        page.Hide();
         stack.Remove(page);
         if (wasTop && Top != null)
         {

@@ -76,9 +76,8 @@ public static class Program
                     return 0;
                 case "click":
                 {
-                    var go = Resolve(path);
-                    var b = go.GetComponent<Button>();
-                    if (b == null) throw new Exception("no Button on " + path);
+                    var b = Get<Button>(path);
+                    var go = b.gameObject;
                     if (!go.activeInHierarchy) throw new Exception(path + " is inactive");
                     if (!b.interactable) throw new Exception(path + " is not interactable");
                     Invoke(() => b.onClick.Invoke());
@@ -130,6 +129,9 @@ public static class Program
     static T Get<T>(string path) where T : Component
     {
         var c = Resolve(path).GetComponent<T>();
+        // 盖在下面的页面收不到输入，像 Unity 里上面的页面挡住了点击
+        var page = Resolve(path.Split('/')[0]).GetComponent<Page>();
+        if (page != null && page != Engine.Top) throw new Exception(path + " is covered by " + Engine.Top.name);
         if (c == null) throw new Exception("no " + typeof(T).Name + " on " + path);
         return c;
     }

@@ -155,8 +155,9 @@ public class AccountTests
             run.WaitForPage<RoleCreatPage>();
         }
         run.Click("RoleCreatPage/uiList/content/item4/btnClick");
+        Assert.False(run.Find("RoleCreatPage/goSelectUnion").activeSelf);   // the union list shows on its button
         run.Click("RoleCreatPage/btnSelectUnion");
-        run.Click("RoleCreatPage/unionList/content/item2/btnClick");
+        run.Click("RoleCreatPage/goSelectUnion/unionList/content/item2/btnClick");
         Assert.Equal("Gold Eagles", run.Text("RoleCreatPage/unionName"));
         string name16 = Unique("Rc123456");
         CreateRole(run, name16);

@@ -21,7 +21,7 @@ public sealed class GameRun : IDisposable
     static Process server;
 
     public string DataPath { get; }
-    public readonly List<string> Exceptions = new List<string>();   // "<Type>: <message>" as logged
+    public readonly List<string> Exceptions = new List<string>();   // exceptions ("<Type>: <message>") and errors as logged
     readonly List<string> traces = new List<string>();
 
     // dataPath null: a fresh temp folder; pass an earlier run's DataPath to start again on the same PlayerPrefs
@@ -115,8 +115,9 @@ public sealed class GameRun : IDisposable
     public void Click(string path)
     {
         var b = Get<Button>(path);
-        // as a player, waits a while for the control to show (the login buttons wait for the remote config)
-        if (!RunUntil(() => b.gameObject.activeInHierarchy && b.interactable, 10)) throw new Exception(path + " is not clickable");
+        // as a player, waits a while for the control to show (the login buttons wait for the remote config) on the top page or a floating
+        var page = Find(path.Split('/')[0]).GetComponent<Page>();
+        if (!RunUntil(() => b.gameObject.activeInHierarchy && b.interactable && (page == null || page == Top), 10)) throw new Exception(path + " is not clickable");
         b.onClick.Invoke();
         EngineDriver.Step(1f / 60f);
     }
@@ -143,7 +144,7 @@ public sealed class GameRun : IDisposable
 
     void OnLog(string condition, string stackTrace, LogType type)
     {
-        if (type != LogType.Exception) return;
+        if (type != LogType.Exception && type != LogType.Error) return;
         Exceptions.Add(condition);
         traces.Add(condition + "\n" + stackTrace);
     }

@@ -24,7 +24,6 @@ public class LobbyTests
         run.Click("GuidePage/btnTocher");                // the real store button's handler, then 126
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 2 && run.Top is GuidePage));
         Assert.True(run.Find("StorePage").activeSelf);
-        Assert.False(run.Find("MainPage").activeSelf);
         Assert.Equal("Exchange your tickets for prizes here.", run.Text("GuidePage/textTalk"));
         run.Click("GuidePage/btnTocher");
         run.WaitForPage<ExchengeGuidePage>();
@@ -239,8 +238,8 @@ public class LobbyTests
         run.Click("RoleInfoPage/btnEditor");
         run.WaitForPage<RoleInfoEditPage>();
         // the union list selects the role's own union (id 1, the first row); OK untouched keeps it (105)
-        Assert.True(run.Find("RoleInfoEditPage/unionList/content/item0/select").activeSelf);
-        Assert.False(run.Find("RoleInfoEditPage/unionList/content/item1/select").activeSelf);
+        Assert.True(run.Find("RoleInfoEditPage/goSelectUnion/unionList/content/item0/select").activeSelf);
+        Assert.False(run.Find("RoleInfoEditPage/goSelectUnion/unionList/content/item1/select").activeSelf);
         run.Click("RoleInfoEditPage/btnOk");
         run.WaitForPage<RoleInfoPage>();
         Assert.Equal(1, GameInfo.Stuff.roleData.union);
@@ -255,7 +254,7 @@ public class LobbyTests
         run.Type("RoleInfoEditPage/namInput", name + "b");
         run.Click("RoleInfoEditPage/uiList/content/item4/btnClick");
         run.Click("RoleInfoEditPage/btnSelectUnion");
-        run.Click("RoleInfoEditPage/unionList/content/item2/btnClick");
+        run.Click("RoleInfoEditPage/goSelectUnion/unionList/content/item2/btnClick");
         run.Click("RoleInfoEditPage/btnOk");
         run.WaitForPage<RoleInfoPage>();
         Assert.Equal(name + "b", run.Text("RoleInfoPage/texPlayerName"));

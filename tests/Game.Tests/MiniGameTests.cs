@@ -141,8 +141,18 @@ public class MiniGameTests
         Assert.Equal("You have already claimed this reward.", DialogText(run));
         CloseDialog(run);
 
+        // back mid-spin (the prize is in already), the wheel spins again on return
+        int items = Items.Coin + Items.SCoin + Items.Card;
+        run.Click("TurnLotteryPage/btnTurn");
+        Assert.True(run.RunUntil(() => Items.Coin + Items.SCoin + Items.Card > items, 10));
+        EngineDriver.PressKey(KeyCode.Escape);
+        run.WaitForPage<MainPage>();
+        run.Click("MainPage/btnZP");
+        run.WaitForPage<TurnLotteryPage>();
+        Assert.Equal("3", run.Text("TurnLotteryPage/textTimes"));
+
         // 124 spins until no turn is left: each prize is shown and credited
-        for (int left = 3; left >= 0; left--)
+        for (int left = 2; left >= 0; left--)
         {
             int[] before = { Items.Coin, Items.SCoin, Items.Card };
             run.Click("TurnLotteryPage/btnTurn");

@@ -108,7 +108,7 @@ public class OfflineBattleTests
         // exactly 56 finishes the piece and gives another turn
         Assert.Equal(3, Go(1, 1, 2)[0].type);
         Assert.Equal("me", Next());
-        Assert.Empty(run.Exceptions);
+        Assert.Equal(new[] { "Plane 1 address error 57" }, run.Exceptions);
     }
 
     [Fact]
@@ -118,6 +118,10 @@ public class OfflineBattleTests
         var page = StartOffline(run);
         run.Click("BattlePage/recordPanel/btnDetailPanel");
         Assert.Equal(180f, page.recordPanel.arrowImage.transform.eulerAngles.z);
+        // the dialog opened mid-roll and cancelled: the battle page went on beneath it and the roll ends
+        Assert.True(run.RunUntil(() => BM.currentPlayer == GameInfo.Stuff.roleData._id && !BM.IsPlayPieceAnim, 20));
+        run.Click("BattlePage/playerInfoPanel0/DiceRoot");
+        Assert.True(BM.IsRollAniming);
         run.Click("BattlePage/btnCloseObj");
         var quit = run.WaitForPage<BattleQuitPage>();
         Assert.False(quit.btnSE.isOn);
@@ -127,6 +131,8 @@ public class OfflineBattleTests
         Assert.Equal(0f, VideoMgr.Stuff.m_music_source.volume);
         run.Click("BattleQuitPage/btnCancelQuitBattle");
         run.WaitForPage<BattlePage>();
+        Assert.True(BM.IsRollAniming);
+        Assert.True(run.RunUntil(() => !BM.IsRollAniming, 5));
         run.Click("BattlePage/btnCloseObj");
         quit = run.WaitForPage<BattleQuitPage>();
         Assert.True(quit.btnSE.isOn && quit.btnVolume.isOn);

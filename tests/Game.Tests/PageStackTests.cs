@@ -36,7 +36,8 @@ public class PageStackTests : EngineTest
         Assert.Equal("RuleInfoPage", rule.name);
         Assert.Equal("UIRoot", rule.transform.parent.name);
         Assert.Equal("T_RULE_1", rule.texRuleInfo.text);
-        Assert.False(bottom.gameObject.activeSelf);
+        // 盖住的页面保持激活（它的协程照常运行），出栈的页面隐藏
+        Assert.True(bottom.gameObject.activeSelf);
 
         var guide = ui.Forward<ExchengeGuidePage>();
         rule.texRuleInfo.text = "";
@@ -53,6 +54,7 @@ public class PageStackTests : EngineTest
         Assert.True(bottom.gameObject.activeSelf);
         Assert.Null(ui.FindPage<RuleInfoPage>());
         Assert.Null(ui.FindPage<ExchengeGuidePage>());
+        Assert.False(rule.gameObject.activeSelf || guide.gameObject.activeSelf);
 
         // 不在栈里时 ForwardOrBackTo 前进
         Assert.Same(rule, ui.ForwardOrBackTo<RuleInfoPage>("T_RULE_2"));
@@ -62,6 +64,7 @@ public class PageStackTests : EngineTest
         ui.Forward<ExchengeGuidePage>();
         ui.RemoveFromStack<RuleInfoPage>();
         Assert.Same(guide, ui.Top);
+        Assert.False(rule.gameObject.activeSelf);
         ui.Back();
         Assert.Same(bottom, ui.Top);
         // 移除栈顶：下面的页面重新显示

@@ -293,7 +293,8 @@ public class PublicCallGameTests
         run.WaitForPage<RoleCreatPage>();
         run.Type("RoleCreatPage/namInput", "Dev" + new System.Random().Next(1000, 9999));
         run.Click("RoleCreatPage/btnContinue");
-        Assert.True(run.RunUntil(() => run.UI.FindPage<MainPage>() != null, 30));
+        run.TapThroughGuide();
+        run.WaitForPage<MainPage>();
         return run;
     }
 
