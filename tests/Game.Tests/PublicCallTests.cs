@@ -287,12 +287,7 @@ public class PublicCallGameTests
     {
         var run = new GameRun();
         Application.logMessageReceived += (c, s, t) => logs.Add(c);
-        run.WaitForPage<LoginPage>();
-        Assert.True(run.RunUntil(() => run.Find("LoginPage/loginButtonGroup/btnGusetLogin").activeInHierarchy, 10));
-        run.Click("LoginPage/loginButtonGroup/btnGusetLogin");
-        run.WaitForPage<RoleCreatPage>();
-        run.Type("RoleCreatPage/namInput", "Dev" + new System.Random().Next(1000, 9999));
-        run.Click("RoleCreatPage/btnContinue");
+        run.CreateGuestRole("Dev");
         run.TapThroughGuide();
         run.WaitForPage<MainPage>();
         return run;
