@@ -688,8 +688,6 @@ function onMessage(b, p, m) {
         case 'escape': escape(b, p); break;
         case 'player_result': checkOver(b); break;
         case 'face': {
-            const r = roles[p.uid];
-            if (!b.room && r) r.items[BASE.emojiCostKey] = Math.max(0, (r.items[BASE.emojiCostKey] || 0) - BASE.emojiCostVal);
             p.face++;
             emitAll(b, 'face', { uid: p.uid, faceId: String(m.faceId || '') });
             break;
@@ -720,8 +718,8 @@ battleIo.on('connection', (sock) => {
     });
 });
 
-// 119: 0 while the battle goes on; once it is over, 1 (win) or 2 (loss) and the role's record, entry cost and rewards are
-// settled once (until then the client shows the gold less the entry cost)
+// 119: 0 while the battle goes on; once it is over, 1 (win) or 2 (loss) and the role's record, entry and emoji costs and
+// rewards are settled once (until then the client shows the gold less those costs)
 function battleResult(id, r) {
     const b = battles[id];
     if (!b) return 3;
@@ -733,6 +731,7 @@ function battleResult(id, r) {
         if (p) {
             const bt = !b.room && BATTLE_TYPES[b.type];
             if (bt) r.items[bt.sub.id] = Math.max(0, (r.items[bt.sub.id] || 0) - bt.sub.num);
+            if (bt) r.items[BASE.emojiCostKey] = Math.max(0, (r.items[BASE.emojiCostKey] || 0) - BASE.emojiCostVal * p.face);
             r.totalMatch++; r.killNumber += p.kills; r.killed += p.deaths;
             today(r).battle++;
             if (win) {

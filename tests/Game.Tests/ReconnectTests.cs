@@ -29,16 +29,20 @@ public class ReconnectTests
         Assert.Empty(run.Exceptions);
     }
 
-    // J24: the game is closed during a matched four-seat battle; the next start opens BattleReconnectPage and rejoins the same
-    // battle, its gold less the entry cost once (119 charges it); escaping then brings the result page
+    // J24: the game is closed during a matched four-seat battle, after an emoji; the next start opens BattleReconnectPage and
+    // rejoins the same battle, its gold less the entry and emoji costs once (119 charges them); escaping then brings the result page
     [Fact]
     public void UnfinishedMatchedBattleComesBackOnTheNextStart()
     {
         using var run = new GameRun();
         OnlineBattleTests.NewRole(run);
         run.Click("MainPage/btnPlayOnLine");
-        OnlineBattleTests.Match(run, "200");
+        var first = OnlineBattleTests.Match(run, "200");
         string battle = BM.BattleID, robot = BM.playerList[2].uid;
+        run.Click("BattlePage/playerInfoPanel2/btnFace/btnFace3");
+        run.Click("BattlePage/facePanel/faceGrid/tempEnjoyUnit(Clone)");
+        Assert.Equal("790", run.Text("BattlePage/playerInfoPanel0/coinText"));
+        Assert.True(run.RunUntil(() => first.faceRoot.childCount > 0, 10));   // the server passed it on
         run.Shutdown();
 
         using var next = new GameRun(run.DataPath);
@@ -47,11 +51,11 @@ public class ReconnectTests
         Assert.Equal(battle, BM.BattleID);
         Assert.True(next.RunUntil(() => BM.reconnectMsg != null && BM.playerList[2] != null, 10));
         Assert.Equal(robot, BM.playerList[2].uid);
-        Assert.True(next.RunUntil(() => next.Text("BattlePage/playerInfoPanel0/coinText") == "800", 5));
+        Assert.True(next.RunUntil(() => next.Text("BattlePage/playerInfoPanel0/coinText") == "790", 5));
         page.BtnClose();
         next.WaitForPage<BattleQuitPage>().BtnConfirmQuitBattle();
         Assert.False(next.WaitForPage<BattleResultPage>(15).SuccessObj.activeSelf);
-        Assert.True(next.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 800, 10));
+        Assert.True(next.RunUntil(() => GameInfo.Stuff.itemManager.Coin == 790, 10));
         Assert.Empty(next.Exceptions);
     }
 
