@@ -136,6 +136,7 @@ function today(r) {
 }
 function add(r, id, num) { r.items[id] = (r.items[id] || 0) + num; }
 function take(r, id, num, key) { if ((r.items[id] || 0) < num) fail(key); r.items[id] -= num; }
+function spend(r, id, num) { r.items[id] = Math.max(0, (r.items[id] || 0) - num); }   // what a battle costs, down to 0
 function checkName(name, self) {
     if (!name || name.length < 2 || name.length > 16) fail('PI_NAME_LENGTH_WARRING');
     if (/[`~!@#$^&*()=|{}':;,\[\].<>/?！￥…（）—【】‘；：”“。，、？]/.test(name)) fail('PI_NAME_LENGTH_ILLEGAL');
@@ -687,11 +688,10 @@ function onMessage(b, p, m) {
         }
         case 'escape': escape(b, p); break;
         case 'player_result': checkOver(b); break;
-        case 'face': {
+        case 'face':
             p.face++;
             emitAll(b, 'face', { uid: p.uid, faceId: String(m.faceId || '') });
             break;
-        }
     }
 }
 battleIo.on('connection', (sock) => {
@@ -730,8 +730,7 @@ function battleResult(id, r) {
         const p = b.players.find(x => x.uid === r._id);
         if (p) {
             const bt = !b.room && BATTLE_TYPES[b.type];
-            if (bt) r.items[bt.sub.id] = Math.max(0, (r.items[bt.sub.id] || 0) - bt.sub.num);
-            if (bt) r.items[BASE.emojiCostKey] = Math.max(0, (r.items[BASE.emojiCostKey] || 0) - BASE.emojiCostVal * p.face);
+            if (bt) { spend(r, bt.sub.id, bt.sub.num); spend(r, BASE.emojiCostKey, BASE.emojiCostVal * p.face); }
             r.totalMatch++; r.killNumber += p.kills; r.killed += p.deaths;
             today(r).battle++;
             if (win) {
