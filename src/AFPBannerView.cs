@@ -163,10 +163,11 @@ public class AFPBannerView : MonoBehaviour
 
     private static void RequestNoResponse(string url)
     {
-        // The request is started, but nothing waits for it or reads its response.
+        // The request is started, but nothing reads its response; it is released once done.
         UnityWebRequest unityWebRequest = UnityWebRequest.Get(AFPUtil.FillURL(url));
         UnityWebRequestAsyncOperation operation =
             unityWebRequest
                 .SendWebRequest();
+        operation.completed += (op) => unityWebRequest.Dispose();
     }
 }

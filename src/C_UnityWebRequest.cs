@@ -130,7 +130,7 @@ public class C_UnityWebRequest : MonoBehaviour
     }
     private IEnumerator _GetTexture(string url, Action<Texture2D> actionResult)
     {
-        UnityEngine.Networking.UnityWebRequest uwr = new UnityEngine.Networking.UnityWebRequest(url);
+        using UnityEngine.Networking.UnityWebRequest uwr = new UnityEngine.Networking.UnityWebRequest(url);
         UnityEngine.Networking.DownloadHandlerTexture downloadTexture = new UnityEngine.Networking.DownloadHandlerTexture(true);
         uwr.downloadHandler = downloadTexture;
         yield return uwr.SendWebRequest();
@@ -147,8 +147,8 @@ public class C_UnityWebRequest : MonoBehaviour
     }
     private IEnumerator _GetAssetBundle(string url, Action<AssetBundle> actionResult)
     {
-        UnityEngine.Networking.UnityWebRequest www = new UnityEngine.Networking.UnityWebRequest(url);
-        UnityEngine.Networking.DownloadHandlerAssetBundle handler = new UnityEngine.Networking.DownloadHandlerAssetBundle(www.url, uint.MaxValue);
+        using UnityEngine.Networking.UnityWebRequest www = new UnityEngine.Networking.UnityWebRequest(url);
+        UnityEngine.Networking.DownloadHandlerAssetBundle handler = new UnityEngine.Networking.DownloadHandlerAssetBundle(www.url, 0);
         www.downloadHandler = handler;
         yield return www.SendWebRequest();
         AssetBundle ass = null;
@@ -173,6 +173,10 @@ public class C_UnityWebRequest : MonoBehaviour
                     actionResult(UnityEngine.Networking.DownloadHandlerAudioClip.GetContent(uwr));
                 }
             }
+            else if (actionResult != null)
+            {
+                actionResult(null);
+            }
 
         }
     }
@@ -187,7 +191,7 @@ public class C_UnityWebRequest : MonoBehaviour
     }
     private IEnumerator _UploadByPut(string url,byte[] contentBytes,Action<bool> actionResult, string contentType = "application/octet-stream")
     {
-        UnityEngine.Networking.UnityWebRequest uwr = new UnityEngine.Networking.UnityWebRequest(url, "PUT");
+        using UnityEngine.Networking.UnityWebRequest uwr = new UnityEngine.Networking.UnityWebRequest(url, "PUT");
         UnityEngine.Networking.UploadHandler uploadHandler = new UnityEngine.Networking.UploadHandlerRaw(contentBytes);
         uploadHandler.contentType = contentType;//上传类型，视为二进制，比如：protobuf，必须设置，否则后台报错，无法识别，注意大小写
         uwr.uploadHandler = uploadHandler;

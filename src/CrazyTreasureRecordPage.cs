@@ -75,8 +75,11 @@ public class CrazyTreasureRecordPage : Page
 				if (x.key > y.key) {
 					return -1;
 				}
-				else {
+				else if (x.key < y.key) {
 					return 1;
+				}
+				else {
+					return 0;
 				}
 			}
 		});

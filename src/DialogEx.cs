@@ -57,7 +57,7 @@ public class DialogEx : Page {
         if (!String.IsNullOrEmpty(title))
         {
             textTitle.KeyString = title;
-            textTitle.text = title;
+            textTitle.text = Localization.Get(title);
         }
         else
         {

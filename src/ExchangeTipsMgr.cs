@@ -29,6 +29,10 @@ public class ExchangeTipsMgr : MonoBehaviour
         btnClick.onClick.AddListener( onBtnClick );
 
         StopAllCoroutines();
+        if( sequenceIdleGuide != null )
+        {
+            sequenceIdleGuide.Kill();
+        }
         proc.value = 0;
         int count = GameInfo.Stuff.itemManager.GetItemCount( 11003 );
         gameObject.SetActive( true );
@@ -194,6 +198,7 @@ public class ExchangeTipsMgr : MonoBehaviour
         guideheidi.SetActive( false );
         guideblock.SetActive( false );
         guide.SetActive( false );
+        sequenceIdleGuide.Kill();
 
         Sequence seq = DOTween.Sequence();
         seq.Append( this.transform.DOLocalMove( new Vector3( -450, 0, 0 ), 0.3f ).OnComplete( () =>

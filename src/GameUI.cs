@@ -93,7 +93,7 @@ public class GameUI
     {
         if (!protectDic.ContainsKey(pageName))
         {
-            protectDic[pageName] = 0;
+            protectDic[pageName] = 1;
             return;
         }
 

@@ -57,7 +57,7 @@ public static class GuideCtr
         }
     }
 
-    // 引导页不留在池里：第二类步骤把 btnTocher 的点击换成了被引导按钮的，下一步要用预制体里的新页面
+    // 引导页不留在池里：第二类步骤给 btnTocher 换了转发被引导按钮的点击事件，下一步要用预制体里的新页面
     private static void CloseGuide()
     {
         UIEngine ui = StuffObject<UIEngine>.Stuff;

@@ -125,11 +125,15 @@ public class GuidePage : Page
             goToClick.transform.position = go.transform.position;
             goToClick.transform.localScale = new Vector3(1,1,1);
             goToClick.GetComponent<Button>();
+            toucher.position = goToClick.transform.position;
         }
-        toucher.position = goToClick.transform.position;
 
-        btnTocher.onClick.RemoveAllListeners();
-        btnTocher.onClick = go.GetComponent<Button>().onClick;
+        // 点击层用自己的事件转发被引导按钮的点击，不与那个按钮共用（RemoveAllListeners 不会清掉它的监听）
+        btnTocher.onClick = new Button.ButtonClickedEvent();
+        if(go != null)
+        {
+            btnTocher.onClick.AddListener(go.GetComponent<Button>().onClick.Invoke);
+        }
         btnTocher.onClick.AddListener(onNextStepClick2);
     }
 

@@ -25,6 +25,7 @@ public static class HttpUtil
                 texture.LoadImage(data);
                 tcs.SetResult(texture);
             }
+            webRequest.Dispose();
         };
         return tcs.Task;
 
@@ -55,6 +56,7 @@ public static class HttpUtil
                     tcs.SetException(new Exception("error in parse json: " + text));
                 }
             }
+            webRequest.Dispose();
         };
         return tcs.Task;
     }

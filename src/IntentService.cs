@@ -24,7 +24,7 @@ public static class IntentService
             {
                 string[] kv = item.Split('=');
                 string key = kv[0];
-                string value = kv[1];
+                string value = kv.Length > 1 ? kv[1] : "";
                 param[key] = value;
             }
 

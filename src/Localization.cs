@@ -86,7 +86,7 @@ public static class Localization
         {
             if (string.IsNullOrEmpty(mLanguage))
             {
-                PlayerPrefs.SetString("Language", mLanguage);
+                mLanguage = PlayerPrefs.GetString("Language", "en");
                 LoadAndSelect(mLanguage);
             }
             return mLanguage;

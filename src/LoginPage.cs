@@ -88,7 +88,7 @@ public class LoginPage : Page
         GameNetwork.GameServerUrl = gameServerInfo.remote + "/s1";
         GameInfo.Stuff.loginedGameServerInfo = gameServerInfo;
 
-        UserGameServerInfo userGameServerInfo = await RequestLoginGameServerAsync(LoginInfo.Stuff.logindBranchInfo[0].info.access);
+        UserGameServerInfo userGameServerInfo = await RequestLoginGameServerAsync(LoginInfo.Stuff.logindBranchInfo[LoginInfo.Stuff.logindBranchInfo.Count - 1].info.access);
         GameInfo.Stuff.userGameServerInfo = userGameServerInfo;
 
         AutoLoginManager.Stuff.Branch = branch;
@@ -126,7 +126,7 @@ public class LoginPage : Page
 
     protected override void OnInactive()
     {
-        if (GameManifestManager.Get("developer","false") == "true")
+        if (GameStatus.Stuff.developer)
         {
             StuffObject<UIEngine>.Stuff.HideFlaoting<DashboardFloating>();
         }

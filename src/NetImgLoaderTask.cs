@@ -36,7 +36,7 @@ public class NetImgLoaderTask : CouroutineTask.CoroutineTask
 
     public override IEnumerator Run()
     {
-        UnityWebRequest uwr = new UnityWebRequest(m_Path);
+        using UnityWebRequest uwr = new UnityWebRequest(m_Path);
         DownloadHandlerTexture downloadTexture = new DownloadHandlerTexture(true);
         uwr.downloadHandler = downloadTexture;
         yield return uwr.SendWebRequest();

@@ -59,6 +59,7 @@ public class PISocketTest : MonoBehaviour
         if (info == null)
         {
             Debug.Log("msg is null");
+            return;
         }
         else
         {

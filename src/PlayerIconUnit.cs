@@ -23,10 +23,14 @@ public class PlayerIconUnit : MonoBehaviour
         Util.setHeadIcon(playerHeadImage, info.icon);
         playerNameText.text = info.name;
         playerBKGImage.sprite = Single<ResLoader>.Instance.loadSprite("BattleAtlas", "userbg-" + color);
-        var unionRow = StaticData.Stuff.AllianceTable[info.union.ToString()];
-        playerUnionImage.sprite = Single<ResLoader>.Instance.loadSprite("UnionIconAtlase", unionRow.logo);
+        // 没有联盟（union 为 -1）时不显示联盟图标，同 PlayerInfoPanel
+        if (info.union >= 0)
+        {
+            var unionRow = StaticData.Stuff.AllianceTable[info.union.ToString()];
+            playerUnionImage.sprite = Single<ResLoader>.Instance.loadSprite("UnionIconAtlase", unionRow.logo);
+        }
         playerHeadImage.enabled = true;
-        playerUnionImage.enabled = true;
+        playerUnionImage.enabled = info.union >= 0;
     }
 
 }

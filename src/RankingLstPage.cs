@@ -80,6 +80,11 @@ public class RankingLstPage : Page
         paras["ei"] = teindex.ToString();
         paras["fields"] = "icon";
         Sortmsg sortmsg =  await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>(115, paras);
+        // 这一段请求后页码已前移（同一段已由别的请求取回）或关闭页面时已重置，回复不再用
+        if (paras["si"] != tsindex.ToString())
+        {
+            return;
+        }
         if (sortmsg!=null && sortmsg.rows!=null)
         {
             totalLst.AddRange(sortmsg.rows);
@@ -89,11 +94,15 @@ public class RankingLstPage : Page
         {
             totalSort = sortmsg.sort;
         }
-        refreshLst(ref totalLst, totalSort);
+        // 已切到别的页签时只存下这一段，不替换正在显示的榜
+        if (curRankType == RankType.Total)
+        {
+            refreshLst(ref totalLst, totalSort);
+        }
 
        tsindex = teindex+1;
        teindex = teindex+20;
-        if (sortmsg.rows.Count > 0)
+        if (sortmsg.rows != null && sortmsg.rows.Count > 0)
         {
             toRequestTotal();
         }
@@ -163,6 +172,10 @@ public class RankingLstPage : Page
         paras["ei"] = meindex.ToString();
         paras["fields"] = "icon";
         Sortmsg sortmsg = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>(115, paras);
+        if (paras["si"] != msindex.ToString())
+        {
+            return;
+        }
         if (sortmsg != null && sortmsg.rows != null)
         {
             monthLst.AddRange(sortmsg.rows);
@@ -172,11 +185,14 @@ public class RankingLstPage : Page
         {
             monthSort = sortmsg.sort;
         }
-        refreshLst(ref monthLst, monthSort);
+        if (curRankType == RankType.Monthly)
+        {
+            refreshLst(ref monthLst, monthSort);
+        }
 
         msindex = meindex + 1;
         meindex = meindex + 20;
-        if (sortmsg.rows.Count > 0)
+        if (sortmsg.rows != null && sortmsg.rows.Count > 0)
         {
             toRequestMonth();
         }
@@ -206,6 +222,10 @@ public class RankingLstPage : Page
         paras["ei"] = weindex.ToString();
         paras["fields"] = "icon";
         Sortmsg sortmsg = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>(115, paras);
+        if (paras["si"] != wsindex.ToString())
+        {
+            return;
+        }
         if (sortmsg != null && sortmsg.rows != null)
         {
             weekLst.AddRange(sortmsg.rows);
@@ -215,11 +235,14 @@ public class RankingLstPage : Page
         {
             weekSort = sortmsg.sort;
         }
-        refreshLst(ref weekLst, weekSort);
+        if (curRankType == RankType.Weekly)
+        {
+            refreshLst(ref weekLst, weekSort);
+        }
 
         wsindex = weindex + 1;
         weindex = weindex + 20;
-        if (sortmsg.rows.Count > 0)
+        if (sortmsg.rows != null && sortmsg.rows.Count > 0)
         {
             toRequestWeek();
         }
@@ -235,7 +258,7 @@ public class RankingLstPage : Page
             }
             else if (x.sort == y.sort)
             {
-                return 1;
+                return 0;
             }
             else
             {

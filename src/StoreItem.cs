@@ -53,7 +53,13 @@ public class StoreItem : UILoopItem
 
     private async void LoadSpriteWapper(string path, Action<object> callback)
     {
+        object itemData = GetData();
         Texture2D tex = await StuffObject<RemoteRes>.Stuff.LoadAsTexture2DAsync(path);
+        // 等待期间单元已换给别的商品时，不再用这张图
+        if (itemData != GetData())
+        {
+            return;
+        }
         Sprite photo1 = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
         callback(photo1);
     }

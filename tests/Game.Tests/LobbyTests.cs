@@ -21,6 +21,10 @@ public class LobbyTests
         run.Click("GuidePage/btnTocher");
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 1 && run.Top is GuidePage));
         Assert.True(run.Find("GuidePage/coloneParent/btnStore(Clone)").activeSelf);
+        // a step whose target is missing leaves the guide usable; the store step shown again keeps the store button's handler
+        ((GuidePage)run.Top).step2("MainPage/none");
+        ((GuidePage)run.Top).step2("MainPage/btnStore");
+        ((GuidePage)run.Top).step2("MainPage/btnStore");
         run.Click("GuidePage/btnTocher");                // the real store button's handler, then 126
         Assert.True(run.RunUntil(() => GameInfo.Stuff.roleData.step == 2 && run.Top is GuidePage));
         Assert.True(run.Find("StorePage").activeSelf);

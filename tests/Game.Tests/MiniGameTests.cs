@@ -194,12 +194,17 @@ public class MiniGameTests
 
         // with the most wins this week (test setup /test/win), every tab puts me first
         Call($"{Plat}/test/win?name={name}&num=500");
-        run.Click("MainPage/btnRank");
+        // closed and opened again before the list's first page is in: that page is taken once
+        run.Get<Button>("MainPage/btnRank").onClick.Invoke();
+        run.Get<Button>("RankingLstPage/btnBack").onClick.Invoke();
+        run.Get<Button>("MainPage/btnRank").onClick.Invoke();
         run.WaitForPage<RankingLstPage>();
         for (int tab = 0; tab < 3; tab++)
         {
             run.Get<Toggle>("RankingLstPage/tabTitleList" + tab).isOn = true;
             Assert.True(run.RunUntil(() => run.Find("RankingLstPage/first").activeSelf && content.childCount == 97), "tab " + tab);
+            run.Wait(1);
+            Assert.Equal(97, content.childCount);
             Assert.Equal(name, run.Text("RankingLstPage/first/textName"));
             Assert.Equal("500", run.Text("RankingLstPage/first/textWinTimes"));
             Assert.Equal("Robot1", run.Text("RankingLstPage/second/textName"));

@@ -76,11 +76,11 @@ public class PublicCallCoreTests : IDisposable
         Assert.IsType<RuleInfoNewPage>(ui.Top);
         Assert.Equal(new[] { "ok", "cancel", "ok", "cancel" }, results);
 
-        // DialogEx：标题不翻译，监听在 Start 里接上
+        // DialogEx：标题按 key 翻译，监听在 Start 里接上
         var ex = ui.Forward<DialogEx>();
         ex.SetInfo(DialogStyle.DS_ConfirmCancel, "Exception", "x", r => results.Add("ex-" + r));
         Frame();
-        Assert.Equal(new[] { "Exception", "OK", "Cancel" }, new[] { ex.textTitle.text, ex.textOk.text, ex.textCancel.text });
+        Assert.Equal(new[] { "Error", "OK", "Cancel" }, new[] { ex.textTitle.text, ex.textOk.text, ex.textCancel.text });
         ex.btnOk.onClick.Invoke();
         ui.Forward<DialogEx>().SetInfo(DialogStyle.DS_ConfirmCancel, "", "y", r => results.Add("ex-" + r));
         Assert.Equal("Notice", ex.textTitle.text);
@@ -159,6 +159,8 @@ public class PublicCallCoreTests : IDisposable
             host.StartCoroutine(CallNative(r => result = r));
             Frame();
             Assert.Equal("ludo://open?room=123456&from=fb", result);
+            Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", "ludo://open?room=123456&from&");
+            Assert.Equal("123456", IntentService.Param["room"]);
             Environment.SetEnvironmentVariable("GAME_LAUNCH_URL", "ludo://open");
             Assert.Empty(IntentService.Param);
         }
@@ -199,6 +201,11 @@ public class PublicCallCoreTests : IDisposable
         Localization.Load(Resources.Load<TextAsset>("Localization/en"));
         Assert.Equal("en", Localization.language);
         Assert.Equal("Notice", Localization.Get("PI_NOTICE"));
+        // 还没有语言时读 language（如 GetCurrentLangageType）取保存的选择
+        Localization.mLanguage = null;
+        PlayerPrefs.SetString("Language", "zh-Hans");
+        Assert.Equal(Localization.LanguageType.ChineseSimplified, Localization.GetCurrentLangageType());
+        Assert.Equal("zh-Hans", PlayerPrefs.GetString("Language"));
 
         var txt = new GameObject("label").AddComponent<LocalizationText>();
         LocalizationManager.InitValue(txt);

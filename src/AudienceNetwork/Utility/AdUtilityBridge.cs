@@ -12,9 +12,8 @@ namespace AudienceNetwork.Utility
 
         static IAdUtilityBridge CreateInstance()
         {
-            // Every platform except the macOS editor gets the Android bridge, and only the macOS
-            // editor uses these fixed values.
-            return Application.platform != RuntimePlatform.OSXEditor ? new AdUtilityBridgeAndroid() : (IAdUtilityBridge) new AdUtilityBridge();
+            // Only Android gets the Android bridge; every other platform uses these fixed values.
+            return Application.platform == RuntimePlatform.Android ? new AdUtilityBridgeAndroid() : (IAdUtilityBridge) new AdUtilityBridge();
         }
 
         internal AdUtilityBridge()

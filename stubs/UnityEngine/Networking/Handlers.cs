@@ -68,18 +68,21 @@ namespace UnityEngine.Networking
     public sealed class DownloadHandlerAssetBundle : DownloadHandler
     {
         private readonly string m_Url;
+        private readonly uint m_Crc;
         private AssetBundle m_Bundle;
 
         public DownloadHandlerAssetBundle(string url, uint crc)
         {
             m_Url = url;
+            m_Crc = crc;
         }
 
-        // 空白资源包，以 url 命名
+        // 空白资源包，以 url 命名；crc 不为 0 时须与下载内容的 CRC-32 相符，否则没有资源包
         public AssetBundle assetBundle
         {
             get
             {
+                if (m_Crc != 0 && data != null && System.IO.Hashing.Crc32.HashToUInt32(data) != m_Crc) return null;
                 if (m_Bundle == null && data != null) m_Bundle = new AssetBundle { name = m_Url };
                 return m_Bundle;
             }
