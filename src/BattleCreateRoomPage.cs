@@ -88,12 +88,11 @@ public class BattleCreateRoomPage : Page {
 		this.colorList.Add(4);
 		try{
 			int selfIndex =  this.colorList.FindIndex(it => it == this.selectColorID);
-			var list1 = this.colorList.GetRange(selfIndex, this.colorList.Count - selfIndex);
-			var list2 = this.colorList.GetRange (0, selfIndex);
-			var list = list1;
-			list.AddRange(list2);
+			var fromSelf = this.colorList.GetRange(selfIndex, this.colorList.Count - selfIndex);
+			var beforeSelf = this.colorList.GetRange (0, selfIndex);
+			fromSelf.AddRange(beforeSelf);
 			this.colorList.Clear();
-			colorList.AddRange(list);
+			colorList.AddRange(fromSelf);
 		} catch {
 			Debug.Log ("cant find the selectColorID " + this.selectColorID);
 		}
@@ -103,12 +102,12 @@ public class BattleCreateRoomPage : Page {
 
 
 	public void ConnectRoom (){
-		StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating> (null);
+		StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating> ();
 		Singleton<BattleManager>.ins.RoomConnect (this.roomID);
-		Singleton<BattleManager>.ins.delegateOnlinePlayer = new Action<PlayerInfo>(this.RefreshPlayerInfo);
-		Singleton<BattleManager>.ins.delegateStartGame = new Action (this.StartGame);
-		Singleton<BattleManager> .ins.delegateCreateJoinRoom = new Action<string>(RefreshRoomID);
-		Singleton<BattleManager> .ins.delegateLeaveRoomReady = new Action<LeaveMsg>(RemovePlayer);
+		Singleton<BattleManager>.ins.delegateOnlinePlayer = this.RefreshPlayerInfo;
+		Singleton<BattleManager>.ins.delegateStartGame = this.StartGame;
+		Singleton<BattleManager> .ins.delegateCreateJoinRoom = RefreshRoomID;
+		Singleton<BattleManager> .ins.delegateLeaveRoomReady = RemovePlayer;
 	}
 
 	public void RefreshPlayerInfo(PlayerInfo info){
@@ -179,7 +178,7 @@ public class BattleCreateRoomPage : Page {
 	}
 
 	public void StartGame(){
-		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattlePage>(null, null);
+		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattlePage>();
 	}
 
 	public void BtnShareRoom (){
@@ -200,9 +199,9 @@ public class BattleCreateRoomPage : Page {
 		Singleton<BattleManager>.ins.LeaveRoomRequest ();
 		Singleton<BattleManager>.ins.Clear ();
 		if (StuffObject<UIEngine>.Stuff.FindPage<BattleRoomPage>() != null) {
-			StuffObject<UIEngine>.Stuff.BackTo<BattleRoomPage>(null);
+			StuffObject<UIEngine>.Stuff.BackTo<BattleRoomPage>();
 		} else {
-			StuffObject<UIEngine>.Stuff.BackTo<MainPage>(null);
+			StuffObject<UIEngine>.Stuff.BackTo<MainPage>();
 		}
 	}
 }

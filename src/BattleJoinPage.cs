@@ -21,12 +21,12 @@ public class BattleJoinPage : Page {
 		if (string.IsNullOrEmpty(this.inputField.text)) {
 			return;
 		}
-		StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating> (null);
-		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleCreateRoomPage> (this.selectColorID + "&" + this.inputField.text, null);
+		StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating> ();
+		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleCreateRoomPage> (this.selectColorID + "&" + this.inputField.text);
 	}
 
 	public void BtnClose (){
 		StuffObject<VideoMgr>.Stuff.PlaySE ("close");
-		StuffObject<UIEngine>.Stuff.Back (null, null);
+		StuffObject<UIEngine>.Stuff.Back ();
 	}
 }

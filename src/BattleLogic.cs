@@ -166,8 +166,8 @@ public class BattleLogic : Singleton<BattleLogic> {
 			OffLineMsg offmsg = new OffLineMsg();
 			offmsg.uid = playerDic [currentSite].uid;
 			offmsg.disconnectTime = 5 - playerDic [site].hp;
-			var json2 = JSONObject.Create(CustomLitJson.JsonMapper.Instance.ToJson(offmsg));
-			SocketIO.SocketIOEvent e = new SocketIO.SocketIOEvent("noAction", json2);
+			var json = JSONObject.Create(CustomLitJson.JsonMapper.Instance.ToJson(offmsg));
+			SocketIO.SocketIOEvent e = new SocketIO.SocketIOEvent("noAction", json);
 			if (this.delegateOffLine != null) {
 				this.delegateOffLine (e);
 			}

@@ -195,8 +195,8 @@ public class BattleManager : Singleton<BattleManager>
         QueueServerInfo queueInfo = StuffObject<GameInfo>.Stuff.userGameServerInfo.queue;
         string url = queueInfo.url;
         int port = queueInfo.port;
-        int s = StuffObject<GameInfo>.Stuff.loginedGameServerInfo._id; string uid = StuffObject<GameInfo>.Stuff.roleData._id; string token = StuffObject<GameInfo>.Stuff.userGameServerInfo.cookie.val;
-        string wsToken = s + "|" + uid + "|" + token;
+        int serverId = StuffObject<GameInfo>.Stuff.loginedGameServerInfo._id; string uid = StuffObject<GameInfo>.Stuff.roleData._id; string token = StuffObject<GameInfo>.Stuff.userGameServerInfo.cookie.val;
+        string wsToken = serverId + "|" + uid + "|" + token;
         tempWsUrl = string.Format(tempWsUrl, url, port, wsToken);
 
         StuffObject<WebSocketManager>.Stuff.Connect(tempWsUrl);
@@ -226,8 +226,8 @@ public class BattleManager : Singleton<BattleManager>
         string url = queueInfo.url;
         int port = queueInfo.port;
 
-        int s = StuffObject<GameInfo>.Stuff.loginedGameServerInfo._id; string uid = StuffObject<GameInfo>.Stuff.roleData._id; string token = StuffObject<GameInfo>.Stuff.userGameServerInfo.cookie.val;
-        string wsToken = s + "|" + uid + "|" + token;
+        int serverId = StuffObject<GameInfo>.Stuff.loginedGameServerInfo._id; string uid = StuffObject<GameInfo>.Stuff.roleData._id; string token = StuffObject<GameInfo>.Stuff.userGameServerInfo.cookie.val;
+        string wsToken = serverId + "|" + uid + "|" + token;
         tempWsUrl = string.Format(tempWsUrl, url, port, wsToken);
 
         StuffObject<WebSocketManager>.Stuff.Connect(tempWsUrl);

@@ -134,15 +134,15 @@ public class BattlePage : Page
             }
         }
 
-        Singleton<BattleManager>.ins.delegateRollResponse = new Action<RollMsg>(RollResponse);
-        Singleton<BattleManager>.ins.delegateMoveResponse = new Action<MoveMsg>(MovePieceEvent);
-        Singleton<BattleManager>.ins.delegateOutHomeResponse = new Action<MoveMsg>(OutHomeEvent);
-        Singleton<BattleManager>.ins.delegateRoundOver = new Action<BattleRoundOver>(NewRoundOverResponse);
-        Singleton<BattleManager>.ins.delegateBattleEscape = new Action<string>(EnemyEscape);
-        Singleton<BattleManager>.ins.delegatePlaneEnd = new Action<string, int>(PlayerEnd);
-        Singleton<BattleManager>.ins.delegateOffLine = new Action<OffLineMsg>(RefreshPlayerInfoHP);
-        Singleton<BattleManager>.ins.delegateBroadcastFace = new Action<FaceMsg>(FaceControl);
-        Singleton<BattleManager>.ins.delegateReconnectGame = new Action(ReconnectGame);
+        Singleton<BattleManager>.ins.delegateRollResponse = RollResponse;
+        Singleton<BattleManager>.ins.delegateMoveResponse = MovePieceEvent;
+        Singleton<BattleManager>.ins.delegateOutHomeResponse = OutHomeEvent;
+        Singleton<BattleManager>.ins.delegateRoundOver = NewRoundOverResponse;
+        Singleton<BattleManager>.ins.delegateBattleEscape = EnemyEscape;
+        Singleton<BattleManager>.ins.delegatePlaneEnd = PlayerEnd;
+        Singleton<BattleManager>.ins.delegateOffLine = RefreshPlayerInfoHP;
+        Singleton<BattleManager>.ins.delegateBroadcastFace = FaceControl;
+        Singleton<BattleManager>.ins.delegateReconnectGame = ReconnectGame;
 
         InitBattle();
 
@@ -155,9 +155,7 @@ public class BattlePage : Page
 
     public void InitBattle()
     {
-        string key = "battle3";
-
-        StuffObject<VideoMgr>.Stuff.PlayMusic(key, true);
+        StuffObject<VideoMgr>.Stuff.PlayMusic("battle3", true);
 
         Singleton<BattleManager>.ins.IsEnterGame = true;
 
@@ -186,17 +184,17 @@ public class BattlePage : Page
 
                 playerInfoPanel[i].gameObject.SetActive(true);
                 playerInfoPanel[i].InitPlayer(Singleton<BattleManager>.ins.playerList[i]);
-                playerInfoPanel[i].delegateRoundRover = new Action<string>(WaitTimeEnd);
+                playerInfoPanel[i].delegateRoundRover = WaitTimeEnd;
 
                 for (int j = 0; j < 4; j++)
                 {
                     string pieceKey = Singleton<BattleManager>.ins.playerList[i].uid + "_plane" + (j + 1);
                     if (!pieceDic.ContainsKey(pieceKey))
                     {
-                        GameObject obj = Instantiate(pieceUnitTemplate.gameObject);
-                        ToolFunc.InitTransformInfo(ref obj, playerPieceLayerList[i].transform);
-                        obj.transform.localPosition = playerInfoPanel[i].spcPos.idelPos[j].transform.localPosition;
-                        PieceUnit pieceUnit = obj.GetComponent<PieceUnit>();
+                        GameObject pieceObj = Instantiate(pieceUnitTemplate.gameObject);
+                        ToolFunc.InitTransformInfo(ref pieceObj, playerPieceLayerList[i].transform);
+                        pieceObj.transform.localPosition = playerInfoPanel[i].spcPos.idelPos[j].transform.localPosition;
+                        PieceUnit pieceUnit = pieceObj.GetComponent<PieceUnit>();
                         pieceUnit.uid = Singleton<BattleManager>.ins.playerList[i].uid;
 
                         pieceUnit.InitPiece(pieceKey, j + 1, Singleton<BattleManager>.ins.playerList[i].Color, Singleton<BattleManager>.ins.playerList[i].uid == StuffObject<GameInfo>.Stuff.roleData._id);
@@ -418,7 +416,7 @@ public class BattlePage : Page
         var param = new Dictionary<string, string>();
         param["id"] = Singleton<BattleManager>.ins.BattleID;
         Debug.Log("Battle Enter Coin " + StuffObject<GameInfo>.Stuff.itemManager.Coin);
-        var errorCode = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(119, param);
+        var errorCode = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.BattleEnd, param);
         if (errorCode == 0)
         {
             StartCoroutine(waitGetBattleResult());
@@ -552,11 +550,11 @@ public class BattlePage : Page
         tempEnjoyUnit.gameObject.SetActive(false);
         for (int i = 0; i < 12; i++)
         {
-            GameObject obj = Instantiate(tempEnjoyUnit.gameObject);
-            ToolFunc.InitTransformInfo(ref obj, faceGrid.transform);
-            enjoyUnit unit = obj.GetComponent<enjoyUnit>();
+            GameObject unitObj = Instantiate(tempEnjoyUnit.gameObject);
+            ToolFunc.InitTransformInfo(ref unitObj, faceGrid.transform);
+            enjoyUnit unit = unitObj.GetComponent<enjoyUnit>();
             unit.SetUnit(i + 1, coin);
-            unit.delegateClick = new Action<int>(BtnClickFace);
+            unit.delegateClick = BtnClickFace;
             unit.gameObject.SetActive(true);
         }
         faceGrid.CalculateLayoutInputHorizontal();
@@ -583,7 +581,7 @@ public class BattlePage : Page
                 if (Singleton<BattleManager>.ins.gameEndPlayerList.Contains(Singleton<BattleManager>.ins.selfPlayer.uid))
                 {
                     var param1 = new Dictionary<string, string>();
-                    var vlue = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(120, param1);
+                    var vlue = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.BattleOffline, param1);
                 }
                 BattleEnd();
             }
@@ -595,9 +593,9 @@ public class BattlePage : Page
 
     }
 
-    public void MovePieceEvent(MoveMsg obj)
+    public void MovePieceEvent(MoveMsg msg)
     {
-        delegateMoveAction = new Action(() =>
+        delegateMoveAction = () =>
         {
             Debug.Log("Excute Move Event");
             foreach (var d in pieceDic)
@@ -617,18 +615,18 @@ public class BattlePage : Page
             MoveEventMsg evMsg = null;
             int killednum = 0;
 
-            for (int i = 0; i < obj.ret.Count; i++)
+            for (int i = 0; i < msg.ret.Count; i++)
             {
                 
-                if (obj.ret[i].type == 0)
+                if (msg.ret[i].type == 0)
                 {
-                    goHomeEvent.Add(obj.ret[i]);
-                    Singleton<BattleManager>.ins.GetPlayer(obj.ret[i].uid).killed++;
+                    goHomeEvent.Add(msg.ret[i]);
+                    Singleton<BattleManager>.ins.GetPlayer(msg.ret[i].uid).killed++;
                     killednum += 1;
                 }
                 else
                 {
-                    evMsg = obj.ret[i];
+                    evMsg = msg.ret[i];
                 }
             }
 
@@ -659,7 +657,7 @@ public class BattlePage : Page
                 pieceDic[pieceKey].MoveAction(evMsg.p, moveList);
                 pieceDic[pieceKey].currentIndex = evMsg.p;
                 pieceDic[pieceKey].currentType = evMsg.type;
-                pieceDic[pieceKey].delegateTweenFinish = new Action(() =>
+                pieceDic[pieceKey].delegateTweenFinish = () =>
                 {
                     for (int i = 0; i < goHomeEvent.Count; i++)
                     {
@@ -688,18 +686,18 @@ public class BattlePage : Page
                         }
                     }
 
-                    Transform temp = moveList[moveList.Count - 1];
+                    Transform endTransform = moveList[moveList.Count - 1];
 
-                    CellUnit cellUnit = temp.GetComponent<CellUnit>();
+                    CellUnit cellUnit = endTransform.GetComponent<CellUnit>();
                     if (cellUnit == null)
                     {
-                        cellUnit = temp.gameObject.AddComponent<CellUnit>();
+                        cellUnit = endTransform.gameObject.AddComponent<CellUnit>();
                     }
 
                     cellUnit.RefreshPiecePos();
 
                     int newsafeindex = 0;
-                    if (int.TryParse(temp.name,out newsafeindex))
+                    if (int.TryParse(endTransform.name,out newsafeindex))
                     {
                         newsafeindex++;
                         if (StuffObject<StaticData>.Stuff.BattleSafeTable.ContainsKey(newsafeindex))
@@ -723,7 +721,7 @@ public class BattlePage : Page
                     Debug.Log("Move Finish");
 
                     RefreshRecordPanel();
-                });
+                };
 
                 //开始移动的时候设置
                 Transform beginTransform = null;
@@ -787,7 +785,7 @@ public class BattlePage : Page
             {
                 Debug.LogError("~~~~~~~~~~~~!!!!!");
             }
-        });
+        };
 
         if (!Singleton<BattleManager>.ins.IsRollAniming)
         {
@@ -803,14 +801,14 @@ public class BattlePage : Page
         Singleton<BattleManager>.ins.IsPlayPieceAnim = false;
     }
 
-    public void OutHomeEvent(MoveMsg obj)
+    public void OutHomeEvent(MoveMsg msg)
     {
-        delegateMoveAction = new Action(() =>
+        delegateMoveAction = () =>
         {
-            if (obj.ret.Count == 1)
+            if (msg.ret.Count == 1)
             {
                 Debug.Log("Excute Out Home");
-                MoveEventMsg ev = obj.ret[0];
+                MoveEventMsg ev = msg.ret[0];
                 string pieceKey = ev.uid + "_" + ev.planeId;
 
                 int pos = Singleton<BattleManager>.ins.CanvasPos(ev.uid);
@@ -820,7 +818,7 @@ public class BattlePage : Page
                 pieceDic[pieceKey].currentIndex = ev.p;
                 pieceDic[pieceKey].currentType = ev.type;
 
-                pieceDic[pieceKey].delegateTweenFinish = new Action(() =>
+                pieceDic[pieceKey].delegateTweenFinish = () =>
                 {
                     Singleton<BattleManager>.ins.RoundOverRequest(0);
                     Singleton<BattleManager>.ins.IsPlayPieceAnim = false;
@@ -833,7 +831,7 @@ public class BattlePage : Page
                         cellUnit = beginTransform.gameObject.AddComponent<CellUnit>();
                     }
                     cellUnit.RefreshPiecePos();
-                });
+                };
 
                 Singleton<BattleManager>.ins.IsPlayPieceAnim = true;
             }
@@ -841,7 +839,7 @@ public class BattlePage : Page
             {
                 Debug.LogError("~~~~~~~~~~~~!!!!!");
             }
-        });
+        };
 
         if (!Singleton<BattleManager>.ins.IsRollAniming)
         {
@@ -953,7 +951,7 @@ public class BattlePage : Page
 
         Singleton<BattleManager>.ins.IsRollAniming = true;
 
-        Action action = new Action(() =>
+        Action action = () =>
         {
             
             Debug.Log("Roll Anim finish");
@@ -1094,7 +1092,7 @@ public class BattlePage : Page
                 }
             }
           
-        });
+        };
 
         //翻动画
         StuffObject<VideoMgr>.Stuff.PlaySE("rolldiece");
@@ -1190,16 +1188,16 @@ public class BattlePage : Page
 
         if (useUnit == null)
         {
-            GameObject obj = Instantiate(faceUnitTemplate.gameObject);
-            ToolFunc.InitTransformInfo(ref obj, faceRoot.transform);
-            useUnit = obj.GetComponent<FaceUnit>();
+            GameObject faceObj = Instantiate(faceUnitTemplate.gameObject);
+            ToolFunc.InitTransformInfo(ref faceObj, faceRoot.transform);
+            useUnit = faceObj.GetComponent<FaceUnit>();
             useUnit.transform.localPosition = Vector3.zero;
             useUnit.transform.name = (faceList.Count + 1).ToString();
             faceList.Add(useUnit);
         }
 
-        string[] str = msg.faceId.Split('&');
-        if (str.Length != 2)
+        string[] faceParts = msg.faceId.Split('&');
+        if (faceParts.Length != 2)
         {
             Debug.LogError("Face data is error " + msg.faceId);
             return;
@@ -1215,7 +1213,7 @@ public class BattlePage : Page
                 {
                     player = playerInfoPanel[i];
                 }
-                else if(playerInfoPanel[i].player.uid == str[1])
+                else if(playerInfoPanel[i].player.uid == faceParts[1])
                 {
                     enemy = playerInfoPanel[i];
                 }
@@ -1230,7 +1228,7 @@ public class BattlePage : Page
 
         useUnit.transform.SetAsLastSibling();
         useUnit.gameObject.SetActive(true);
-        useUnit.MoveFace(int.Parse(str[0]), player.headImage.transform, enemy.headImage.transform);
+        useUnit.MoveFace(int.Parse(faceParts[0]), player.headImage.transform, enemy.headImage.transform);
     }
 
     public UIFxSimple player1PlaneEndFx = null;

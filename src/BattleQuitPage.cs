@@ -39,13 +39,13 @@ public class BattleQuitPage : Page
 		StuffObject<VideoMgr>.Stuff.PlaySE ("click");
 		if (Singleton<BattleManager>.ins.IsLocalBattle) {
 			Singleton<BattleManager> .ins.Clear ();
-			StuffObject<UIEngine>.Stuff.ForwardOrBackTo<MainPage>(null,null);
+			StuffObject<UIEngine>.Stuff.ForwardOrBackTo<MainPage>();
 			StuffObject<UIEngine>.Stuff.DestroyFromPool("BattlePage");
 		}
 	}
 
 	public void BtnCancelQuitBattle(){
-		StuffObject<UIEngine>.Stuff.Back(null,null);
+		StuffObject<UIEngine>.Stuff.Back();
 		StuffObject<VideoMgr>.Stuff.PlaySE ("click");
 	}
 

@@ -186,7 +186,7 @@ public class BattleReadyPage : Page
 
 	public void BtnClose(){
 		StuffObject<VideoMgr>.Stuff.PlaySE ("close");
-		StuffObject<UIEngine>.Stuff.BackTo<MainPage>(null);
+		StuffObject<UIEngine>.Stuff.BackTo<MainPage>();
 	}
 
 	public void BtnPlay(){
@@ -205,7 +205,7 @@ public class BattleReadyPage : Page
 		dic["key"] = "_id";
 
 		//向服务端请求角色数据
-		var data = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Dictionary<string, RoleData>>(121, dic, null);
+		var data = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Dictionary<string, RoleData>>((int)GameHttp.GetRoleSimple, dic);
 		IsEnterBattle = false;
 		if (data != null) {
 			string pageParam = selectColorID + "&" + selectModelID;

@@ -75,12 +75,11 @@ public class BattleReconnectPage : Page {
 		colorList.Add (3); 
 		colorList.Add (4);
 		int selectIndex = colorList.FindIndex(it => it == selectColorID);
-		List<int> list1 = colorList.GetRange (selectIndex, colorList.Count - selectIndex);
-		List<int> list2 = colorList.GetRange (0, selectIndex);
-		List<int> ready = list1;
-		ready.AddRange (list2);
+		List<int> fromSelf = colorList.GetRange (selectIndex, colorList.Count - selectIndex);
+		List<int> beforeSelf = colorList.GetRange (0, selectIndex);
+		fromSelf.AddRange (beforeSelf);
 		colorList.Clear ();
-		colorList.AddRange (ready);
+		colorList.AddRange (fromSelf);
 	}
 
 	public void StartGame(){
@@ -90,7 +89,7 @@ public class BattleReconnectPage : Page {
 
 	System.Collections.IEnumerator waitStart(){
 		yield return new WaitForSeconds (2);
-		StuffObject<UIEngine>.Stuff.Forward("BattlePage",null);
+		StuffObject<UIEngine>.Stuff.Forward("BattlePage");
 	}
 
 }

@@ -33,7 +33,7 @@ public class BattleResultPage : Page
 			int adNoCoinNum = (int)StuffObject<StaticData> .Stuff.BaseTable ["adNocoinNum"];
 			int maxNoCoinNum = (int)StuffObject<StaticData> .Stuff.BaseTable ["adNocoin"];
 			if (StuffObject<GameInfo> .Stuff.dailyManager.Today.gladTime < adNoCoinNum  && StuffObject<GameInfo> .Stuff.itemManager.Coin < maxNoCoinNum) {
-				StuffObject<UIEngine> .Stuff.Forward ("ExADWatchPage", null);
+				StuffObject<UIEngine> .Stuff.Forward ("ExADWatchPage");
 			} 
 		} else if (IsWin) {
 			SuccessFx.Play (true);
@@ -124,11 +124,11 @@ public class BattleResultPage : Page
 		Singleton<BattleManager>.ins.Clear ();
 		StuffObject<VideoMgr> .Stuff.PlaySE ("close");
 		if (backPage == "BattleRoomPage") {
-			StuffObject<UIEngine> .Stuff.ForwardOrBackTo<BattleRoomPage> (null, null);
+			StuffObject<UIEngine> .Stuff.ForwardOrBackTo<BattleRoomPage> ();
 		} else if (backPage == "BattleReadyPage") {
-			StuffObject<UIEngine> .Stuff.ForwardOrBackTo<BattleReadyPage> (null, null);
+			StuffObject<UIEngine> .Stuff.ForwardOrBackTo<BattleReadyPage> ();
 		} else {
-			StuffObject<UIEngine> .Stuff.ForwardOrBackTo<MainPage> (null, null);
+			StuffObject<UIEngine> .Stuff.ForwardOrBackTo<MainPage> ();
 		}
 		StuffObject<UIEngine>.Stuff.DestroyFromPool ("BattlePage");
 	}

@@ -74,16 +74,16 @@ public class BattleRoomPage : Page
 	public void BtnCreateRoom(){
 		StuffObject<VideoMgr>.Stuff.PlaySE ("click");
 		//创建战斗
-		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleCreateRoomPage>(selectColorID.ToString(), null);
+		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleCreateRoomPage>(selectColorID.ToString());
 	}
 	public void BtnJoinRoom(){
 		StuffObject<VideoMgr>.Stuff.PlaySE ("click");
 		//加入战斗
-		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleJoinPage>(selectColorID.ToString(), null);
+		StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleJoinPage>(selectColorID.ToString());
 	}
 
 	public void BtnClose(){
 		StuffObject<VideoMgr>.Stuff.PlaySE ("close");
-		StuffObject<UIEngine> .Stuff.BackTo<MainPage>(null);
+		StuffObject<UIEngine> .Stuff.BackTo<MainPage>();
 	}
 }

@@ -22,27 +22,27 @@ public class CellUnit : MonoBehaviour
             gird.childAlignment = TextAnchor.MiddleCenter;
             gird.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
         }
-        var array = transform.GetComponentsInChildren<PieceUnit>();
-        if (array.Length == 1)
+        var pieces = transform.GetComponentsInChildren<PieceUnit>();
+        if (pieces.Length == 1)
         {
             gird.cellSize = Vector3.zero;
-            array[0].transform.localPosition = Vector3.zero;
-            array[0].transform.localScale = Vector3.one;
+            pieces[0].transform.localPosition = Vector3.zero;
+            pieces[0].transform.localScale = Vector3.one;
             return;
         }
-        if (array.Length <= 4)
+        if (pieces.Length <= 4)
         {
-            SetFourPiece(array);
+            SetFourPiece(pieces);
             return;
         }
-        if (array.Length > 4 && array.Length <= 6)
+        if (pieces.Length > 4 && pieces.Length <= 6)
         {
-            SetSixPiece(array);
+            SetSixPiece(pieces);
             return;
         }
-        if (array.Length > 6)
+        if (pieces.Length > 6)
         {
-            SetEightPiece(array);
+            SetEightPiece(pieces);
         }
     }
 

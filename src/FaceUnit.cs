@@ -18,8 +18,7 @@ public class FaceUnit : MonoBehaviour
 
         Sequence seq = DOTween.Sequence();
         seq.Append(transform.DOMove(targetPosition, 0.75f));
-        Vector3 jumpPosition = targetPosition;
-        seq.Append(transform.DOJump(jumpPosition, 0.5f, 10, 5f));
+        seq.Append(transform.DOJump(targetPosition, 0.5f, 10, 5f));
         seq.onComplete = () =>
         {
             faceImage.enabled = false;

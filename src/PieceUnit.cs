@@ -42,9 +42,9 @@ public class PieceUnit : MonoBehaviour
 
 		index = _index;
 
-		var color1 = StuffObject<StaticData>.Stuff.BattleColorTable[color+""];
+		var colorRow = StuffObject<StaticData>.Stuff.BattleColorTable[color+""];
 
-		pieceImage.sprite = Single<ResLoader>.Instance.loadSprite("BattleAtlas",color1.piece);
+		pieceImage.sprite = Single<ResLoader>.Instance.loadSprite("BattleAtlas",colorRow.piece);
 
 		// Other players' pieces also stop catching raycasts, so they can never be picked.
 		btnClick.enabled = isSelf;

@@ -276,20 +276,20 @@ public class PlayerInfoPanel : MonoBehaviour {
             Dictionary<string, string> sendData = new Dictionary<string, string>();
             sendData["uid"] = player.uid;
             sendData["key"] = "_id,name,icon,totalMatch,totalWin,killNumber,killed,union";
-            Dictionary<string, RoleData> info = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Dictionary<string, RoleData>>(121, sendData);
+            Dictionary<string, RoleData> info = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Dictionary<string, RoleData>>((int)GameHttp.GetRoleSimple, sendData);
             if (info != null)
             {
                 if (info.ContainsKey(player.uid))
                 {
-                    var io = StuffObject<UIEngine>.Stuff.Forward<RoleInfoPage>(info[player.uid]);
-                    io.CloseEditor();
+                    var roleInfoPage = StuffObject<UIEngine>.Stuff.Forward<RoleInfoPage>(info[player.uid]);
+                    roleInfoPage.CloseEditor();
                 }
             }
         }
         else 
         {
-            var io = StuffObject<UIEngine>.Stuff.Forward<RoleInfoPage>(StuffObject<GameInfo>.Stuff.roleData);
-            io.CloseEditor();
+            var roleInfoPage = StuffObject<UIEngine>.Stuff.Forward<RoleInfoPage>(StuffObject<GameInfo>.Stuff.roleData);
+            roleInfoPage.CloseEditor();
         }
 
     }
