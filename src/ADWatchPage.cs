@@ -45,7 +45,7 @@ public class ADWatchPage : Page
         StuffObject<VideoMgr>.Stuff.PlaySE("click");
         if (await MainPage.PlayAdAsync())
         {
-            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(110, new Dictionary<string, string>());
+            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.GladTime, new Dictionary<string, string>());
             StuffObject<UIEngine>.Stuff.Back();
         }
     }

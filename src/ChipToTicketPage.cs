@@ -121,7 +121,7 @@ public class ChipToTicketPage : Page
 
         var paras = new System.Collections.Generic.Dictionary<string, string>();
         paras["num"] = exchangeNum.ToString();
-        int newTicket = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(132, paras);
+        int newTicket = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.Chip2Ticket, paras);
 
         Util.SinglePromptItem(Localization.Get("PI_EXCHANGE_SUCESS"), 11003, exchangeNum * exchangeRate);
     }

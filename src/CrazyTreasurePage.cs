@@ -82,14 +82,14 @@ public class CrazyTreasurePage : Page
         {
             //当前夺宝信息
             var sendData = new Dictionary<string, string>();
-            curCTData = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<CrazyTreasureData>(127, sendData);
+            curCTData = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<CrazyTreasureData>((int)GameHttp.CTData, sendData);
 
             //夺宝记录
             records = new List<CTRecordSubData>();
             var sendData2 = new Dictionary<string, string>();
             sendData2["page"] = "1";
             sendData2["size"] = "20";
-            var records2 = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<CrazyTreasureRecordData>(130, sendData2);
+            var records2 = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<CrazyTreasureRecordData>((int)GameHttp.CTRecord, sendData2);
             for (int i = 0; i < records2.rows.Count; i++)
             {
                 records.Add(records2.rows[i]);
@@ -97,7 +97,7 @@ public class CrazyTreasurePage : Page
             //中奖信息
             var sendData3 = new Dictionary<string, string>();
             sendData3["size"] = "10";
-            ctWinningsLst = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<List<CTWinningData>>(131, sendData3);
+            ctWinningsLst = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<List<CTWinningData>>((int)GameHttp.CTWinnings, sendData3);
         }
 
         winningsShowIndex = -1;
@@ -288,7 +288,7 @@ public class CrazyTreasurePage : Page
             if (StuffObject<GameInfo>.Stuff.roleData.address == null)
             {
                 //提示信息
-                StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage", null);
+                StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage");
                 return;
             }
         }
@@ -326,7 +326,7 @@ public class CrazyTreasurePage : Page
     async void toBet()
     {
         var sendData = new Dictionary<string, string>();
-        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<System.Object>(128, sendData);
+        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<System.Object>((int)GameHttp.CTSubmit, sendData);
         needReq = true;
         reqCTInfo();
     }
@@ -336,7 +336,7 @@ public class CrazyTreasurePage : Page
         StuffObject<VideoMgr>.Stuff.PlaySE("click");
         needReq = true;
         //记录界面
-        StuffObject<UIEngine>.Stuff.Forward<CrazyTreasureRecordPage>(null);
+        StuffObject<UIEngine>.Stuff.Forward<CrazyTreasureRecordPage>();
     }
 
     void onPersonalInfoClick()
@@ -347,17 +347,17 @@ public class CrazyTreasurePage : Page
         {
             if (StuffObject<GameInfo>.Stuff.roleData.address == null)
             {
-                StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage", null);
+                StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage");
                 return;
             }
             else
             {
-                StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage", null);
+                StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage");
             }
         }
         else
         {
-            StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage", null);
+            StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage");
         }
     }
 

@@ -43,7 +43,7 @@ public class CrazyTreasureRecordItem : UILoopItem
 			DateTime dttime = new DateTime (ctdata.time / 10000,ctdata.time % 10000 /100 ,ctdata.time % 100,0,0,0);
 			dttime = dttime.AddSeconds (7*24*3600);
 			DateTime gettime = new DateTime (dttime.Year,dttime.Month,dttime.Day,0,0,0);
-			textDEscLong.text = Localization.Format ("PI_TREASURE_record_3", new System.Object[]{gettime.ToString()});
+			textDEscLong.text = Localization.Format ("PI_TREASURE_record_3", gettime.ToString());
 			textDEsc.text = "";
 			getTicket.SetActive (true);
 			textTicket.text = "<color=#ff0000>-" + curCT.item.num + "</color>";
@@ -67,12 +67,12 @@ public class CrazyTreasureRecordItem : UILoopItem
 			textTicket.text = "<color=#00ff00>" + curCT.item.num + "</color>";
 			goState4.SetActive (true);
 		} else if (ctdata.val == 8) {
-			textDEscLong.text = Localization.Format ("PI_TREASURE_record_5", new System.Object[]{ curCT.name[Localization.mLanguageIndex] });
+			textDEscLong.text = Localization.Format ("PI_TREASURE_record_5", curCT.name[Localization.mLanguageIndex]);
 			textDEsc.text = "";
 			win.SetActive (true);
 			textTicket.text = "<color=#00ff00>" + curCT.item.num + "</color>/";
 		} else if (ctdata.val == 9) {
-			textDEscLong.text = Localization.Format ("PI_TREASURE_record_5", new System.Object[]{ curCT.name[Localization.mLanguageIndex] });
+			textDEscLong.text = Localization.Format ("PI_TREASURE_record_5", curCT.name[Localization.mLanguageIndex]);
 			textDEsc.text = "";
 			win.SetActive (true);
 		}
@@ -84,7 +84,7 @@ public class CrazyTreasureRecordItem : UILoopItem
 		Dictionary<string, string> lst = new Dictionary<string, string >() ;
 		lst ["time"] = ctdata.time.ToString ();
 		lst ["key"] = ctdata.key.ToString ();
-		await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<System.Object> ((int)(NetworkManager.msgTypes.CrazyTreasureReFund), lst, null);
+		await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<System.Object> ((int)(NetworkManager.msgTypes.CrazyTreasureReFund), lst);
 
 		ctdata.val = 4;
 		Data (ctdata);

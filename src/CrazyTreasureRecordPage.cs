@@ -41,7 +41,7 @@ public class CrazyTreasureRecordPage : Page
 
 	private void onBackClick()
 	{
-		StuffObject<UIEngine>.Stuff.Back("", null);
+		StuffObject<UIEngine>.Stuff.Back("");
 		page = 1;
 	}
 
@@ -50,7 +50,7 @@ public class CrazyTreasureRecordPage : Page
 		Dictionary<string, string> lst = new Dictionary<string, string>();
 		lst ["page"] = page.ToString ();
 		lst ["size"] = "20";
-		CrazyTreasureRecordData data2 = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<CrazyTreasureRecordData>((int)(NetworkManager.msgTypes.CrazyTreasureRecordList), lst, null);
+		CrazyTreasureRecordData data2 = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<CrazyTreasureRecordData>((int)(NetworkManager.msgTypes.CrazyTreasureRecordList), lst);
 		this.lst.AddRange (data2.rows);
 		sortLst (ref this.lst);
 		uiList.Data (this.lst);

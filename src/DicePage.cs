@@ -113,7 +113,7 @@ public class DicePage : Page
 		if (roundCnt == 0 && StuffObject<GameInfo>.Stuff.roleData.wcArr.Count>1 && StuffObject<GameInfo>.Stuff.roleData.wcArr[1] > 0) {
 			roundCnt = 10;
 		}
-		textRound.text = Localization.Format("PI_EVENT_WC_2", new System.Object[] {roundCnt});
+		textRound.text = Localization.Format("PI_EVENT_WC_2", roundCnt);
 
 	}
 
@@ -124,31 +124,31 @@ public class DicePage : Page
 
 		for (int i = 0; i< rowes.Count; i++) {
 			int proc=0;
-			int v = 0;
+			int doneCount = 0;
 			if (rowes [i].key == "login") {
 				textName[i].text = Localization.Get (rowes[i].desc);
 				proc = StuffObject<GameInfo>.Stuff.dailyManager.Today.login / rowes [i].arg * rowes [i].num;
-				v = 1;
+				doneCount = 1;
 			} else if (rowes [i].key == "battle") {
 				proc = StuffObject<GameInfo>.Stuff.dailyManager.Today.battle / rowes [i].arg * rowes [i].num;
 
-				v = StuffObject<GameInfo>.Stuff.dailyManager.Today.battle % rowes [i].arg;
+				doneCount = StuffObject<GameInfo>.Stuff.dailyManager.Today.battle % rowes [i].arg;
 				if (proc >= rowes [i].max) {
-					v = rowes [i].arg;
+					doneCount = rowes [i].arg;
 				}
-				textName[i].text = Localization.Format (rowes[i].desc,new System.Object[]{v,rowes[i].arg});
+				textName[i].text = Localization.Format (rowes[i].desc,doneCount,rowes[i].arg);
 			} else if (rowes [i].key == "wcShare") {
 				textName[i].text = Localization.Format (rowes[i].desc);
 				proc = StuffObject<GameInfo>.Stuff.dailyManager.Today.wcShare / rowes [i].arg * rowes [i].num;
-				v = StuffObject<GameInfo>.Stuff.dailyManager.Today.wcShare % rowes [i].arg;
+				doneCount = StuffObject<GameInfo>.Stuff.dailyManager.Today.wcShare % rowes [i].arg;
 			} else if (rowes [i].key == "wcAd") {
 				proc = StuffObject<GameInfo>.Stuff.dailyManager.Today.wcAd / rowes [i].arg * rowes [i].num;
 
-				v = StuffObject<GameInfo>.Stuff.dailyManager.Today.wcAd % rowes [i].arg;
+				doneCount = StuffObject<GameInfo>.Stuff.dailyManager.Today.wcAd % rowes [i].arg;
 				if (proc >= rowes [i].max) {
-					v = rowes [i].arg;
+					doneCount = rowes [i].arg;
 				}
-				textName[i].text = Localization.Format (rowes[i].desc,new System.Object[]{v,rowes[i].arg});
+				textName[i].text = Localization.Format (rowes[i].desc,doneCount,rowes[i].arg);
 			}
 			proc = proc > rowes [i].max ? rowes [i].max : proc;
 			textProc[i].text = proc+"/"+rowes [i].max;
@@ -161,7 +161,7 @@ public class DicePage : Page
 	{
 		int usedCnt = StuffObject<GameInfo>.Stuff.dailyManager.Today.wcUse;
 		diceCnt -=  usedCnt;
-		textDiceNum.text = Localization.Format("PI_EVENT_WC_4", new System.Object[] {diceCnt});
+		textDiceNum.text = Localization.Format("PI_EVENT_WC_4", diceCnt);
 
 		step = StuffObject<GameInfo>.Stuff.roleData.wcArr.Count > 0 ?StuffObject<GameInfo>.Stuff.roleData.wcArr [0]:0;
 
@@ -322,7 +322,7 @@ public class DicePage : Page
 
 				if (step == 0) {
 					WcRoundRow rewards = StuffObject<StaticData>.Stuff.WcRoundTable[tmpRoundCnt.ToString()];
-					Util.SinglePromptItem (Localization.Format("PI_EVENT_WC_14",new System.Object[]{ tmpRoundCnt }), rewards.item, rewards.num);
+					Util.SinglePromptItem (Localization.Format("PI_EVENT_WC_14",tmpRoundCnt), rewards.item, rewards.num);
 					qiziParent.transform.localPosition = start.transform.localPosition;
 					qizi.transform.localPosition =new Vector3 (0, 55, 0);
 				} else {
@@ -350,13 +350,13 @@ public class DicePage : Page
 			return;
 		}
 		if (diceCnt <= 0) {
-			Util.Dialog (DialogStyle.DS_ConfirmOnly, "", Localization.Get("PI_EVENT_WC_16"), null, false,"","", false);
+			Util.Dialog (DialogStyle.DS_ConfirmOnly, "", Localization.Get("PI_EVENT_WC_16"));
 			return;
 		}
 
 		isMoveBall = true;
-		var i = new Dictionary<string, string>();
-		DiceData data = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<DiceData>((int)(NetworkManager.msgTypes.WcPlay), i, null);
+		var sendData = new Dictionary<string, string>();
+		DiceData data = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<DiceData>((int)(NetworkManager.msgTypes.WcPlay), sendData);
 		newStep =  step + data.random;
 		StopAllCoroutines ();
 		StartCoroutine (playDiceAnim (data.random));
@@ -381,13 +381,13 @@ public class DicePage : Page
 	{
 		StuffObject<VideoMgr>.Stuff.PlaySE ("close");
 
-		StuffObject<UIEngine>.Stuff.Back(null, null);
+		StuffObject<UIEngine>.Stuff.Back();
 	}
 
 	private void onRoundAwardClick()
 	{
 		StuffObject<VideoMgr>.Stuff.PlaySE ("click");
-		StuffObject<UIEngine>.Stuff.Forward<DiceRoundAwardPage>(null);
+		StuffObject<UIEngine>.Stuff.Forward<DiceRoundAwardPage>();
 		Util.SendStatistics ("DiceRoundAward");
 
 	}
@@ -400,9 +400,9 @@ public class DicePage : Page
 			string content = Localization.Get ("PI_MAIN_SHARE");
 			SystemShare.Share (Localization.Get ("PI_SHARE_TITLE"), content, Localization.Get ("PI_SHARE_NAME"));
 		}
-		var i = new Dictionary<string, string>();
-		i["id"]= "3";
-		await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)(NetworkManager.msgTypes.GameCommand), i, null);
+		var sendData = new Dictionary<string, string>();
+		sendData["id"]= "3";
+		await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)(NetworkManager.msgTypes.GameCommand), sendData);
 		refreshTargets ();
 		refreshDice ();
 	}
@@ -415,9 +415,9 @@ public class DicePage : Page
 			res = await MainPage.PlayAdAsync ();
 		}
 		if (res) {
-			var i = new Dictionary<string, string> ();
-			i ["id"] = "4";
-			await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int> ((int)(NetworkManager.msgTypes.GameCommand), i, null);
+			var sendData = new Dictionary<string, string> ();
+			sendData ["id"] = "4";
+			await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int> ((int)(NetworkManager.msgTypes.GameCommand), sendData);
 		
 			refreshTargets ();
 			refreshDice ();

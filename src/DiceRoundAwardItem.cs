@@ -14,7 +14,7 @@ public class DiceRoundAwardItem : UILoopItem
 		base.Data (data);
 
 		WcRoundRow row = data as WcRoundRow;
-		textRound.text = Localization.Format ("PI_EVENT_WC_12", new System.Object[]{ row.id });
+		textRound.text = Localization.Format ("PI_EVENT_WC_12", row.id);
 		textNum.text = row.num.ToString ();
 		ItemRow item = StuffObject<StaticData>.Stuff.ItemTable [row.item.ToString()];
 		icon.sprite = Single<ResLoader>.Instance.loadSprite (item.atlas, item.icon);

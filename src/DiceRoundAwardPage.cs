@@ -22,7 +22,7 @@ public class DiceRoundAwardPage : Page
 
 	public void onCloseClick()
 	{
-		StuffObject<UIEngine>.Stuff.Back(null, null);
+		StuffObject<UIEngine>.Stuff.Back();
 	}
 
 }

@@ -138,9 +138,7 @@ public class ExchangeTipsMgr : MonoBehaviour
               }
               else
               {
-                  int tmpx = x.sub[0].num;
-                  int tmpy = y.sub[0].num;
-                  if( tmpx == tmpy )
+                  if( x.sub[0].num == y.sub[0].num )
                   {
                       return 0;
                   }

@@ -144,7 +144,7 @@ public class GuidePage : Page
         lastId = GameInfo.Stuff.roleData.step+1;
         Dictionary<string, string> parm = new Dictionary<string, string>();
         parm["step"] = (GameInfo.Stuff.roleData.step+1).ToString();
-        int num = await NetworkManager.Stuff.RequestMustSuccessAsync<int>(126,parm);
+        await NetworkManager.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.GuideStep,parm);
         StuffObject<UIEngine>.Stuff.Back();
     }
     public async void onNextStepClick2()
@@ -153,7 +153,7 @@ public class GuidePage : Page
         lastId = GameInfo.Stuff.roleData.step+1;
         Dictionary<string, string> parm = new Dictionary<string, string>();
         parm["step"] = (GameInfo.Stuff.roleData.step+1).ToString();
-        int num = await NetworkManager.Stuff.RequestMustSuccessAsync<int>(126,parm);
+        await NetworkManager.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.GuideStep,parm);
         GuideCtr.CheckGuide("");
     }
 

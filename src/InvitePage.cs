@@ -35,35 +35,35 @@ public class InvitePage : Page
 
         InviteGiftRow baseRow = StuffObject<StaticData>.Stuff.InviteGiftTable["5"];
         InviteGiftRow currRow = factNum >= total ? StuffObject<StaticData>.Stuff.InviteGiftTable[total.ToString()] : StuffObject<StaticData>.Stuff.InviteGiftTable[(factNum + 1).ToString()];
-        textPerInviteTips.text = Localization.Format("PI_INVITE_12", (object)currRow.item[0].num);
+        textPerInviteTips.text = Localization.Format("PI_INVITE_12", currRow.item[0].num);
         textInviteNum.text = factNum >= total ? Localization.Format("PI_INVITE_2", total) + Localization.Get("PI_INVITE_3") : Localization.Format("PI_INVITE_2", factNum);
 
         imgProc.fillAmount = factNum * 1f / 5f;
 
-        int num = 0;
+        int reachedTotal = 0;
         for (int ii = 0; ii < factNum; ++ii)
         {
             for (int i = 0; i < StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[ii].item.Count; ++i)
             {
                 if (StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[ii].item[i].id != 0)
                 {
-                    num += StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[ii].item[i].num;
+                    reachedTotal += StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[ii].item[i].num;
                 }
             }
         }
-        textLBNum.text = "x" + num.ToString();
+        textLBNum.text = "x" + reachedTotal.ToString();
 
         for (int j = 0; j < total && j < textProcNum.Length; j++)
         {
-            int num2 = 0;
+            int rowTotal = 0;
             for (int k = 0; k < StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[j].item.Count; ++k)
             {
                 if (StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[j].item[k].id != 0)
                 {
-                    num2 += StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[j].item[k].num;
+                    rowTotal += StuffObject<StaticData>.Stuff.InviteGiftTable.RowList[j].item[k].num;
                 }
             }
-            textProcNum[j].text = "x" + num2;
+            textProcNum[j].text = "x" + rowTotal;
         }
         topUtil.refresh();
     }
@@ -85,7 +85,7 @@ public class InvitePage : Page
     private void onChip2TicketClick()
     {
         StuffObject<VideoMgr>.Stuff.PlaySE("click");
-        StuffObject<UIEngine>.Stuff.Forward<ChipToTicketPage>(null);
+        StuffObject<UIEngine>.Stuff.Forward<ChipToTicketPage>();
     }
 
     private void onChipInfoClick()
@@ -97,6 +97,6 @@ public class InvitePage : Page
     private void onCloseClick()
     {
         StuffObject<VideoMgr>.Stuff.PlaySE("close");
-        StuffObject<UIEngine>.Stuff.BackTo<MainPage>(null);
+        StuffObject<UIEngine>.Stuff.BackTo<MainPage>();
     }
 }

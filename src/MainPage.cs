@@ -125,13 +125,13 @@ public class MainPage : Page
 
     public void TestJson()
     {
-        string sss = "[1,2]";
-        CustomLitJson.JsonData jd  = CustomLitJson.JsonMapper.Instance.ToObject(sss);
-        int[] o  = JsonUtil.JsonDataToObject(typeof(int[]), jd) as int[];
-        Debug.Log(o);
-        Debug.Log(o.Length);
-        Debug.Log(o[0]);
-        Debug.Log(o[1]);
+        string json = "[1,2]";
+        CustomLitJson.JsonData jsonData  = CustomLitJson.JsonMapper.Instance.ToObject(json);
+        int[] values  = JsonUtil.JsonDataToObject(typeof(int[]), jsonData) as int[];
+        Debug.Log(values);
+        Debug.Log(values.Length);
+        Debug.Log(values[0]);
+        Debug.Log(values[1]);
     }
 
     public async void TestAd()
@@ -224,12 +224,12 @@ public class MainPage : Page
             }
             Dictionary<string, string> request = new Dictionary<string, string>();
 
-            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<string>(117, request);
+            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<string>((int)GameHttp.InviteGetGift, request);
 
             if (exject > 0) {
-                Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Format("PI_INVITE_10", inviteCount, jeton, exject), null, false);
+                Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Format("PI_INVITE_10", inviteCount, jeton, exject));
             } else {
-                Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Format("PI_INVITE_9", inviteCount, jeton), null, false);
+                Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Format("PI_INVITE_9", inviteCount, jeton));
             }
             return true;
         } else {
@@ -251,8 +251,8 @@ public class MainPage : Page
         }
 
         Dictionary<string, string> request = new Dictionary<string, string>();
-        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<string>(108, request);
-        Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Get("PI_BIND_FB_REWARD"), null, false);
+        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<string>((int)GameHttp.BindReward, request);
+        Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Get("PI_BIND_FB_REWARD"));
 
         return true;
     }
@@ -281,7 +281,7 @@ public class MainPage : Page
         }
         PlayerPrefs.SetInt("showAnnounceTodayN", todayN);
         
-        StuffObject<UIEngine>.Stuff.Forward<AnnounceBoardPage>(null);
+        StuffObject<UIEngine>.Stuff.Forward<AnnounceBoardPage>();
         hasShowAnnounce = true;
         return true;
     }
@@ -353,8 +353,8 @@ public class MainPage : Page
             TicketRow tr = StuffObject<StaticData>.Stuff.TicketTable[itemID];
             LevelRow lr = StuffObject<StaticData>.Stuff.LevelTable[ StuffObject<GameInfo>.Stuff.roleData.lv ];
             System.Reflection.FieldInfo fieldInfo = lr.GetType().GetField(tr.mv);
-            int val = (int)fieldInfo.GetValue(lr);
-            textTLTims.text = val.ToString();
+            int dailyTimes = (int)fieldInfo.GetValue(lr);
+            textTLTims.text = dailyTimes.ToString();
         }else if(item != null && item.val > 0){
             turnLotteryTimes.SetActive(true);
             textTLTims.text = item.val.ToString();
@@ -458,7 +458,7 @@ public class MainPage : Page
     {
         StuffObject<VideoMgr>.Stuff.PlaySE("click");
         if ((int) StuffObject<StaticData>.Stuff.BaseTable["crazyTreasureOpen"] == 0) {
-            Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Get("PI_CRAZY_TREASURE_NOT_OPEN"), null, false);
+            Util.Dialog(DialogStyle.DS_ConfirmOnly, "", Localization.Get("PI_CRAZY_TREASURE_NOT_OPEN"));
             return;
         }
         
@@ -481,7 +481,7 @@ public class MainPage : Page
         {
             Dictionary<string, string> requestX = new Dictionary<string, string>();
             requestX["type"] = "1";
-            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(111, requestX);
+            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.ReduceAdTime, requestX);
         }
         if (times > 0)
         {
@@ -489,7 +489,7 @@ public class MainPage : Page
             {
                 Dictionary<string, string> request = new Dictionary<string, string>();
                 request["time"] = "1";
-                await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(109, request);
+                await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.NormalAd, request);
 
                 StuffObject<UIEngine>.Stuff.Forward<ADWatchPage>();
             }
@@ -518,7 +518,7 @@ public class MainPage : Page
         if (loadResult.status == Status2.Fail && !canceled)
         {
             string reason = Localization.Get(loadResult.errorMsg);
-            Util.Dialog(DialogStyle.DS_ConfirmOnly, "", reason, null, false);
+            Util.Dialog(DialogStyle.DS_ConfirmOnly, "", reason);
             StuffObject<UIEngine>.Stuff.HideFlaoting<CancelableBlockFloating>();
             return false;
         }

@@ -14,14 +14,14 @@ public class ResLoader : Single<ResLoader>
     }
     public Sprite loadSprite(string atlasName, string spriteName)
     {
-        var obj = Resources.Load<GameObject>("UIAtlas/" + atlasName + "/" + spriteName);
-        if (obj == null)
+        var prefab = Resources.Load<GameObject>("UIAtlas/" + atlasName + "/" + spriteName);
+        if (prefab == null)
         {
             return null;
         }
         else
         {
-            return obj.GetComponent<SpriteRenderer>().sprite;
+            return prefab.GetComponent<SpriteRenderer>().sprite;
         }
     }
 

@@ -155,7 +155,7 @@ public class RoleCreatPage : Page
         extra["name"] = namInput.text;
         extra["icon"] = icon;
         extra["union"] = selectUnionId.ToString();
-        RoleInfo result = await NetworkManager.Stuff.RequestMustSuccessAsync<RoleInfo>(101, extra);
+        RoleInfo result = await NetworkManager.Stuff.RequestMustSuccessAsync<RoleInfo>((int)GameHttp.RoleCreat, extra);
         GameService.GotoMainPageWithRole(result);
     }
 

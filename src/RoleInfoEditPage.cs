@@ -178,7 +178,7 @@ public class RoleInfoEditPage : Page
 
             extra["icon"] = selectIconId == 0 ? Util.encodeUrl(fbIconUrl) : selectIconId.ToString();
             extra["union"] = selectUnionId.ToString();
-            await NetworkManager.Stuff.RequestMustSuccessAsync<int>(105, extra);
+            await NetworkManager.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.RoleEdit, extra);
             StuffObject<UIEngine>.Stuff.Back();
         }
     }

@@ -50,8 +50,7 @@ public class SettingPage : Page
             configVersion = StuffObject<RemoteConfManager>.Stuff.Conf.TryGet("staticDataVersion", "null");
         }
 
-        string t = "v" + version + "." + build + "." + configVersion;
-        textVersion.text = t;
+        textVersion.text = "v" + version + "." + build + "." + configVersion;
 
         if (PlayerPrefs.GetString("musicSetting", "on") == "on")
         {

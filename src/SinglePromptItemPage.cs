@@ -25,6 +25,6 @@ public class SinglePromptItemPage : Page {
 	}
 
 	public void onCloseClick() {
-		StuffObject<UIEngine>.Stuff.Back(null, null);
+		StuffObject<UIEngine>.Stuff.Back();
 	}
 }

@@ -60,8 +60,8 @@ public class StoreItem : UILoopItem
         {
             return;
         }
-        Sprite photo1 = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
-        callback(photo1);
+        Sprite sprite = Sprite.Create(tex, new Rect(0, 0, tex.width, tex.height), new Vector2(0.5f, 0.5f));
+        callback(sprite);
     }
 
     private void updateAsExchange(int id)

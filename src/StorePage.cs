@@ -78,7 +78,7 @@ public class StorePage : Page
         // 实物兑换成功页显示收货信息，先要求填写
         if (row.virtualGoods == 0 && StuffObject<GameInfo>.Stuff.roleData.address == null)
         {
-            StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage", null);
+            StuffObject<UIEngine>.Stuff.Forward("PreExchangeInfoPage");
             return;
         }
         StuffObject<UIEngine>.Stuff.Forward("ExchangeConfirmPage", row);

@@ -63,7 +63,7 @@ namespace TurnLottery
             }
             turning = true;
             int[] before = Counts();
-            int index = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(124, new Dictionary<string, string>());
+            int index = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.LotterySubmit, new Dictionary<string, string>());
             float angle = 360 * 3 + index * 360f / sectorCount;
             StartCoroutine(Spin(angle, before));
         }
@@ -100,7 +100,7 @@ namespace TurnLottery
         {
             StuffObject<VideoMgr>.Stuff.PlaySE("click");
             SystemShare.Share(Localization.Get("PI_SHARE_TITLE"), Localization.Get("PI_MAIN_SHARE"), Localization.Get("PI_SHARE_NAME"));
-            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>(125, new Dictionary<string, string>());
+            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<int>((int)GameHttp.LotteryAD, new Dictionary<string, string>());
             textTimes.text = Times().ToString();
         }
 
