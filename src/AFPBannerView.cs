@@ -100,17 +100,17 @@ public class AFPBannerView : MonoBehaviour
             }
     }
 
-    private static List<string> StringListJsonDataToNativeStringList(JsonData jd)
+    private static List<string> StringListJsonDataToNativeStringList(JsonData jsonArray)
     {
         // Input that is not an array throws. An empty array gives an empty list.
-        if (jd.IsArray == false)
+        if (jsonArray.IsArray == false)
             throw new Exception("JsonData is not a Array type");
 
-        int size = jd.Count;
+        int size = jsonArray.Count;
         List<string> list = new List<string>();
         for (int i = 0; i < size; i++)
         {
-            String str = jd[i].ToString();
+            String str = jsonArray[i].ToString();
             list.Add(str);
         }
 

@@ -134,14 +134,14 @@ public class C_UnityWebRequest : MonoBehaviour
         UnityEngine.Networking.DownloadHandlerTexture downloadTexture = new UnityEngine.Networking.DownloadHandlerTexture(true);
         uwr.downloadHandler = downloadTexture;
         yield return uwr.SendWebRequest();
-        Texture2D v = null;
+        Texture2D texture = null;
         if (!(uwr.isNetworkError || uwr.isHttpError))
         {
-            v = downloadTexture.texture;
+            texture = downloadTexture.texture;
         }
         if (actionResult != null)
         {
-            actionResult(v);
+            actionResult(texture);
         }
 
     }

@@ -78,8 +78,8 @@ public static class EntraceManager
                 _entraceList = new List<string>();
                 // The list is built once, on first use, from the comma-separated entrace.list
                 // value; entries are not trimmed, so "a, b" yields "a" and " b".
-                string[] arr = GameManifestManager.Get("entrace.list").Split(',');
-                foreach (var item in arr)
+                string[] names = GameManifestManager.Get("entrace.list").Split(',');
+                foreach (var item in names)
                 {
                     _entraceList.Add(item);
                 }

@@ -66,7 +66,7 @@ public class GameMain : MonoBehaviour
             yield break;
         }
         launchRoom = null;
-        StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating>(null);
-        StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleCreateRoomPage>("1&" + room, null);
+        StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating>();
+        StuffObject<UIEngine>.Stuff.ForwardOrBackTo<BattleCreateRoomPage>("1&" + room);
     }
 }

@@ -198,8 +198,7 @@ public class GameNetwork
         }
         waiteUserHandleSuspend = true;
 
-        string str = Localization.Get("PI_NET_WAIT");
-        Util.Dialog(DialogStyle.DS_ConfirmCancel, "", str, (result) =>
+        Util.Dialog(DialogStyle.DS_ConfirmCancel, "", Localization.Get("PI_NET_WAIT"), (result) =>
         {
             if (result == "ok")
             {
@@ -229,9 +228,9 @@ public class GameNetwork
         }
     }
 
-    private static void OnBlockInput(bool b)
+    private static void OnBlockInput(bool block)
     {
-        if (b)
+        if (block)
         {
             StuffObject<UIEngine>.Stuff.ShowFloating<NetworkBlockFloating>();
         }

@@ -9,9 +9,9 @@ public static class GameService
         // 选择角色，再拉取道具与每日数据；回复中的 cache 由 GameNetwork 预处理写入 GameInfo
         var select = new Dictionary<string, string>();
         select["uid"] = role._id;
-        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>(102, select);
-        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>(103, new Dictionary<string, string>());
-        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>(104, new Dictionary<string, string>());
+        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>((int)GameHttp.RoleSelect, select);
+        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>((int)GameHttp.RoleItemGet, new Dictionary<string, string>());
+        await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>((int)GameHttp.RoleDailyGet, new Dictionary<string, string>());
 
         StuffObject<UIEngine>.Stuff.Forward<MainPage>();
     }
@@ -31,7 +31,7 @@ public static class GameService
 
         if (StuffObject<UIEngine>.Stuff.FindPage<LoginPage>() != null)
         {
-            StuffObject<UIEngine>.Stuff.BackTo<LoginPage>(null);
+            StuffObject<UIEngine>.Stuff.BackTo<LoginPage>();
         }
         else
         {

@@ -11,16 +11,16 @@ public static class IntentService
         get
         {
             Dictionary<string, string> param = new Dictionary<string, string>();
-            string[] arr = Url.Split('?');
-            if (arr.Length < 2)
+            string[] urlParts = Url.Split('?');
+            if (urlParts.Length < 2)
             {
                 // A URL without ? gives an empty dictionary.
                 return param;
             }
-            string str = arr[1];
+            string query = urlParts[1];
             // A URL ending in ?a=1&b=2 gives a→1 and b→2; a repeated key keeps its last value.
-            string[] arr2 = str.Split('&');
-            foreach (string item in arr2)
+            string[] pairs = query.Split('&');
+            foreach (string item in pairs)
             {
                 string[] kv = item.Split('=');
                 string key = kv[0];

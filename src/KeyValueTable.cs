@@ -27,23 +27,23 @@ public class KeyValueTable<TValue>
             if (keyValue.Length == 2 && keyValue[0] != "" && keyValue[1] != "")
             {
                 string key = keyValue[0];
-                string str = keyValue[1];
-                TValue val = default;
+                string valueStr = keyValue[1];
+                TValue value = default;
                 // Only int, float and string are converted; any other TValue stores default.
                 if (typeof(TValue) == typeof(int))
                 {
-                    val = (TValue) (object) int.Parse(str);
+                    value = (TValue) (object) int.Parse(valueStr);
                 }
                 else if (typeof(TValue) == typeof(float))
                 {
-                    val = (TValue) (object) float.Parse(str);
+                    value = (TValue) (object) float.Parse(valueStr);
                 }
                 else if (typeof(TValue) == typeof(string))
                 {
-                    val = (TValue) (object) str;
+                    value = (TValue) (object) valueStr;
                 }
                 // A repeated key keeps the last value.
-                dic[key] = val;
+                dic[key] = value;
             }
             else
             {

@@ -48,16 +48,16 @@ public static class Localization
         }
         return currentType;
     }
-    private static ins i;                                   //本地化类实例
+    private static ins mInstance;                           //本地化类实例
     public static ins instance
     {
         get
         {
-            if (i == null)
+            if (mInstance == null)
             {
-                i = new ins();
+                mInstance = new ins();
             }
-            return i;
+            return mInstance;
         }
     }
 
@@ -66,9 +66,9 @@ public static class Localization
     /// </summary>
     public class ins
     {
-        public string Get(string aa)
+        public string Get(string key)
         {
-            return aa;
+            return key;
         }
     }
 
@@ -128,18 +128,18 @@ public static class Localization
             localizationHasBeenSet = true;
 
             ByteReader reader = new ByteReader(bytes);
-            List<string> list = new List<string>();
+            List<string> lines = new List<string>();
 
             while (reader.canRead)
             {
-                string str = reader.ReadLine();
-                if (str != null)
-                    list.Add(str);
+                string line = reader.ReadLine();
+                if (line != null)
+                    lines.Add(line);
             }
-            mLanguages = new string[list.Count];
+            mLanguages = new string[lines.Count];
             for (int i = 0; i < mLanguages.Length; i++)
             {
-                mLanguages[i] = list[i];
+                mLanguages[i] = lines[i];
             }
 
         }
@@ -259,8 +259,7 @@ public static class Localization
                 List<string> curLanguageTextList = StuffObject<StaticData>.Stuff.MsgListTable[key].msg;
                 if (mLanguageIndex < curLanguageTextList.Count)
                 {
-                    string content = curLanguageTextList[mLanguageIndex];
-                    return content;
+                    return curLanguageTextList[mLanguageIndex];
                 }
             }
             else if (mLocalDictionary.TryGetValue(key, out value))

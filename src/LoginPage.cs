@@ -41,8 +41,8 @@ public class LoginPage : Page
             await RemoteConfManager.Stuff.LoadRemoteConfAsync();
         }
         if(GameManifestManager.Get("useRemoteStaticData","false") == "true"){
-            JsonData con = RemoteConfManager.Stuff.Conf["staticDataSize"];
-            networkBlockFloating.Set(string.Format("Load Data({0})...",con));
+            JsonData staticDataSize = RemoteConfManager.Stuff.Conf["staticDataSize"];
+            networkBlockFloating.Set(string.Format("Load Data({0})...",staticDataSize));
             await RemoteStaticDataLoader.LoadAsync();
             networkBlockFloating.Set(null);
         }
@@ -120,8 +120,7 @@ public class LoginPage : Page
     {
         var extra = new Dictionary<string, string>();
         extra["access"] = access;
-        var userGameServerInfo = await NetworkManager.Stuff.RequestMustSuccessAsync<UserGameServerInfo>(100, extra);
-        return userGameServerInfo;
+        return await NetworkManager.Stuff.RequestMustSuccessAsync<UserGameServerInfo>((int)GameHttp.PlayerLogin, extra);
     }
 
     protected override void OnInactive()

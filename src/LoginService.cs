@@ -33,14 +33,14 @@ public class LoginService
 
 		// All three requests start before any await, so they run concurrently; the server and
 		// announcement requests use the access token, and the bind list request uses the guid.
-		Task<Dictionary<string, GameServerInfo>> m = RequestGameServerInfoAsync(platformInfo.access, branch); // 登录网关服中的游戏服务器
+		Task<Dictionary<string, GameServerInfo>> gameServerInfoTask = RequestGameServerInfoAsync(platformInfo.access, branch); // 登录网关服中的游戏服务器
 		Task<List<AnnounceData>> annonceTask = RequestGameAnnounceAsync(platformInfo.access, branch); // 这是平台公告请求
 		Task<List<BindInfo>> bindInfoListTask = RequestBindInfo(platformInfo.guid, branch);  // 请求账号绑定数据
 
 		// Results are awaited and stored in the order servers, binds, announcements; an earlier
 		// failure leaves the later fields unchanged.
-		Dictionary<string, GameServerInfo> dic = await m;
-		LoginInfo.Stuff.gameServerInfoDic = dic;
+		Dictionary<string, GameServerInfo> gameServerInfos = await gameServerInfoTask;
+		LoginInfo.Stuff.gameServerInfoDic = gameServerInfos;
 
 
 		List<BindInfo> bindInfos = await bindInfoListTask;

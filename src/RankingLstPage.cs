@@ -79,7 +79,7 @@ public class RankingLstPage : Page
         paras["si"] = tsindex.ToString();
         paras["ei"] = teindex.ToString();
         paras["fields"] = "icon";
-        Sortmsg sortmsg =  await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>(115, paras);
+        Sortmsg sortmsg =  await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>((int)GameHttp.GetSort, paras);
         // 这一段请求后页码已前移（同一段已由别的请求取回）或关闭页面时已重置，回复不再用
         if (paras["si"] != tsindex.ToString())
         {
@@ -171,7 +171,7 @@ public class RankingLstPage : Page
         paras["si"] = msindex.ToString();
         paras["ei"] = meindex.ToString();
         paras["fields"] = "icon";
-        Sortmsg sortmsg = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>(115, paras);
+        Sortmsg sortmsg = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>((int)GameHttp.GetSort, paras);
         if (paras["si"] != msindex.ToString())
         {
             return;
@@ -221,7 +221,7 @@ public class RankingLstPage : Page
         paras["si"] = wsindex.ToString();
         paras["ei"] = weindex.ToString();
         paras["fields"] = "icon";
-        Sortmsg sortmsg = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>(115, paras);
+        Sortmsg sortmsg = await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<Sortmsg>((int)GameHttp.GetSort, paras);
         if (paras["si"] != wsindex.ToString())
         {
             return;

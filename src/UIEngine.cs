@@ -32,8 +32,7 @@ public class UIEngine : StuffObject<UIEngine>
         }
     }
 
-    // arg2 没有调用方用到，保留签名
-    public T Forward<T>(object param = null, object arg2 = null) where T : Page
+    public T Forward<T>(object param = null) where T : Page
     {
         return (T)Forward(typeof(T).Name, param);
     }
@@ -55,8 +54,8 @@ public class UIEngine : StuffObject<UIEngine>
         return page;
     }
 
-    // 调用方只传 "" 或 null，下面的页面保留自己的 param
-    public void Back(object param = null, object arg2 = null)
+    // 调用方只传 "" 或不传，下面的页面保留自己的 param
+    public void Back(object param = null)
     {
         if (stack.Count > 1)
         {
@@ -70,7 +69,7 @@ public class UIEngine : StuffObject<UIEngine>
     }
 
     // T 在栈里就退回到它（上面的页面出栈），否则前进到 T
-    public T ForwardOrBackTo<T>(object param = null, object arg2 = null) where T : Page
+    public T ForwardOrBackTo<T>(object param = null) where T : Page
     {
         string name = typeof(T).Name;
         int index = stack.FindLastIndex(p => p.name == name);
@@ -123,8 +122,7 @@ public class UIEngine : StuffObject<UIEngine>
         }
     }
 
-    // 调用方只传 null，保留签名
-    public T ShowFloating<T>(object param = null) where T : Floating
+    public T ShowFloating<T>() where T : Floating
     {
         Floating floating;
         if (!floatings.TryGetValue(typeof(T), out floating) || floating == null)
@@ -202,7 +200,7 @@ public class UIEngine : StuffObject<UIEngine>
         // 复制出未激活的物体，改好名字后由调用方激活，页面自己的 Awake 那时才运行
         bool active = prefab.activeSelf;
         prefab.SetActive(false);
-        GameObject go = (GameObject)Instantiate(prefab, Root);
+        GameObject go = Instantiate(prefab, Root);
         prefab.SetActive(active);
         go.name = prefabName;
         return go;

@@ -29,7 +29,7 @@ public class UILoopList : MonoBehaviour
         Transform parent = content != null ? content : transform;
         for (int i = 0; i < list.Count; i++)
         {
-            GameObject go = (GameObject)Instantiate(itemTemplate.gameObject, parent);
+            GameObject go = Instantiate(itemTemplate.gameObject, parent);
             go.name = "item" + i;
             go.SetActive(true);
             UILoopItem item = go.GetComponent<UILoopItem>();

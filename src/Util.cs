@@ -52,7 +52,7 @@ public static class Util
     {
         try
         {
-            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>(0, new Dictionary<string, string> { { "name", name } });
+            await StuffObject<NetworkManager>.Stuff.RequestMustSuccessAsync<object>((int)PlatformHttp.Logger, new Dictionary<string, string> { { "name", name } });
         }
         catch (Exception e)
         {

@@ -234,7 +234,7 @@ public class PublicCallCoreTests : IDisposable
         Assert.Equal(0.2f, target.localScale.y, 2);
         Assert.Equal(4f, target.position.x, 2);
 
-        var pop = ui.ShowFloating<PopFloating>("hi");
+        var pop = ui.ShowFloating<PopFloating>();
         Assert.Equal("UIRoot", pop.transform.parent.name);
         Assert.True(pop.gameObject.activeSelf);
         ui.HideFlaoting<PopFloating>();

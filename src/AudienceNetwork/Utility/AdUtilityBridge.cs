@@ -13,7 +13,7 @@ namespace AudienceNetwork.Utility
         static IAdUtilityBridge CreateInstance()
         {
             // Only Android gets the Android bridge; every other platform uses these fixed values.
-            return Application.platform == RuntimePlatform.Android ? new AdUtilityBridgeAndroid() : (IAdUtilityBridge) new AdUtilityBridge();
+            return Application.platform == RuntimePlatform.Android ? new AdUtilityBridgeAndroid() : new AdUtilityBridge();
         }
 
         internal AdUtilityBridge()
