@@ -305,12 +305,12 @@ public class BattleLogic : Singleton<BattleLogic> {
 		if (eventData.type == 1) {
 			int otherSite = site == 1 ? 3 : 1;
 			int piecePos = this.playerDic [site].planeList [planeIndex - 1].PiecePos;
-			bool isCanEatPeice = true;
+			bool isSafeCell = true;
 			if (StuffObject<StaticData>.Stuff.BattleSafeTable.ContainsKey ((piecePos + 1).ToString ()) && StuffObject<StaticData>.Stuff.BattleSafeTable [piecePos + 1].ifsafe ==0) {
-				isCanEatPeice = false;
+				isSafeCell = false;
 			}
 
-			if (!isCanEatPeice) {
+			if (!isSafeCell) {
 				List<BattlePlaneMsg> planeList = this.playerDic [otherSite].planeList;
 				for (int i = 0; i < planeList.Count; i++) {
 					if (planeList [i].type == 1) {

@@ -1156,14 +1156,14 @@ public class BattlePage : Page
         {
             return;
         }
-        string nickName = playerInfoPanel[faceUserIndex - 1].player.uid;
+        string targetUid = playerInfoPanel[faceUserIndex - 1].player.uid;
         int costkey = (int)StuffObject<StaticData>.Stuff.BaseTable["emojiCostKey"];
         int costvariety = (int)StuffObject<StaticData>.Stuff.BaseTable["emojiCostVal"];
         if (Singleton<BattleManager>.ins.selfPlayer.coin >= costvariety && costkey == 11001)
         {
             playerInfoPanel[0].player.coin -= costvariety;
             playerInfoPanel[0].coinText.text = playerInfoPanel[0].player.coin.ToString();
-            Singleton<BattleManager>.ins.FaceRequest(faceid, nickName);
+            Singleton<BattleManager>.ins.FaceRequest(faceid, targetUid);
             CloseFacePanel();
         }
         else

@@ -165,9 +165,9 @@ public class RankingLstPage : Page
         }
         Dictionary<string, string> paras = new Dictionary<string, string>();
         DateTime now = ServerTime.Now;
-        DateTime Monday = now.AddDays(-now.Day + 1);
-        int weekStart = Monday.Year * 10000 + Monday.Month * 100 + Monday.Day;
-        paras["key"] = "bwinmonth" + weekStart;
+        DateTime firstDay = now.AddDays(-now.Day + 1);
+        int monthStart = firstDay.Year * 10000 + firstDay.Month * 100 + firstDay.Day;
+        paras["key"] = "bwinmonth" + monthStart;
         paras["si"] = msindex.ToString();
         paras["ei"] = meindex.ToString();
         paras["fields"] = "icon";
